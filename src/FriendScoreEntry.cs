@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FriendScoreEntry
+{
+
+    public int score;
+    public string friendname;
+    public string fbid;
+}

@@ -1,0 +1,276 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+using System.Net.Sockets;
+using System.Threading;
+using ByteArrayExtensionMethods;
+
+/// <summary>
+/// A background thread reads frames into a ring buffer; Update drains one frame per frame on the
+/// main thread and keeps the caches.
+/// </summary>
+public class Network : MonoBehaviour {
+    private TcpClient clientSocket;
+    private Thread newThread;
+
+    /// <summary>
+    /// Ring capacity. The writer does not check for a full ring, so more than this many pending
+    /// frames would overwrite unread ones.
+    /// </summary>
+    private static int PACKET_STACK_SIZE = 64 * 1024;
+    private Packet[] receivedPacketStack;
+    private int handledPointer;
+    private int unhandledPointer;
+
+    private Dictionary<uint, User> userCache;
+    private Dictionary<uint, Message> messageCache;
+    private Dictionary<uint, MessageThread> threadCache;
+
+
+    void Start() {
+        userCache = new Dictionary<uint, User>();
+        messageCache = new Dictionary<uint, Message>();
+        threadCache = new Dictionary<uint, MessageThread>();
+
+
+        receivedPacketStack = new Packet[PACKET_STACK_SIZE];
+        clientSocket = new TcpClient();
+        clientSocket.Connect("203.0.113.10", 7281); // Server IP and Port
+
+        InitPacket initPack = new InitPacket(0, 1, 1124571689, 0 /* ACCOUNT_PASSWORD */);
+        // INIT is sent before the reader thread starts, so the reply is read once that thread
+        // begins.
+        SendData(initPack.GetBytes());
+
+        newThread = new Thread(new ThreadStart(ReceiveData));
+        newThread.Start();
+    }
+
+    /// <summary>
+    /// Handles at most one packet per call, so a burst is processed over several frames.
+    /// </summary>
+    void Update() {
+        if (HasUnhandledPackets()) {
+            Packet packet = GetPacketFromStack();
+            switch (packet.command) {
+                case (int)Packet.Command.INIT:
+                    InitPacket init = new InitPacket(packet);
+                    UnityEngine.Debug.Log("Init --- platform: " + init.GetPlatform() + " - version: " + init.GetVersion() + " - uid: " + init.GetUid());
+                    //set nick
+                    NickPacket nick = new NickPacket("");
+                    SendData(nick.GetBytes());
+                    break;
+                case (int)Packet.Command.GETNICK:
+                    NickPacket nick1 = new NickPacket(packet);
+                    if (userCache.ContainsKey(nick1.GetUID())) {
+                        userCache[nick1.GetUID()].name = nick1.GetNick();
+                    }
+                    else {
+                        // A new User is created first so that the indexer in the next line finds
+                        // the key.
+                        userCache.Add(nick1.GetUID(), new User());
+                        userCache[nick1.GetUID()].name = nick1.GetNick();
+                    }
+                    break;
+                case (int)Packet.Command.SETNICK:
+                    NickPacket nick2 = new NickPacket(packet);
+                    UnityEngine.Debug.Log("Own name received: " + nick2.GetNick());
+                    //request threads
+                    ThreadRangePacket threadRange = new ThreadRangePacket(0);
+                    SendData(threadRange.GetBytes());
+                    break;
+                case (int)Packet.Command.THREADCREATE:
+                    ThreadPacket thread1 = new ThreadPacket(packet);
+                    UnityEngine.Debug.Log("Thread packet received: " + thread1.GetID() + " (reqid: " + thread1.GetRequestID() + ")");
+                    //send message to thread
+                    MessagePacket message1 = new MessagePacket(thread1.GetID(), 54321, "Varpisti homppeli!!!1");
+                    SendData(message1.GetBytes());
+                    break;
+                case (int)Packet.Command.MESSAGECREATE:
+                    MessagePacket message2 = new MessagePacket(packet);
+                    UnityEngine.Debug.Log("New message (id: " + message2.GetID() + ") in thread: " + message2.GetThreadID() + " (reqid: " + message2.GetRequestID() + ")");
+                    break;
+                case (int)Packet.Command.THREADINFO:
+                    ThreadPacket thread2 = new ThreadPacket(packet);
+                    if (threadCache.ContainsKey(thread2.GetID())) {
+                        threadCache[thread2.GetID()].Update(thread2.GetUID(), thread2.GetText(), thread2.GetTimestamp());
+                    }
+                    else {
+                        // An entry may already exist, empty, from a range request; either way
+                        // Update fills it.
+                        threadCache.Add(thread2.GetID(), new MessageThread());
+                        threadCache[thread2.GetID()].Update(thread2.GetUID(), thread2.GetText(), thread2.GetTimestamp());
+                    }
+                    // The user entry is added before the nick request, so later packets from the
+                    // same author do not send duplicate GETNICK requests.
+                    if (!userCache.ContainsKey(thread2.GetUID())) {
+                        userCache.Add(thread2.GetUID(), new User());
+                        NickPacket nick4 = new NickPacket(thread2.GetUID());
+                        SendData(nick4.GetBytes());
+                    }
+                    break;
+                case (int)Packet.Command.MESSAGEINFO:
+                    MessagePacket message3 = new MessagePacket(packet);
+                    if (messageCache.ContainsKey(message3.GetID())) {
+                        messageCache[message3.GetID()].Update(message3.GetUID(), message3.GetText(), message3.GetTimestamp());
+                    }
+                    else {
+                        messageCache.Add(message3.GetID(), new Message());
+                        messageCache[message3.GetID()].Update(message3.GetUID(), message3.GetText(), message3.GetTimestamp());
+                    }
+                    if (!userCache.ContainsKey(message3.GetUID())) {
+                        userCache.Add(message3.GetUID(), new User());
+                        NickPacket nick3 = new NickPacket(message3.GetUID());
+                        SendData(nick3.GetBytes());
+                    }
+                    break;
+                case (int)Packet.Command.THREADRANGE:
+                    ThreadRangePacket threadRange2 = new ThreadRangePacket(packet);
+                    uint[] threads = threadRange2.GetThreads();
+                    // Ids already cached, even as empty placeholders, are not queried again.
+                    uint[] queryThreads = new uint[threads.Length];
+                    int queryPointer = 0;
+                    for (int i = 0; i < threads.Length; i++) {
+                        if ( ! threadCache.ContainsKey( threads[i] ) ) {
+                            // The placeholder is added now so that overlapping ranges do not
+                            // request the same thread twice.
+                            threadCache.Add(threads[i], new MessageThread());
+                            queryThreads[queryPointer++] = threads[i];
+                        }
+                    }
+                    if(queryPointer > 0) {
+                        // Trims the scratch array to the ids actually queried.
+                        uint[] tempArray = new uint[queryPointer];
+                        for(int i = 0; i < queryPointer; i++) {
+                            tempArray[i] = queryThreads[i];
+                        }
+                        ThreadPacket threadInfo = new ThreadPacket(tempArray);
+                        SendData(threadInfo.GetBytes());
+                    }
+                    break;
+                case (int)Packet.Command.MESSAGERANGE:
+                    MessageRangePacket messageRange = new MessageRangePacket(packet);
+                    uint[] messages = messageRange.GetMessages();
+                    // A range can name a thread not seen before; a placeholder is created so
+                    // AddRange has a target, and its info is requested.
+                    if( ! threadCache.ContainsKey( messageRange.GetThreadID() ) ) {
+                        threadCache.Add(messageRange.GetThreadID(), new MessageThread());
+                        ThreadPacket threadInfo = new ThreadPacket(messageRange.GetThreadID());
+                        SendData(threadInfo.GetBytes());
+                    }
+                    threadCache[messageRange.GetThreadID()].AddRange(messages);
+
+
+                    uint[] queryMessages = new uint[messages.Length];
+                    int messagePointer = 0;
+                    for (int i = 0; i < messages.Length; i++) {
+                        if (!messageCache.ContainsKey(messages[i])) {
+                            // The placeholder marks the message as requested, so repeat ranges
+                            // skip it.
+                            messageCache.Add(messages[i], new Message());
+                            queryMessages[messagePointer++] = messages[i];
+                        }
+                    }
+                    if (messagePointer > 0) {
+                        uint[] tempArray = new uint[messagePointer];
+                        for (int i = 0; i < messagePointer; i++) {
+                            tempArray[i] = queryMessages[i];
+                        }
+                        MessagePacket messageInfo = new MessagePacket(tempArray);
+                        SendData(messageInfo.GetBytes());
+                    }
+                    break;
+                case (int)Packet.Command.INVALID:
+                    UnityEngine.Debug.Log("Invalid packet");
+                    break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Called from the reader thread. The pointers are shared with Update without locking, so the
+    /// two sides need the one-writer, one-reader split.
+    /// </summary>
+    void AddPacketToStack(Packet packet) {
+        receivedPacketStack[unhandledPointer++] = packet;
+        if (unhandledPointer == PACKET_STACK_SIZE) {
+            unhandledPointer = 0;
+        }
+    }
+
+    /// <summary>
+    /// Returns null when the ring is empty.
+    /// </summary>
+    Packet GetPacketFromStack() {
+        Packet result = null;
+        if (handledPointer != unhandledPointer) {
+            result = receivedPacketStack[handledPointer++];
+            if (handledPointer == PACKET_STACK_SIZE) {
+                handledPointer = 0;
+            }
+        }
+        return result;
+    }
+    bool HasUnhandledPackets() {
+        if (handledPointer != unhandledPointer) {
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Writes on the calling thread; Update calls it from the main thread.
+    /// </summary>
+    void SendData(byte[] msg) {
+        NetworkStream serverStream = clientSocket.GetStream();
+        serverStream.Write(msg, 0, msg.Length);
+    }
+
+    byte[] receiveStream;
+
+    /// <summary>
+    /// Runs on its own thread for the life of the connection; bytes are held across reads until a
+    /// whole frame is present.
+    /// </summary>
+    void ReceiveData() {
+        {
+            NetworkStream clientStream = clientSocket.GetStream();
+            receiveStream = new byte[0];
+
+            while (true) {
+                if (clientStream.CanRead) {
+                    byte[] buffer = new byte[clientSocket.ReceiveBufferSize];
+                    int bytesRead = clientStream.Read(buffer, 0, clientSocket.ReceiveBufferSize);
+                    // Only the bytes actually read are appended, so the reused buffer size does
+                    // not add padding.
+                    receiveStream = ExtensionMethods.Concat(receiveStream, ExtensionMethods.SubArray(buffer, 0, bytesRead));
+
+                    bool receiveProcessing = false;
+
+                    // Extracts every complete frame in the accumulated bytes; the first incomplete
+                    // one stops the loop and waits for more data.
+                    while (!receiveProcessing) {
+                        Packet packet = new Packet();
+                        packet.SetPacketFromBytes(receiveStream);
+                        // Null data means SetPacketFromBytes saw a partial or too-short frame.
+                        if(packet.data == null || packet.data.Length > receiveStream.Length + 4) {
+                            receiveProcessing = true;
+                        }
+                        else {
+                            AddPacketToStack(packet);
+                            // Drops exactly one frame: the 4 header bytes plus the data.
+                            receiveStream = ExtensionMethods.SubArray(receiveStream, 4 + packet.data.Length);
+                            if (receiveStream.Length == 0) {
+                                receiveProcessing = true;
+                            }
+                        }
+                    }
+                }
+                else {
+                    UnityEngine.Debug.Log("Can't read from stream");
+                    break;
+                }
+            }
+        }
+    }
+}
