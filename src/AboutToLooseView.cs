@@ -24,7 +24,7 @@ public class AboutToLooseView : MonoBehaviour, ILocalizable {
 		headline.text = LocalizationManager.GetFromKey("ALMOSTFAIL_HEADER");
 		quitButtonLabel.text = LocalizationManager.GetFromKey("BUTTON_QUIT");
 		// Time limited levels offer more time, every other limit offers more moves.
-		if (LevelManager.activeLevel.levelLimit == LevelLimit.Time) {
+		if (LevelManager.activeLevel.levelLimit == LevelLimits.Timelimit) {
 			descHeader.text = LocalizationManager.GetFromKey("ALMOSTFAIL_DESC") + "\n" + string.Format(LocalizationManager.GetFromKey("ALMOSTFAIL_MORETIME_OFFER"), Economy.GetTimePrice(levelFailCount), Economy.moreTimeCount);
 			backToGameButtonLabel.text = LocalizationManager.GetFromKey("BUTTON_MORETIME");
 		} else {
@@ -66,7 +66,7 @@ public class AboutToLooseView : MonoBehaviour, ILocalizable {
 		string popupHeader = "";
 		string popupMessage = "";
 
-		if (LevelManager.activeLevel.levelLimit == LevelLimit.Time) {
+		if (LevelManager.activeLevel.levelLimit == LevelLimits.Timelimit) {
 			popupHeader = LocalizationManager.GetFromKey("BUY_TIME_HEADER");
 			popupMessage = string.Format(LocalizationManager.GetFromKey("BUY_TIME_DESC"), Economy.moreTimeCount, Economy.GetTimePrice(levelFailCount));
 			timePrice = Economy.GetTimePrice(levelFailCount);
@@ -82,7 +82,7 @@ public class AboutToLooseView : MonoBehaviour, ILocalizable {
 			// bought time or moves.
 			if (Statistics.globalStats.RemoveNetrinos(timePrice, true)) {
 				NGUIManager.instance.closeScreen();
-				if (LevelManager.activeLevel.levelLimit == LevelLimit.Time)
+				if (LevelManager.activeLevel.levelLimit == LevelLimits.Timelimit)
 					GameTimer.mainTimer.timeTotal = Economy.moreTimeCount;
 				else
 					GameModeManager.turnsLeft = Economy.moreMovesCount;
@@ -92,7 +92,7 @@ public class AboutToLooseView : MonoBehaviour, ILocalizable {
 				AudioSystem.PlayByKey("ccb_ui_Buy");
 				NGUIManager.instance.toggleHeaderBar(false, true);
 			}
-		}, pcost:timePrice.ToString(), defaultAction:delegate {
+		}, okButtonText:timePrice.ToString(), cancelCallback:delegate {
 			NGUIManager.instance.closePopup();
 		});
 		

@@ -23,7 +23,7 @@ public class CDNManager : MonoBehaviour {
 	/// Uses the file cached in persistentDataPath when there is one; otherwise downloads it. Does
 	/// nothing if the frame is already filled.
 	/// </summary>
-	public static void installTextureOnCharacter(TalbeniaRendererState mat, string fileName, int materialIndex, string directory){
+	public static void installTextureOnCharacter(TalbeniaRendererState mat, string fileName, int materialIndex = 0, string directory = "characters"){
 
 		string path = Application.persistentDataPath + Path.DirectorySeparatorChar + fileName;
 		if(mat.spritesFrames[materialIndex]!=null)

@@ -124,7 +124,7 @@ public class CharInspectorScreen : MonoBehaviour, ILocalizable {
                 }
                 else {
                     NGUIManager.instance.popup(LocalizationManager.GetFromKey("NOTENOUGHNETRINO_DESC"), LocalizationManager.GetFromKey("NOTENOUGHNETRINO_HEADER"), Resources.Load<Texture2D>("storeicons/Nutrinos_xxs"), delegate {
-                        MenuManager.mainMenuManager.ChangeState(MenuManager.Menus.shop, "Screen - Shop");
+                        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Store, "Screen - Shop");
                     });
                 }
                 NGUIManager.instance.closeScreen();
@@ -139,7 +139,7 @@ public class CharInspectorScreen : MonoBehaviour, ILocalizable {
 					TalbeniaManager.sharedManager().startTalbeniaResearch(charToFocus);
 				};
 				// Research starts only through the callback run after the coins are removed.
-				Statistics.globalStats.RemoveCoins(charToFocus.regularResearchCoinCost, boostAction: onBoughtAction);
+				Statistics.globalStats.RemoveCoins(charToFocus.regularResearchCoinCost, resultAction: onBoughtAction);
 				NGUIManager.instance.closeScreen();
 			};
 			NGUIManager.instance.popup("Would you like to spend " + charToFocus.regularResearchCoinCost + " Chipcoins on upgrading " + charToFocus.Name + "?", "Character upgrades", currencyIcons[0], confirmation);

@@ -10,7 +10,7 @@ public class GameStateManager : MonoBehaviour
     public static GameState state = GameState.END;
     //This is our static state so we can see what state we're in
     private static GameState cachedState = GameState.PLAY;
-    private static GameMode mode;
+    private static GameModeManager mode;
 
     public static GameStateManager _instance;
 

@@ -152,7 +152,7 @@ public class GameTimer : MonoBehaviour
         for(int i = 0; i < timeBonus; i++)
         {
             yield return new WaitForSeconds(delay);
-            cubes[i].pop();
+            cubes[i].pop(cubes[i].front);
             ScoreFlash.Instance.PushWorld(cubes[i].cubeObject.transform.position, Vector2.zero, "+1");
         }
     }
@@ -255,7 +255,7 @@ public class GameTimer : MonoBehaviour
         {
             if (!cube.active && cube.cubeObject.renderer.enabled)
             {
-                cube.popVisuals();
+                cube.popVisuals(30);
             }
         }
         yield return new WaitForSeconds(.5f);
@@ -360,7 +360,7 @@ public class GameTimer : MonoBehaviour
         else
         {
             AboutToLooseView.levelFailCount++;
-            MenuManager.mainMenuManager.ChangeState(MenuState.STATE_GENERAL_AboutToLoose, "Screen - AboutToLoose");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Pause, "Screen - AboutToLoose");
         }
     }
 

@@ -45,7 +45,7 @@ public class LevelBackground : MonoBehaviour {
 		}
 	}
 
-    public void EnableMatrixMode(bool state, float fadeTime)
+    public void EnableMatrixMode(bool state, float fadeTime = 0.5f)
     {
         // Unity's overloaded == makes this true for a destroyed component, so calls through a
         // stale Instance are ignored.

@@ -22,7 +22,7 @@ public class LevelManager : MonoBehaviour {
 		string limitText = "ERROR";
 
 		// Levels that are neither time- nor turn-based return "ERROR".
-		if (activeLevel.levelLimit == LevelLimits.Timebased) {
+		if (activeLevel.levelLimit == LevelLimits.Timelimit) {
 			limitText = activeLevel.timeLimit.ToString () + " " + LocalizationManager.GetFromKey ("GAMELIMIT_TIME");
 		} else if (activeLevel.levelLimit == LevelLimits.Turnbased) {
 			limitText = activeLevel.turnLimit.ToString () + " "+LocalizationManager.GetFromKey("GAMELIMIT_TURNS");

@@ -61,7 +61,7 @@ public class MailManager : MonoBehaviour, ILocalizable {
 			SocialManager.instance.connectToFacebook(false);
 		} else {
 			MassInviteScreen.purpose = MassInviteScreen.invitePurpose.requestLives;
-			MenuManager.mainMenuManager.ChangeState((int)MenuState.MASSINVITE, "Screen - Mass Invite");
+			MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.MassInvite, "Screen - Mass Invite");
 		}
 	}
 

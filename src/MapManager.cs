@@ -72,7 +72,7 @@ public class MapManager : MonoBehaviour
         int lives = Statistics.globalStats.GetLives();
         if (lives <= 0)
         {
-            MenuManager.mainMenuManager.ChangeState(MenuStates.MapOutOfLives, "Screen - Out of lives");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.OutOfLives, "Screen - Out of lives");
             return;
         }
 
@@ -87,7 +87,7 @@ public class MapManager : MonoBehaviour
             return;
         }
 
-        MenuManager.mainMenuManager.ChangeState(MenuStates.Powerweapons, "Screen - Pick Powerweapons");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.WeaponsSelect, "Screen - Pick Powerweapons");
     }
 
     public static void moveToMapNode(int nodeIndex, bool forcePlay = false, bool animate = true)
@@ -129,11 +129,11 @@ public class MapManager : MonoBehaviour
         }
         else if (!TutorialManager.skipCharacterselection && TutorialManager.skipPrelevel)
         {
-            MenuManager.mainMenuManager.ChangeState(MenuStates.TeamSelection, "Screen - Team Selection");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.TalbeniaSelect, "Screen - Team Selection");
         }
         else if (!TutorialManager.skipPrelevel)
         {
-            MenuManager.mainMenuManager.ChangeState(MenuStates.Powerweapons, "Screen - Pick Powerweapons");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.WeaponsSelect, "Screen - Pick Powerweapons");
         }
     }
 

@@ -889,7 +889,7 @@ public class NGUIManager : MonoBehaviour
     }
        
     
-    public void closePopupBySize(bool isBigPopup)
+    public void closePopupBySize(bool isBigPopup = false)
     {
         GameObject go;
         if(isBigPopup == true)

@@ -40,7 +40,7 @@ public class OutOfLivesView : MonoBehaviour, ILocalizable
                     // failed one.
                     if (result == UnityEngine.Advertisements.ShowResult.Finished) {
 						LivesManager.gainLife();
-						MenuManager.mainMenuManager.ChangeState((int)MenuManager.MenuState.MAP, "Screen - Map");
+						MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.WorldMap, "Screen - Map");
 					}
 			}
 		};

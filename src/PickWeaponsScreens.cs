@@ -62,7 +62,7 @@ public class PickWeapons : MonoBehaviour, ILocalizable {
 	}
 	
 	public void ReturnHome() {
-		MenuManager.mainMenuManager.ChangeState ((int)MenuManager.menuStates.worldMap, "Screen - Map");
+		MenuManager.mainMenuManager.ChangeState ((int)MenuManager.States.WorldMap, "Screen - Map");
 	}
 	
 	public void GotoCharacterSelect() 
@@ -75,7 +75,7 @@ public class PickWeapons : MonoBehaviour, ILocalizable {
 		{
 			// we don't want continuous spinning if player goes to character spin again
 			TeamSelectSetup.keepCurrentResult = false;
-			MenuManager.mainMenuManager.ChangeState ((int)MenuManager.menuStates.characterselect, "Screen - Team Selection");
+			MenuManager.mainMenuManager.ChangeState ((int)MenuManager.States.TalbeniaSelect, "Screen - Team Selection");
 		}
 	}
 	
@@ -83,7 +83,7 @@ public class PickWeapons : MonoBehaviour, ILocalizable {
 		if ( LevelManager.activeLevel == null ) return;
 		
 		// Update active page for character helpscreen
-		CharacterInfoScreen.returnPage = (int) MenuManager.menuStates.pickweapons;
+		CharacterInfoScreen.returnPage = (int) MenuManager.States.WeaponsSelect;
 		CharacterInfoScreen.returnPageString = gameObject.name;
 		
 		NGUImap.togglePath(false);
@@ -201,7 +201,7 @@ public class PickWeapons : MonoBehaviour, ILocalizable {
 		timerContainer.gameObject.SetActive(false);
 		turnsContainer.gameObject.SetActive(false);
 	
-		if ( LevelManager.activeLevel.levelLimit == LevelLimits.Timed ) {
+		if ( LevelManager.activeLevel.levelLimit == LevelLimits.Timelimit ) {
 			timerContainer.gameObject.SetActive(true);
 			timerLabel.text = ""+LevelManager.activeLevel.timeLimit;
 		}

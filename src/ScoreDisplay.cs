@@ -220,7 +220,7 @@ public class ScoreDisplay : MonoBehaviour, ILocalizable {
 	}
 		
 	public void GoToCore() {
-		MenuManager.mainMenuManager.ChangeState((int) MenuManager.menuStates.core, "Screen - Core");
+		MenuManager.mainMenuManager.ChangeState((int) MenuManager.States.TalbeniaCore, "Screen - Core");
 	}
 	public void CancelButtonHandler() {
 		NGUIManager.instance.LoadWorldMap();

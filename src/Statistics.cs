@@ -181,7 +181,7 @@ public class Statistics : MonoBehaviour
     {
         LivesManager.fullLife();
         NGUIManager.instance.closeScreen();
-        MenuManager.mainMenuManager.ChangeState(MenuState.STORE, "Screen - Map");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Store, "Screen - Map");
         NGUIManager.instance.popup(LocalizationManager.GetFromKey("LIVES_RESTORED_SUCCESS"), "Hey!" ,popupPics[0],()=>{ NGUIManager.instance.LoadWorldMap(); },false,"Ok!");
 		AudioSystem.PlayByKey("teltevan_ui_Buy");
     }

@@ -17,6 +17,10 @@ public class StoreView : MonoBehaviour
 	public GameObject chipcoinTab;
 	public GameObject netrinoTab;
 	public GameObject miscTab;
+	public enum TabSelected
+	{
+		Gear = 2
+	}
 	/// <summary>
 	/// The current tab
 	/// </summary>
@@ -142,7 +146,7 @@ public class StoreView : MonoBehaviour
 							return;
 						}
 						okBuyAction = () => {
-							NGUIManager.instance.closePopupBySize();
+							NGUIManager.instance.closePopupBySize(true);
 							string doubleSuccess = LocalizationManager.GetFromKey("PURCHASE_DOUBLER_SUCCESS");
 							string doubleSuccessHead = LocalizationManager.GetFromKey("PURCHASE_DOUBLER_SUCCESS_HEAD");
 							// The reward callback is stored before purchaseItem is called, so it
@@ -167,7 +171,7 @@ public class StoreView : MonoBehaviour
 						confirmText = string.Format(LocalizationManager.GetFromKey("PURCHASE_CONF"),LocalizationManager.GetFromKey(node["product_id"]));
 						successMessageNet = LocalizationManager.GetFromKey("PURCHASE_SUCCESS");
 						okBuyAction = () => {
-							NGUIManager.instance.closePopupBySize();
+							NGUIManager.instance.closePopupBySize(true);
 							InAppHandler.instance.storeAction = () => 
 							{
 								Statistics.globalStats.AddNetrinos(node["gain_qty"].AsInt);
@@ -209,7 +213,7 @@ public class StoreView : MonoBehaviour
 					if (node["gain_currency"].Value == "chipcoin") {
 						dispToNet = true;
 						purchFunc = () => {
-							NGUIManager.instance.closePopupBySize();
+							NGUIManager.instance.closePopupBySize(true);
 							// Coins are added only when RemoveNetrinos returns true. If it fails,
 							// no success popup appears and no coins are given.
 							if (Statistics.globalStats.RemoveNetrinos(node["pay_qty"].AsInt)) {
@@ -227,7 +231,7 @@ public class StoreView : MonoBehaviour
 								MysteryBoxesScreen.mysteryBox_pay_qty = node["pay_qty"].AsInt;
 								NGUIManager.instance.OpenMysteryBoxesScreen(1,10,"Screen - Shop",false);
 							};
-							NGUIManager.instance.closePopupBySize();
+							NGUIManager.instance.closePopupBySize(true);
 							Debug.Log("node[pay_qty].AsInt " + node["pay_qty"].AsInt);
 							// The same process action is handed to RemoveCoins and also run
 							// directly when it returns true.

@@ -138,7 +138,7 @@ public class TeamSelectSetup : MonoBehaviour, ILocalizable
             }
 			else
 			{
-                MenuManager.mainMenuManager.ChangeState(MenuState.OUTLIFE, "Screen - Out of lives");
+                MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.OutOfLives, "Screen - Out of lives");
             }
 		}
 		else
@@ -250,7 +250,7 @@ public class TeamSelectSetup : MonoBehaviour, ILocalizable
 
     public void Play()
     {
-        MenuManager.mainMenuManager.ChangeState(MenuState.INGAME, "Screen - Game");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Game, "Screen - Game");
     }
 
     public void Close()
@@ -477,7 +477,7 @@ public class TeamSelectSetup : MonoBehaviour, ILocalizable
         timerContainer.gameObject.SetActive(false);
         turnsContainer.gameObject.SetActive(false);
         
-        if(LevelManager.activeLevel.levelLimit == LevelLimits.Timebased){
+        if(LevelManager.activeLevel.levelLimit == LevelLimits.Timelimit){
 	        timerContainer.gameObject.SetActive(true);
 			timerLabel.text = string.Empty + LevelManager.activeLevel.timeLimit;
         }

@@ -18,7 +18,7 @@ public class TouchParticlesScript : MonoBehaviour
 		if(MenuManager.mainMenuManager == null || profiler == null) return;
 
 		// Particles are stopped every frame while on low performance or in this menu state.
-		if(profiler.lowPerformance || MenuManager.mainMenuManager.menuState == MenuManager.MenuState.KOOPS_MODE_SINGLE_ROUND)
+		if(profiler.lowPerformance || MenuManager.mainMenuManager.menuState == (int)MenuManager.States.Game)
 			particles.Stop();
 		else
 		{

@@ -1,0 +1,183 @@
+// Host: the scenes' objects (what the Unity scene files held), built for EngineHost. No game rules here.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+	static partial class Scenes
+	{
+		static GameObject templates;   // inactive persistent holder of the objects the game clones
+		static GameObject blockTemplate;
+
+		public static void Register()
+		{
+			Fill.Sizes["TalbeniaHandler.hireSlots"] = 4;
+			Fill.Sizes["TalbeniaHandler.sparkleParticleSystems"] = 4;
+			Fill.Sizes["TalbeniaHandler.chargeReadyNotifiers"] = 4;
+			Fill.Sizes["TalbeniaHandler.slotParticles"] = 4;
+			Fill.Sizes["StoreView.chipcoinButtons"] = 6;
+			Fill.Sizes["StoreView.netrinoButtons"] = 6;
+			Fill.Sizes["StoreView.miscButtons"] = 6;
+			Fill.Sizes["TeamSelectSetup.superchargeButtons"] = 4;
+			Fill.Sizes["PickWeapons.friendFaces"] = 5;
+			Fill.Sizes["System.Console.textLines"] = 12;
+			EngineHost.RegisterScene("Preload", Preload);
+			EngineHost.RegisterScene("Preload_Logic", PreloadLogic);
+			EngineHost.RegisterScene("WorldMap", WorldMap);
+			EngineHost.RegisterScene("Game", Game);
+			EngineHost.RegisterScene("LoadGame", LoadGame);
+			Prefabs();
+		}
+
+		static void Activate(params GameObject[] roots)
+		{
+			foreach (GameObject r in roots) Fill.Tree(r);
+			if (templates != null) Fill.Tree(templates);
+			foreach (GameObject r in roots) r.SetActive(true);
+		}
+
+		static Camera MainCamera(GameObject parent, Vector3 pos)
+		{
+			GameObject go = parent == null ? B.Root("Main Camera") : B.N(parent, "Main Camera");
+			go.tag = "MainCamera";
+			go.transform.position = pos;
+			Camera cam = go.AddComponent<Camera>();
+			return cam;
+		}
+
+		// Holder of clone sources: inactive, kept across scenes.
+		static GameObject Templates()
+		{
+			if (templates == null)
+			{
+				templates = new GameObject("[templates]");
+				templates.SetActive(false);
+				Object.DontDestroyOnLoad(templates);
+			}
+			return templates;
+		}
+
+		static GameObject Template(string name, params Type[] comps)
+		{
+			return B.N(Templates(), name, comps);
+		}
+
+		// ---------------------------------------------------------------- Preload
+		static void Preload()
+		{
+			GameObject root = B.Root("PreloadScene");
+			PreloadScene ps = root.AddComponent<PreloadScene>();
+			GameObject shine = B.N(root, "Shine", typeof(MeshRenderer));
+			shine.transform.localScale = Vector3.zero;
+			MainCamera(root, new Vector3(0, 0, -10));
+			GameObject ui = B.N(root, "UI Root", typeof(UIRoot));
+			B.N(ui, "Camera", typeof(Camera), typeof(UICamera));
+			GameObject bar = B.N(ui, "ProgressBar", typeof(UITexture), typeof(TweenAlpha));
+			ps.progressBar = bar.GetComponent<UITexture>();
+			ps.progressBarTweener = bar.GetComponent<TweenAlpha>();
+			B.LocLabel(ui, "LoadingText", "HOME_LOADING");
+			UILabel tip = B.Label(ui, "Tip", "");
+			B.N(ui, "Version", typeof(UILabel), typeof(VersionDisplay));
+			GameObject ch = B.N(ui, "LoadingCharacter", typeof(UITexture), typeof(LoadScreenCharacter));
+			ch.GetComponent<LoadScreenCharacter>().defaultAtomsObj = B.N(ui, "Atoms", typeof(UITexture));
+			GameObject enter = B.N(ui, "EnterButton", typeof(UIButton), typeof(BoxCollider));
+			B.LocLabel(enter, "Label", "HOME_ENTER_INTERNET");
+			enter.SetActive(false);
+
+			GameObject cube = B.N(root, "TitleCube", typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody), typeof(ParticleSystem));
+			TitleScreenCube tc = cube.AddComponent<TitleScreenCube>();
+			tc.shadow = B.N(root, "shadow", typeof(MeshRenderer)).transform;
+			tc.shadow.localPosition = new Vector3(0, -1.5f, 0);
+			tc.swipeArrow = B.N(root, "swipeArrow", typeof(UITexture));
+			SixMaterials(B.N(cube, "CubeFX", typeof(MeshRenderer), typeof(BoxCollider), typeof(CubeFXRenderer)));
+
+			GameObject pmRoot = B.Root("PreloadManager");
+			PreloadManager pm = pmRoot.AddComponent<PreloadManager>();
+			pm.enterButton = enter;
+			pm.loadingText = ui.transform.Find("LoadingText").gameObject;
+			pm.particleEffect = B.N(pmRoot, "ParticleEffect", typeof(ParticleSystem), typeof(Rigidbody));
+			pm.shine = shine;
+			GameObject lm = B.N(pmRoot, "LocalizationManager");
+			lm.AddComponent<LocalizationManager>().tooltipLabel = tip;
+			enter.GetComponent<UIButton>().onClick.Add(new EventDelegate(pm, "Done"));
+
+			Activate(root, pmRoot);
+		}
+
+		// ---------------------------------------------------------------- LoadGame
+		// The loader scene the game falls back to when started without the preloader: the preload objects.
+		static void LoadGame()
+		{
+			Preload();
+		}
+
+		// ---------------------------------------------------------------- WorldMap
+		static void WorldMap()
+		{
+			Camera cam = MainCamera(null, new Vector3(0, 0, -10));
+			cam.gameObject.AddComponent<MapCamera>();
+			Activate(cam.gameObject);
+		}
+
+		// ---------------------------------------------------------------- Game
+		static void Game()
+		{
+			GameObject rot = B.Root("Rotator");
+			Camera cam = MainCamera(rot, new Vector3(0, 0, -8));
+			cam.gameObject.AddComponent<iPadCamera>();
+			rot.AddComponent<Rotator>();
+			rot.AddComponent<CubeShake>();
+
+			GameObject portalPoint = B.Root("Portal Point");
+			portalPoint.transform.position = new Vector3(0, 4, 0);
+
+			GameObject bg = B.Root("Background", typeof(MeshRenderer));
+			bg.transform.position = new Vector3(0, 0, 20);
+			bg.AddComponent<LevelBackground>();
+
+			GameObject portals = B.Root("Portals");
+			for (int i = 0; i < 4; i++)
+			{
+				GameObject p = B.N(portals, "Portal " + i);
+				B.N(p, "DarkCircle");
+				B.N(p, "Revolve", typeof(Revolve));
+				Portal portal = p.AddComponent<Portal>();
+				portal.smoke = B.N(p, "smoke", typeof(MeshRenderer));
+				portal.stand = B.N(p, "stand", typeof(MeshRenderer));
+				portal.electricity = B.N(p, "electricity", typeof(MeshRenderer));
+			}
+			Activate(rot, portalPoint, bg, portals);
+		}
+
+		// ---------------------------------------------------------------- prefabs
+		static GameObject Asset(string name, params Type[] comps)
+		{
+			return B.N((Transform)null, name, comps);
+		}
+
+		// Prefabs the game loads by path and clones; built on first Resources.Load (as assets, not in a scene).
+		static void Prefabs()
+		{
+			EngineHost.RegisterPrefab("Effects/BugMinigame", () =>
+			{
+				GameObject go = Asset("BugMinigame", typeof(UITexture), typeof(BoxCollider), typeof(UIButton), typeof(BugMinigame));
+				Fill.Tree(go);
+				return go;
+			});
+			EngineHost.RegisterPrefab("Effects/ChargeBolt2D", () => Asset("ChargeBolt2D", typeof(MeshRenderer)));
+			EngineHost.RegisterPrefab("AbilityIcon", () => Asset("AbilityIcon", typeof(MeshRenderer)));
+			EngineHost.RegisterPrefab("PortalActivationRing", () => Asset("PortalActivationRing", typeof(MeshRenderer)));
+			EngineHost.RegisterPrefab("DarkBackground", () => Asset("DarkBackground", typeof(MeshRenderer)));
+			EngineHost.RegisterPrefab("TutorialSpotlight", () => Asset("TutorialSpotlight", typeof(MeshRenderer), typeof(TutorialSpotlight)));
+			EngineHost.RegisterPrefab("Tutorial/TapThatArrow", () =>
+			{
+				GameObject go = Asset("TapThatArrow", typeof(MeshRenderer));
+				B.N(go, "Left", typeof(MeshRenderer));
+				B.N(go, "Right", typeof(MeshRenderer));
+				return go;
+			});
+		}
+	}
+}

@@ -1,0 +1,7 @@
+public static class UnityHelpers
+{
+	public enum LayerValue
+	{
+		MapPath = 8
+	}
+}

@@ -1,0 +1,88 @@
+// Stand-in for the Unity engine's audio (UnityEngine): AudioSource keeps its state (clip, volume, pitch, loop,
+// playing, time) and plays nothing; each Play* raises EngineHost.SoundPlayed. A non-looping source stops once
+// its clip's length has passed (placeholder clips have length 0).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		public float length { get; internal set; }
+		public int frequency { get; internal set; } = 44100;
+		public int channels { get; internal set; } = 2;
+		public int samples => (int)(length * frequency);
+	}
+
+	public class AudioListener : Behaviour
+	{
+		public static float volume { get; set; } = 1f;
+		public static bool pause { get; set; }
+	}
+
+	public static class AudioSettings
+	{
+		public static double dspTime => Time.unscaledTime;
+		public static int outputSampleRate => 44100;
+	}
+
+	public class AudioSource : Behaviour
+	{
+		static readonly List<AudioSource> playing = new List<AudioSource>();
+		public AudioClip clip;
+		public float volume = 1f, pitch = 1f, panStereo, minDistance = 1f, maxDistance = 500f;
+		public bool loop, mute, playOnAwake = true, ignoreListenerVolume, ignoreListenerPause;
+		public int priority = 128;
+		[NonSerialized] bool isPlay, paused;
+		[NonSerialized] float t, delay;
+
+		public bool isPlaying => isPlay && !paused;
+		public float time { get => t; set => t = Math.Max(0, value); }
+		public int timeSamples { get => clip != null ? (int)(t * clip.frequency) : 0; set => t = clip != null ? (float)value / clip.frequency : 0; }
+
+		internal override void EngineAwake() { if (playOnAwake && clip != null && enabled) Play(); }
+
+		void Begin(float wait)
+		{
+			isPlay = true; paused = false; delay = wait;
+			if (wait <= 0) t = 0;
+			if (!playing.Contains(this)) playing.Add(this);
+			EngineHost.RaiseSound(this, clip);
+		}
+		public void Play() => Begin(0);
+		public void Play(ulong delaySamples) => Begin(delaySamples / 44100f);
+		public void PlayDelayed(float delay) => Begin(delay);
+		public void PlayScheduled(double dspTime) => Begin((float)(dspTime - AudioSettings.dspTime));
+		public void PlayOneShot(AudioClip oneShot) => EngineHost.RaiseSound(this, oneShot);
+		public void PlayOneShot(AudioClip oneShot, float volumeScale) => EngineHost.RaiseSound(this, oneShot);
+		public void Stop() { isPlay = false; paused = false; t = 0; playing.Remove(this); }
+		public void Pause() { if (isPlay) paused = true; }
+		public void UnPause() => paused = false;
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
+		{
+			var g = new GameObject("One shot audio");
+			g.transform.position = position;
+			var s = g.AddComponent<AudioSource>();
+			s.clip = clip; s.volume = volume;
+			s.Play();
+			Destroy(g, clip != null ? clip.length : 0f);
+		}
+
+		internal static void Tick(float dt)
+		{
+			foreach (AudioSource s in playing.ToArray())
+			{
+				if (!Alive(s) || !s.isPlay) { playing.Remove(s); continue; }
+				if (s.paused) continue;
+				if (s.delay > 0) { s.delay -= dt; continue; }
+				s.t += dt * Math.Abs(s.pitch);
+				float len = s.clip != null ? s.clip.length : 0f;
+				if (s.t >= len)
+				{
+					if (s.loop && len > 0) s.t %= len;
+					else if (!s.loop) s.Stop();
+				}
+			}
+		}
+	}
+}
