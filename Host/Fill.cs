@@ -112,6 +112,30 @@ namespace Host
 
 		public static void Register(Object o) { Known[o.GetType()] = o; }
 
+		// Components a game component's object must carry besides it (what its code reads with GetComponent).
+		public static readonly Dictionary<Type, Type[]> Needs = new Dictionary<Type, Type[]>
+		{
+			{ typeof(PortraitRenderer), new[] { typeof(UITexture), typeof(Animation) } },
+			{ typeof(InboxBadge), new[] { typeof(UITexture) } },
+			{ typeof(CoreUpgrades), new[] { typeof(UITexture) } },
+			{ typeof(ChargeReadyNotifier), new[] { typeof(UITexture) } },
+			{ typeof(AbilityPulsating), new[] { typeof(UITexture) } },
+			{ typeof(UITextureAnimator), new[] { typeof(UITexture) } },
+			{ typeof(FBPlayerFace), new[] { typeof(UITexture) } },
+			{ typeof(LocalizedUILabel), new[] { typeof(UILabel) } },
+			{ typeof(CoinReward), new[] { typeof(UITexture) } },
+			{ typeof(ScoreDisplay), new[] { typeof(UIPanel) } },
+			{ typeof(SuccessLevelScreenView), new[] { typeof(UIPanel) } },
+			{ typeof(CryptoModeDock), new[] { typeof(UIGrid) } },
+			{ typeof(FriendScorePanel), new[] { typeof(UIGrid) } },
+			{ typeof(NetroliumReward), new[] { typeof(UITexture) } },
+			{ typeof(LoadScreenCharacter), new[] { typeof(UITexture) } },
+			{ typeof(LevelGoalHint), new[] { typeof(UIAnchor) } },
+			{ typeof(MiniMessage), new[] { typeof(UIAnchor) } },
+			{ typeof(ChargeCharacter), new[] { typeof(UIButton) } },
+			{ typeof(PowerWeapCharacter), new[] { typeof(UIButton) } },
+		};
+
 		public static void Tree(GameObject root)
 		{
 			foreach (Component c in All(root))
@@ -128,10 +152,22 @@ namespace Host
 		static void Collect(Transform t, List<Component> list)
 		{
 			foreach (Component c in t.gameObject.GetComponents<Component>())
-				if (c != null && c.GetType().Assembly == Game) list.Add(c);
+				if (c != null && c.GetType().Assembly == Game)
+				{
+					list.Add(c);
+					AddNeeds(c);
+				}
 			List<Transform> kids = new List<Transform>();
 			foreach (Transform k in t) kids.Add(k);
 			foreach (Transform k in kids) Collect(k, list);
+		}
+
+		static void AddNeeds(Component c)
+		{
+			Type[] need;
+			if (!Needs.TryGetValue(c.GetType(), out need)) return;
+			foreach (Type t in need)
+				if (c.gameObject.GetComponent(t) == null) c.gameObject.AddComponent(t);
 		}
 
 		public static bool Serialized(FieldInfo f)
@@ -160,6 +196,7 @@ namespace Host
 			Type ft = f.FieldType;
 			object val = f.GetValue(c);
 			if (ft == typeof(string)) { if (val == null) f.SetValue(c, string.Empty); return; }
+			if (ft == typeof(AnimationCurve)) { if (val == null) f.SetValue(c, new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1))); return; }
 			if (ft.IsArray)
 			{
 				Type et = ft.GetElementType();
@@ -221,7 +258,7 @@ namespace Host
 			else if (t == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract) return null;
 			Component comp = go.AddComponent(ct);
-			if (comp != null && ct.Assembly == Game) Component(comp, depth + 1);
+			if (comp != null && ct.Assembly == Game) { AddNeeds(comp); Component(comp, depth + 1); }
 			return comp;
 		}
 

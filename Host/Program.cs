@@ -22,9 +22,16 @@ namespace Host
 				if (!File.Exists(args[0])) { System.Console.WriteLine("[host] no such file: " + args[0]); return 1; }
 				input = new StreamReader(args[0]);
 			}
+			if (Environment.GetEnvironmentVariable("HOST_TRACE") == "1")
+				AppDomain.CurrentDomain.FirstChanceException += (o, e) =>
+				{
+					if (e.Exception is NullReferenceException || e.Exception is IndexOutOfRangeException || e.Exception is InvalidCastException || e.Exception is KeyNotFoundException || e.Exception is ArgumentException)
+						System.Console.WriteLine("[trace] " + e.Exception.GetType().Name + "\n" + string.Join("\n", Environment.StackTrace.Split('\n').Where(l => l.Contains(" in /work/main/src/")).Take(8)));
+				};
 			EngineHost.SceneLoaded += name => System.Console.WriteLine("[scene] " + name);
 			EngineHost.SoundPlayed += (src, clip) => System.Console.WriteLine("[sound] " + (clip != null ? clip.name : "(no clip)"));
 			Scenes.Register();
+			ClickDriver.Create();
 			Guard(() => EngineHost.LoadFirstScene("Preload"));
 			CheckScreens();
 			string line;
@@ -172,7 +179,8 @@ namespace Host
 			if (name.Length == 0) { System.Console.WriteLine("[host] usage: click NAME"); return; }
 			GameObject go = FindActive(name, g => g.GetComponent<UIButton>() != null || g.GetComponent<Collider>() != null);
 			if (go == null) { System.Console.WriteLine("[host] no active object named " + name); return; }
-			if (!UICamera.Click(go)) System.Console.WriteLine("[host] cannot click " + name + " (collider off)");
+			// Delivered during the next frame's Update, where NGUI's UICamera handles input.
+			ClickDriver.Pending = () => { if (!UICamera.Click(go)) System.Console.WriteLine("[host] cannot click " + name + " (inactive or collider off)"); };
 			Frame();
 		}
 
@@ -228,6 +236,26 @@ namespace Host
 			if (input == null) { System.Console.WriteLine("[host] no active input named " + w[1]); return; }
 			input.value = text;
 			Frame();
+		}
+	}
+
+	// Runs a queued click inside a frame (first Update of the frame), as NGUI's UICamera would.
+	class ClickDriver : MonoBehaviour
+	{
+		public static Action Pending;
+
+		public static void Create()
+		{
+			GameObject go = new GameObject("[host input]");
+			Object.DontDestroyOnLoad(go);
+			go.AddComponent<ClickDriver>();
+		}
+
+		void Update()
+		{
+			Action a = Pending;
+			Pending = null;
+			if (a != null) a();
 		}
 	}
 }

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -25,6 +26,13 @@ namespace Host
 				if (l == null || !l.enabled || string.IsNullOrEmpty(l.text)) continue;
 				System.Console.WriteLine("[label] " + Program.PathOf(go) + ": " + l.text.Replace("\n", "\\n"));
 			}
+			foreach (global::Console con in Object.FindObjectsOfType<global::Console>())
+				if (con.transform.localPosition.y < 5f)
+				{
+					System.Console.WriteLine("[console] shown");
+					foreach (TextMesh tm in con.GetComponentsInChildren<TextMesh>())
+						if (!string.IsNullOrEmpty(tm.text)) System.Console.WriteLine("[console] " + tm.text);
+				}
 			System.Console.WriteLine("[state] score " + Try(() => Logic.mainLogic != null ? Logic.mainLogic.score.ToString() : "-")
 				+ ", coins " + Try(() => Statistics.globalStats.GetCoins().ToString())
 				+ ", netrinos " + Try(() => Statistics.globalStats.GetNetrinos().ToString())
@@ -60,14 +68,19 @@ namespace Host
 			}
 		}
 
+		// The saved preferences, from the file PlayerPrefs writes (type, key, value per line).
 		public static void Prefs()
 		{
-			string file = Environment.GetEnvironmentVariable("PLAYERPREFS_FILE");
 			PlayerPrefs.Save();
+			string file = Environment.GetEnvironmentVariable("PLAYERPREFS_FILE");
 			if (string.IsNullOrEmpty(file)) file = PrefsDefault();
 			if (file == null || !File.Exists(file)) { System.Console.WriteLine("[prefs] (none saved)"); return; }
 			foreach (string l in File.ReadAllLines(file))
-				System.Console.WriteLine("[prefs] " + (l.Length > 200 ? l.Substring(0, 200) + "..." : l));
+			{
+				string[] p = l.Split('\t');
+				string v = p.Length == 3 ? p[1] + " = " + p[2] : l;
+				System.Console.WriteLine("[prefs] " + (v.Length > 160 ? v.Substring(0, 160) + "..." : v));
+			}
 		}
 
 		static string PrefsDefault()

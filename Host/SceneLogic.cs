@@ -9,7 +9,7 @@ namespace Host
 	static partial class Scenes
 	{
 		static readonly string[] CharVoices = { "", "e", "p", "g", "b" };
-		static readonly string[] CharClips = { "Charge", "PowerActivated", "MeterFilledLoop", "PowerDown", "Greeting" };
+		static readonly string[] CharClips = { "Charge", "PowerActivated", "MeterFilledLoop", "MeterFilled", "PowerDown", "Greeting" };
 		static readonly string[] Clips = {
 			"ccb_char_any_FullSoNoCharge", "ccb_char_b_supergun0_PlantWildcard", "ccb_char_b_supergun1_PlantWildcard",
 			"ccb_char_b_supergun2_PlantWildcard", "ccb_char_e_super_PowerActivated", "ccb_char_g_super_PowerActivated",
@@ -83,8 +83,7 @@ namespace Host
 			M<NyaBonusModeHandler>(logicRoot);
 			M<ActionBlocker>(logicRoot).blockerPrefab = Template("Blocker", typeof(UITexture), typeof(BoxCollider));
 			M<GameTimer>(logicRoot);
-			if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MESSAGE_SERVER")))
-				B.N(logicRoot, "Network").AddComponent<Network>();
+			ChatClient();
 			BuildAudio(B.N(logicRoot, "AudioSystem"));
 		}
 
@@ -94,6 +93,26 @@ namespace Host
 			Material[] m = new Material[6];
 			for (int i = 0; i < 6; i++) m[i] = new Material(Shader.Find("Custom/GemmedCube"));
 			go.GetComponent<Renderer>().sharedMaterials = m;
+		}
+
+		// The chat client (Network) joins only when MESSAGE_SERVER (host:port) names the server stand-in and the
+		// client has the settings (static Network.serverHost / serverPort) to be pointed there; it never
+		// connects to the fixed address written in its code.
+		static void ChatClient()
+		{
+			string ms = Environment.GetEnvironmentVariable("MESSAGE_SERVER");
+			if (string.IsNullOrEmpty(ms)) return;
+			int colon = ms.LastIndexOf(':');
+			int port;
+			System.Reflection.FieldInfo h = typeof(Network).GetField("serverHost"), p = typeof(Network).GetField("serverPort");
+			if (colon <= 0 || !int.TryParse(ms.Substring(colon + 1), out port) || h == null || p == null || !h.IsStatic || !p.IsStatic)
+			{
+				System.Console.WriteLine("[host] MESSAGE_SERVER needs host:port and static Network.serverHost/serverPort; chat client left out");
+				return;
+			}
+			h.SetValue(null, ms.Substring(0, colon));
+			p.SetValue(null, port);
+			B.N(logicRoot, "Network").AddComponent<Network>();
 		}
 
 		static TalbeniaStatesContainer Art(string name)
@@ -114,9 +133,14 @@ namespace Host
 			return s;
 		}
 
+		// A placeholder clip; sounds get a one-second length, as real clips have one (so a playing sound is not
+		// restarted every frame).
 		static AudioClip Clip(string key)
 		{
 			AudioClip clip = Fill.Art(typeof(AudioClip), key) as AudioClip;
+			System.Reflection.PropertyInfo len = typeof(AudioClip).GetProperty("length");
+			if (clip != null && clip.length == 0 && len != null && len.GetSetMethod(true) != null)
+				len.GetSetMethod(true).Invoke(clip, new object[] { key.StartsWith("music_") ? 120f : 1f });
 			return clip;
 		}
 
@@ -134,11 +158,16 @@ namespace Host
 				src.clip = Clip(key);
 				go.AddComponent<AudioPlayer>();
 			}
-			GameObject star = B.N(sys, "ccb_ui_StarFillingUp");
-			AudioSource ss = star.AddComponent<AudioSource>();
-			ss.playOnAwake = false;
-			ss.clip = Clip("ccb_ui_StarFillingUp");
-			star.AddComponent<AudioPlayerFactorPitch>();
+			List<string> pitched = new List<string> { "ccb_ui_StarFillingUp" };
+			foreach (string v in CharVoices) pitched.Add("ccb_char_" + v + "_MeterUp");
+			foreach (string key in pitched)
+			{
+				GameObject star = B.N(sys, key);
+				AudioSource ss = star.AddComponent<AudioSource>();
+				ss.playOnAwake = false;
+				ss.clip = Clip(key);
+				B.Set(star.AddComponent<AudioPlayerFactorPitch>(), "retriggerTimeThreshold", 0.5f);
+			}
 
 			GameObject music = B.N(sys, "ccb_main_theme_map");
 			AudioSource ms = music.AddComponent<AudioSource>();
@@ -199,7 +228,7 @@ namespace Host
 			ScoreFlash sf = B.N(nguiRoot, "ScoreFlash").AddComponent<ScoreFlash>();
 			sf.font = Fill.Art(typeof(Font), "Amadeus50") as Font;
 			B.N(nguiRoot, "ParticleSystemManager").AddComponent<ParticleEffectManager>();
-			B.N(nguiRoot, "Tutorial Animations").AddComponent<TutorialAnimationManager>();
+			Tutorials(B.N(nguiRoot, "Tutorial Animations"));
 
 			MapScreen(ngui);
 			Hud(logic);
@@ -208,36 +237,54 @@ namespace Host
 			OtherScreens(ngui);
 		}
 
+		static void Tutorials(GameObject root)
+		{
+			TutorialAnimationManager t = root.AddComponent<TutorialAnimationManager>();
+			GameObject arch = B.N(root, "Architect", typeof(UIAnchor), typeof(Animation));
+			t.architectAnchor = arch.GetComponent<UIAnchor>();
+			t.architect = arch.GetComponent<Animation>();
+			t.speechlabel = B.Label(arch, "Speech", "");
+			GameObject big = B.N(root, "BigHint", typeof(UIAnchor), typeof(Animation));
+			t.bigHintAnchor = big.GetComponent<UIAnchor>();
+			t.bigHint = big.GetComponent<Animation>();
+			t.bigHintDarkBackground = B.P<UITexture>(big, "Dark");
+			t.bigHintSign = B.P<UITexture>(big, "Sign");
+			t.bigHintImage = B.P<UITexture>(big, "Image");
+			t.bigHintlabel = B.Label(big, "Text", "");
+			GameObject hint = B.N(root, "Hint", typeof(UIAnchor));
+			t.hintAnchor = hint.GetComponent<UIAnchor>();
+			t.hintImage = B.P<UITexture>(hint, "Image");
+			t.hintButton = Button(hint, "HintButton");
+			GameObject hand = B.N(root, "Hand", typeof(UIAnchor), typeof(Animation));
+			t.handAnchor = hand.GetComponent<UIAnchor>();
+			t.hand = hand.GetComponent<Animation>();
+			t.swipe = B.N(root, "Swipe", typeof(UITexture), typeof(Animation)).GetComponent<Animation>();
+		}
+
 		static void MapScreen(NGUIManager ngui)
 		{
 			GameObject map = Screen("Screen - Map");
-			AddIfExists(map, "NGUImap");
+			NGUImap nm = map.AddComponent<NGUImap>();
+			Fill.Register(nm);
+			nm.playerPin = B.N(map, "PlayerPin", typeof(UITexture));
+			B.N(nm.playerPin, "Face", typeof(UITexture), typeof(FBPlayerFace));
 			GameObject panel = B.N(map, "MapUIPanel");
 			ngui.MapUIPanel = panel;
 			GameObject grid = B.N(panel, "UIGrid", typeof(UIGrid));
 			Button(grid, "1 core", ngui, "loadCoreMenu", "TOOLBAR_BUTTON_CORE");
-			Button(grid, "2 shop", ngui, "screenShop", "TOOLBAR_BUTTON_SHOP");
-			UIButton inbox = Button(grid, "3 inbox", ngui, "screenInbox", "TOOLBAR_BUTTON_INBOX");
+			B.Label(Button(grid, "2 shop", ngui, "screenShop").gameObject, "Label", "Shop");
+			UIButton inbox = Button(grid, "3 inbox", ngui, "screenInbox");
+			B.Label(inbox.gameObject, "Label", "Inbox");
 			GameObject badge = B.N(inbox.gameObject, "Badge", typeof(UITexture));
 			B.N(badge, "Count", typeof(UILabel));
 			badge.AddComponent<InboxBadge>();
-			Button(grid, "4 settings", ngui, "screenSettings", "TOOLBAR_BUTTON_SETTINGS");
+			B.Label(Button(grid, "4 settings", ngui, "screenSettings").gameObject, "Label", "Settings");
 			Button(grid, "6 connect", ngui, "screenSocialbuttonParameterless", "TOOLBAR_BUTTON_FB");
-		}
-
-		// Adds a game component known only by name (one another helper writes), if it is there.
-		static Component AddIfExists(GameObject go, string typeName)
-		{
-			Type t = typeof(Logic).Assembly.GetType(typeName);
-			if (t == null) { System.Console.WriteLine("[host] missing game type " + typeName); return null; }
-			Component c = go.AddComponent(t);
-			Fill.Register(c);
-			return c;
 		}
 
 		static void Hud(Logic logic)
 		{
-			hud = Screen("Game HUD");
+			hud = Screen("Game HUD", typeof(Animation));
 			foreach (string n in new[] { "TopLeftPanel", "TopRightPanel", "LeftpanelBG", "RightpanelBG", "TwistBackgroundTexture" })
 				B.N(hud, n, typeof(UITexture));
 			HudCommander hc = hud.AddComponent<HudCommander>();
@@ -303,7 +350,7 @@ namespace Host
 			GameObject podiums = B.N(hud, "Podiums");
 			for (int i = 0; i < 4; i++)
 			{
-				GameObject slot = B.N(podiums, "Slot " + i, typeof(BoxCollider));
+				GameObject slot = B.N(podiums, "Slot " + i, typeof(UIPanel), typeof(BoxCollider));
 				slot.transform.localPosition = new Vector3(-300 + 200 * i, -300, 0);
 				B.N(slot, "Portrait", typeof(UITexture), typeof(PortraitRenderer));
 				B.N(slot, "PowerCircle", typeof(UITexture), typeof(AbilityPulsating));

@@ -37,8 +37,8 @@ namespace Host
 		{
 			GameObject atl = Screen("Screen - AboutToLoose");
 			AboutToLooseView atlv = atl.AddComponent<AboutToLooseView>();
-			Button(atl, "BuyMoreTime", atlv, "BuyMoreTime", "BUTTON_CONTINUE");
-			Button(atl, "Quit", atlv, "QuitButtonCallback", "BUTTON_QUIT");
+			atlv.backToGameButtonLabel = Label(Button(atl, "BuyMoreTime", atlv, "BuyMoreTime"));
+			atlv.quitButtonLabel = Label(Button(atl, "Quit", atlv, "QuitButtonCallback"));
 			GameObject info = Screen("Screen - Character Info");
 			info.AddComponent<CharacterInfoScreen>();
 			Button(info, "Close", ngui, "closeScreen");
@@ -82,7 +82,7 @@ namespace Host
 			GameObject insp = Screen("Screen - Core Inspection");
 			CharInspectorScreen cis = insp.AddComponent<CharInspectorScreen>();
 			cis.upgradeLevelLabel = B.Label(insp, "Level/Value", "");
-			Button(insp, "Upgrade", cis, "upgradeCharacters");
+			cis.buttonLabel = Label(Button(insp, "Upgrade", cis, "upgradeCharacters"));
 			Button(insp, "Close", ngui, "closeScreen");
 
 			GameObject gate = Screen("Screen - Friendgate");
@@ -124,8 +124,8 @@ namespace Host
 			B.N(fr, "Face", typeof(UITexture), typeof(FBPlayerFace));
 			B.P(fr, "check/check_mark", typeof(UITexture));
 			mis.friendPrefab = fr;
-			Button(mass, "Send", mis, "SendRequests", "BUTTON_SEND");
-			Button(mass, "ToggleAll", mis, "ToggleAll");
+			mis.button1UILabel = Label(Button(mass, "Send", mis, "SendRequests"));
+			mis.button2UILabel = Label(Button(mass, "ToggleAll", mis, "ToggleAll"));
 			Button(mass, "ToggleTabs", mis, "ToggleTabs");
 			Button(mass, "SearchButton", mis, "searchForFriends");
 			Button(mass, "Close", mis, "CloseMassInviteScreen");
@@ -164,7 +164,7 @@ namespace Host
 			Button(set, "Facecam/Box", svc, "OnFacecamCheck");
 			Button(set, "Language", svc, "ToggleLanguageButton");
 			Button(set, "GameCenter", svc, "LoginToGamecenter");
-			Button(set, "Done", svc, "OnDoneButton", "BUTTON_DONE");
+			svc.buttonLabel = Label(Button(set, "Done", svc, "OnDoneButton"));
 
 			GameObject shop = Screen("Screen - Shop");
 			StoreView sv = shop.AddComponent<StoreView>();
@@ -193,7 +193,8 @@ namespace Host
 			slv.uiGrid = ScrollGrid(win, "Leaderboard");
 			slv.everyplayIconButton = Button(win, "Everyplay/Button");
 			slv.everyplayIconObject = slv.everyplayIconButton.GetComponent<UITexture>();
-			Button(win, "Next", slv, "NextButtonHandler", "BUTTON_NEXT");
+			slv.nextButtonLabel = Label(Button(win, "Next", slv, "NextButtonHandler"));
+			slv.shareButtonlabel = Label(Button(win, "Share", ngui, "OpenEveryplayShare"));
 			Button(win, "Close", slv, "CancelButtonHandler");
 
 			GameObject fail = Screen("Screen - Level fail");
@@ -205,16 +206,16 @@ namespace Host
 			sd.uiGrid = ScrollGrid(fail, "Leaderboard");
 			sd.everyplayIconButton = Button(fail, "Everyplay/Button");
 			sd.everyplayIconObject = sd.everyplayIconButton.GetComponent<UITexture>();
-			Button(fail, "Retry", ngui, "retryLevel", "BUTTON_RETRY");
-			Button(fail, "Core", sd, "GoToCore");
+			sd.retryButtonlabel = Label(Button(fail, "Retry", ngui, "retryLevel"));
+			sd.toCoreButtonLabel = Label(Button(fail, "Core", sd, "GoToCore"));
 			Button(fail, "Close", sd, "CancelButtonHandler");
 
 			GameObject ool = Screen("Screen - Out of lives");
 			OutOfLivesView oolv = ool.AddComponent<OutOfLivesView>();
 			Button(ool, "WatchVideo", oolv, "watchVideoForLife");
 			Button(ool, "BuyLives", oolv, "PurchaseLives");
-			Button(ool, "BuyLivesIAP", oolv, "PurchaseLivesIAP");
-			Button(ool, "AskFriends", ngui, "requestLivesFromFriends");
+			oolv.button2UILabel = Label(Button(ool, "BuyLivesIAP", oolv, "PurchaseLivesIAP"));
+			oolv.button1UILabel = Label(Button(ool, "AskFriends", ngui, "requestLivesFromFriends"));
 			Button(ool, "Close", ngui, "closeScreen");
 
 			GameObject pick = Screen("Screen - Pick Powerweapons");
@@ -239,20 +240,21 @@ namespace Host
 
 			TeamSelection();
 
-			Screen("Screen - Pause", typeof(TweenAlpha), typeof(TweenScale)).AddComponent<PauseScreenView>();
-			GameObject pause = nguiRootChild("Screen - Pause");
-			Button(pause, "Resume", ngui, "pauseMenuClosed", "BUTTON_RESUME");
-			Button(pause, "Quit", ngui, "pauseMenuMap", "BUTTON_QUIT");
+			GameObject pause = Screen("Screen - Pause", typeof(TweenAlpha), typeof(TweenScale));
+			PauseScreenView psv = pause.AddComponent<PauseScreenView>();
+			psv.backToGameButtonLabel = Label(Button(pause, "Resume", ngui, "pauseMenuClosed"));
+			psv.quitButtonLabel = Label(Button(pause, "Quit", ngui, "pauseMenuMap"));
 
 			GameObject unl = Screen("Screen - Character unlocked");
 			UnlockCharacterScreen ucs = unl.AddComponent<UnlockCharacterScreen>();
-			Button(unl, "Close", ucs, "closeScreen");
+			ucs.buttonLabel = Label(Button(unl, "Close", ucs, "closeScreen"));
 			Screen("Screen - Language");
 		}
 
-		static GameObject nguiRootChild(string name)
+		// The label on a button (the view's own label field points at it).
+		static UILabel Label(UIButton b)
 		{
-			return nguiRoot.transform.Find(name).gameObject;
+			return B.C<UILabel>(B.P(b.gameObject, "Label"));
 		}
 
 		static ShopItem[] ShopItems(GameObject shop, string tab, int n)

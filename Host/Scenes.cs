@@ -77,7 +77,7 @@ namespace Host
 			GameObject bar = B.N(ui, "ProgressBar", typeof(UITexture), typeof(TweenAlpha));
 			ps.progressBar = bar.GetComponent<UITexture>();
 			ps.progressBarTweener = bar.GetComponent<TweenAlpha>();
-			B.LocLabel(ui, "LoadingText", "HOME_LOADING");
+			B.Label(ui, "LoadingText", "Loading...");
 			UILabel tip = B.Label(ui, "Tip", "");
 			B.N(ui, "Version", typeof(UILabel), typeof(VersionDisplay));
 			GameObject ch = B.N(ui, "LoadingCharacter", typeof(UITexture), typeof(LoadScreenCharacter));
@@ -127,6 +127,13 @@ namespace Host
 			GameObject rot = B.Root("Rotator");
 			Camera cam = MainCamera(rot, new Vector3(0, 0, -8));
 			cam.gameObject.AddComponent<iPadCamera>();
+			// the debug console hangs under the game camera (slides in at y 0, out at y 5.1)
+			GameObject con = B.N(cam.gameObject, "Console");
+			con.transform.localPosition = new Vector3(0, 5.1f, 0.5f);
+			global::Console console = con.AddComponent<global::Console>();
+			console.textLines = new TextMesh[12];
+			for (int i = 0; i < console.textLines.Length; i++)
+				console.textLines[i] = B.N(con, "Line " + i, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>();
 			rot.AddComponent<Rotator>();
 			rot.AddComponent<CubeShake>();
 
@@ -171,6 +178,17 @@ namespace Host
 			EngineHost.RegisterPrefab("PortalActivationRing", () => Asset("PortalActivationRing", typeof(MeshRenderer)));
 			EngineHost.RegisterPrefab("DarkBackground", () => Asset("DarkBackground", typeof(MeshRenderer)));
 			EngineHost.RegisterPrefab("TutorialSpotlight", () => Asset("TutorialSpotlight", typeof(MeshRenderer), typeof(TutorialSpotlight)));
+			foreach (string hint in new[] { "TutorialArrow", "Tutorial_1_2_tapping", "Tutorial_2_arrow", "Tutorial_10_crypto" })
+			{
+				string n = hint;
+				EngineHost.RegisterPrefab("Tutorial/" + n, () =>
+				{
+					GameObject go = Asset(n, typeof(UITexture));
+					B.N(go, "Animation", typeof(UITexture), typeof(UITextureAnimator));
+					Fill.Tree(go);
+					return go;
+				});
+			}
 			EngineHost.RegisterPrefab("Tutorial/TapThatArrow", () =>
 			{
 				GameObject go = Asset("TapThatArrow", typeof(MeshRenderer));

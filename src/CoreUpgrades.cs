@@ -37,13 +37,10 @@ public class CoreUpgrades : MonoBehaviour {
 		powerdurationLevel = PlayerPrefs.GetInt("powerdurationLevel");
 		deploybonusLevel = PlayerPrefs.GetInt("deploybonusLevel");
 
-		// These keys hold the research end time as a Unix timestamp written with SetInt, but are
-		// read here with GetFloat, so the value loaded here may not be a seconds count; OnEnable
-		// overwrites it for the dot at the current level.
-		secondsLeft["bonuspoints"] = PlayerPrefs.GetFloat("research_bonuspointsLevel");
-		secondsLeft["charge"] = PlayerPrefs.GetFloat("research_chargeLevel");
-		secondsLeft["powerduration"] = PlayerPrefs.GetFloat("research_powerdurationLevel");
-		secondsLeft["deploybonus"] = PlayerPrefs.GetFloat("research_deploybonusLevel");
+		secondsLeft["bonuspoints"] = PlayerPrefs.GetInt("research_bonuspointsLevel");
+		secondsLeft["charge"] = PlayerPrefs.GetInt("research_chargeLevel");
+		secondsLeft["powerduration"] = PlayerPrefs.GetInt("research_powerdurationLevel");
+		secondsLeft["deploybonus"] = PlayerPrefs.GetInt("research_deploybonusLevel");
 
 		// Guarantees every type used by a dot has an entry, so later indexing of secondsLeft does
 		// not throw.

@@ -194,7 +194,7 @@ public class CubeHolder {
 		
 		if (myMatchCount > 0){
         	foreach (CubeFXRenderer aRenderer in chainParts){
-				aRenderer.cubeToBelongTo.pop(side);
+				aRenderer.cubeToBelongTo.pop(color);
 			}
 		}
 

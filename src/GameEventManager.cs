@@ -30,6 +30,7 @@ public class GameEventManager : MonoBehaviour
 		int points = 0;
 		switch(evt)
 		{
+			case eGameEvent.blockpop:
 			case eGameEvent.combination:
 			{
 				// Fallback for counts without a named pattern, e.g. 4 blocks gives 160 points;

@@ -21,6 +21,11 @@ public class GameStateManager : MonoBehaviour
     private bool hinting;
 	
 
+    void Awake()
+    {
+        _instance = this;
+    }
+
     void OnLevelWasLoaded(int level)
     {
         _instance = this;

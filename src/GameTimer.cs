@@ -298,7 +298,7 @@ public class GameTimer : MonoBehaviour
         }
 
         AudioSystem.PlayByKey("ccb_ingame_WonIngame");
-        yield return LevelGoalHint.ShowGoal(LocalizationManager.GetFromKey("OUTRO_YOU_WON"));
+        yield return LevelGoalHint.ShowGoal(LocalizationManager.GetFromKey("OUTRO_YOU_WON"), false);
 
         yield return StartCoroutine(DrainLeftCharge());
         yield return StartCoroutine(PopInactiveCubes());

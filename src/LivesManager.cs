@@ -21,7 +21,7 @@ public class LivesManager : MonoBehaviour
 
 	public static int playerLives()
 	{
-		return 16777215;
+		return lives;
 	}
 
 

@@ -92,9 +92,6 @@ public class MapManager : MonoBehaviour
 
     public static void moveToMapNode(int nodeIndex, bool forcePlay = false, bool animate = true)
     {
-        // nodeIndex is overwritten here, so every call looks up orderKey 0 whatever was passed.
-        nodeIndex = 0;
-
         if (globalMapManager == null)
         {
             Debug.LogError("No map manager");
@@ -293,7 +290,7 @@ public class MapManager : MonoBehaviour
                 if (currentLevel["game_mode"].Value == "crypto")
                 {
                     newNode.levelMode = LevelModes.Crypto;
-                    newNode.secondGoalPopColor = currentLevel["crypto_goal"].AsInt;
+                    newNode.secondGoalCryptoglyphs = currentLevel["crypto_goal"].AsInt;
                 }
 
                 if (currentLevel["game_mode"].Value == "usechar")

@@ -139,9 +139,7 @@ public class PreloadScene : MonoBehaviour
 			return;
 		}
 		
-		// Exact float comparison: with steps of 0.34 the total goes 0, 0.34, 0.68, 1.02 and never
-		// equals 0.4, so this branch is not reached by those steps.
-		if(percentageLoaded == 0.4)
+		if(percentageLoaded == 0.4f)
 		{
 			loadContent();
 		}

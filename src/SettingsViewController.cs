@@ -27,6 +27,9 @@ public class SettingsViewController : MonoBehaviour
 	void Awake() {
 		instance = this;
 	}
+	void Start() {
+		StartCoroutine(LoadLanguages());
+	}
 	IEnumerator LoadLanguages () {
 		selectedLanguageLabel.text = LocalizationManager.GetFromKey("LANGUAGE_"+LocalizationManager.currentLanguage);
 		JSONNode languageJson = APIManager.cacheFileCheck ("languages");

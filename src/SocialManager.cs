@@ -270,12 +270,11 @@ public class SocialManager : MonoBehaviour
             GA.SettingsGA.SetCustomUserID(FacebookIdentifier());
         }
 
-        // Server currency is merged only once per install; later starts keep local balances. Note
-        // the server's "netrinos" field feeds coins and "chipcoins" feeds netrinos.
+        // Server currency is merged only once per install; later starts keep local balances.
         if (!PlayerPrefs.HasKey("fetchedcurrency_from_fb"))
         {
-            Statistics.globalStats.AddCoins(N["netrinos"].AsInt, false);
-            Statistics.globalStats.AddNetrinos(N["chipcoins"].AsInt);
+            Statistics.globalStats.AddCoins(N["chipcoins"].AsInt, false);
+            Statistics.globalStats.AddNetrinos(N["netrinos"].AsInt);
             PlayerPrefs.SetInt("fetchedcurrency_from_fb", 1);
         }
 
@@ -446,7 +445,7 @@ public class SocialManager : MonoBehaviour
             GA.API.Design.NewEvent("score:" + levelnode + ":" + score);
         WWW urlFetch = new WWW("https://server.example/pushscores", form);
 
-        string scoreKey = "levelscore:" + levelnode + ":points";
+        string scoreKey = LevelManager.activeLevel.nodeKey();
         // A missing key reads as 0, so any positive first score is stored.
         int oldScore = UnityEngine.PlayerPrefs.GetInt(scoreKey);
         if (oldScore < score)

@@ -111,7 +111,7 @@ public class Statistics : MonoBehaviour
 
 	public int GetCoins()
 	{
-        return 99998888;
+        return PlayerPrefs.GetInt("Coins");
 	}
 
 	public bool RemoveCoins(int val, bool warning = false, Action resultAction = null)
@@ -174,7 +174,7 @@ public class Statistics : MonoBehaviour
 
 	public int GetNetrinos()
 	{
-        return 99998888;
+        return PlayerPrefs.GetInt("Qbucks");
 	}
 
     public void purchaseFullLife()
@@ -243,7 +243,7 @@ public class Statistics : MonoBehaviour
 
 	public int GetLives()
 	{
-        return 10;
+        return LivesManager.playerLives();
 	}
 
 	public bool AddLife(int qty = 1)

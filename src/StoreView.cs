@@ -129,6 +129,7 @@ public class StoreView : MonoBehaviour
 						NGUIManager.instance.popup(LocalizationManager.GetFromKey("NO_ADS_READY"),
 							LocalizationManager.GetFromKey("NO_ADS_READY_HEAD"),null, null,
 							false, "Ok!", null, false, true, enums.PopupCatAlign.top, enums.PopupTextAlign.left);
+						return;
 					}
 				}
 				if (node["pay_currency"].Value == "real") {

@@ -476,9 +476,7 @@ public class TalbeniaHandler : MonoBehaviour
                 {
                     if (talbeniaSlotHired[0].abilityKey == bonuskey)
                     {
-                        // A match on slot 0 still reads power state and multiplier from slot 1,
-                        // and slot 1 must be hired or this throws.
-                        return this.IsTalbeniaPowerActivated(1) ? talbeniaSlotHired[1].multiplier(color) : 0f;
+                        return this.IsTalbeniaPowerActivated(0) ? talbeniaSlotHired[0].multiplier(color) : 0f;
                     }
 
                     // With an alpha hired, score and coin multipliers stop here and return 0
@@ -619,6 +617,7 @@ public class TalbeniaHandler : MonoBehaviour
         // child throws here.
         qb.pulseComponent = hireSlots[slotIndex].GetComponentInChildren<AbilityPulsating>();
         qb.clickArea = qb.talbeniaPodium.GetComponentInChildren<Collider>();
+        qb.portal = hireSlots[slotIndex].GetComponentInChildren<Portal>();
         qb.powerCircle = qb.pulseComponent.GetComponent<UITexture>();
         qb.podiumSparkles = sparkleParticleSystems[slotIndex];
 

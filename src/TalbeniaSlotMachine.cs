@@ -31,9 +31,7 @@ public class TalbeniaSlotMachine : MonoBehaviour
     void Awake()
     {
         instance = this;
-        // Looks for HireSlot_1 to HireSlot_4 but the array holds three entries, so a fourth child
-        // would throw IndexOutOfRange.
-        for (int i = 1; i <= 4; i++)
+        for (int i = 1; i <= slots.Length; i++)
         {
             if (transform.FindChild("HireSlot_" + i))
             {
@@ -115,14 +113,12 @@ public class TalbeniaSlotMachine : MonoBehaviour
         string finalCharacter = "BOT_BLOCKPOP";
         if (colorPresents.Count == 1)
         {
-            // Changes the ability on the shared BOT_BLOCKPOP entry, so every holder of that object
-            // sees the new value.
-            TalbeniaManager.TalbeniaCollection["BOT_BLOCKPOP"].abilityKey = "chromabomb";
+            TalbeniaManager.TalbeniaCollection["BOT_CHROMABOMB"].abilityKey = "chromabomb";
             finalCharacter = "BOT_CHROMABOMB";
         }
         if (colorPresents.Count == 2)
         {
-            TalbeniaManager.TalbeniaCollection["BOT_BLOCKPOP"].abilityKey = "wildcard";
+            TalbeniaManager.TalbeniaCollection["BOT_WILDCARD"].abilityKey = "wildcard";
             finalCharacter = "BOT_WILDCARD";
         }
         if (colorPresents.Count == 3)

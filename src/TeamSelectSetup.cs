@@ -237,11 +237,6 @@ public class TeamSelectSetup : MonoBehaviour, ILocalizable
         Spin(3, GetRespinPriceForTalbeniaSlot(TalbeniaHandler.mainHandler.slotMachine.slots[2]));
     }
 
-	public void Spin4()
-	{
-		Spin(4, GetRespinPriceForTalbeniaSlot(TalbeniaHandler.mainHandler.slotMachine.slots[3]));
-	}
-	
 	public int GetRespinPriceForTalbeniaSlot(TalbeniaSlotSpin slot){
 		int respinCount = slot.choices+1; // adding 1 to the choice makes an extrapolatoin that it will be the very _next_ charge any chosen..
 		int lookupIndex = Mathf.Max(Mathf.Min(slot.startChoices-respinCount, respinPrices.Length-1), 0);

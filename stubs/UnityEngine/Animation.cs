@@ -141,7 +141,6 @@ namespace UnityEngine
 		public void Rebind() { }
 	}
 
-	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public class ParticleSystem : Component
 	{
 		public float emissionRate = 10f, startSpeed = 5f, startSize = 1f, startLifetime = 5f, startRotation, duration = 5f;

@@ -1,8 +1,12 @@
 // Not a Unity API: the face this engine stand-in shows to the host program, which plays the part of Unity's
 // player. The host registers scene builders and prefab builders, loads the first scene, feeds input (touches,
 // keys) and runs frames; it can list the live objects and hear of scene loads and played sounds.
-// Frame order: input; Start (behaviours not yet started); FixedUpdate + physics; Update; coroutines; Invokes;
-// LateUpdate; end-of-frame coroutines; queued destroys; a pending level load; time advances.
+// Frame order: input; WWW requests started in earlier frames are let finish; Start (behaviours not yet
+// started); FixedUpdate + physics; Update; coroutines; Invokes; LateUpdate; end-of-frame coroutines; queued
+// destroys; a pending level load; time advances.
+// While a scene builder runs, Awake/OnEnable wait until it returns (then run in creation order); prefab
+// builders run in asset mode (their objects are not live and get no messages; Instantiate makes live copies).
+// RegisterAsset is an addition: any other asset (Font, Material...) that Resources.Load(path) should give.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,8 +52,10 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			Engine.inFrame = true;
 			Time.BeginFrame(FrameTime);
 			Input.BeginFrame();
+			WWW.AwaitEarlier();
 			MonoBehaviour[] bs = Behaviours();
 			foreach (MonoBehaviour b in bs) StartIfNeeded(b);
 
@@ -87,6 +93,7 @@ namespace UnityEngine
 				DoLoad(n, add);
 			}
 			Time.EndFrame();
+			Engine.inFrame = false;
 		}
 
 		static MonoBehaviour[] Behaviours()

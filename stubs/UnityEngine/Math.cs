@@ -168,7 +168,7 @@ namespace UnityEngine
 		{
 			float d = (float)(r * Mathf.Rad2Deg) % 360f;
 			if (d < 0) d += 360f;
-			return d >= 359.9999f ? 0 : d;
+			return d >= 359.9999f || d == 0 ? 0 : d;
 		}
 
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
@@ -376,8 +376,13 @@ namespace UnityEngine
 		public const float Infinity = float.PositiveInfinity;
 		public const float NegativeInfinity = float.NegativeInfinity;
 		public static readonly float Epsilon = float.Epsilon;
-		internal static string F1(float f) => f.ToString("F1", CultureInfo.InvariantCulture);
-		internal static string F2(float f) => f.ToString("F2", CultureInfo.InvariantCulture);
+		internal static string F1(float f) => Fmt(f, "F1");
+		internal static string F2(float f) => Fmt(f, "F2");
+		static string Fmt(float f, string fmt)
+		{
+			string s = f.ToString(fmt, CultureInfo.InvariantCulture);
+			return s.StartsWith("-") && s.Trim('-', '0', '.').Length == 0 ? s.Substring(1) : s;
+		}
 		public static float Abs(float f) => Math.Abs(f);
 		public static int Abs(int i) => Math.Abs(i);
 		public static float Sin(float f) => (float)Math.Sin(f);
@@ -449,13 +454,9 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random rng = Make();
-		static System.Random Make()
-		{
-			string s = Environment.GetEnvironmentVariable("RANDOM_SEED");
-			return int.TryParse(s, out int seed) ? new System.Random(seed) : new System.Random();
-		}
-		public static int seed { set => rng = new System.Random(value); }
+		static int seedValue = int.TryParse(Environment.GetEnvironmentVariable("RANDOM_SEED"), out int s) ? s : Environment.TickCount;
+		static System.Random rng = new System.Random(seedValue);
+		public static int seed { get => seedValue; set { seedValue = value; rng = new System.Random(value); } }
 		public static float value => (float)rng.NextDouble();
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);

@@ -58,7 +58,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (go == null || !go.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
 				return null;
 			}
 			return Engine.StartRoutine(this, routine, method);
@@ -183,7 +183,7 @@ namespace UnityEngine
 
 		// ---- coroutines ----
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
-		internal static bool inEndOfFrame;
+		internal static bool inEndOfFrame, inFrame;
 
 		internal static Coroutine StartRoutine(MonoBehaviour b, IEnumerator it, string method)
 		{
@@ -203,7 +203,8 @@ namespace UnityEngine
 				if (c.done) return;
 				if (!more) { Finish(c); return; }
 				object y = c.it.Current;
-				c.frame = Time.frameCount;
+				// between frames (the host calling in) counts as the end of the last frame
+				c.frame = inFrame ? Time.frameCount : Time.frameCount - 1;
 				switch (y)
 				{
 					case WaitForSeconds w: c.kind = 1; c.wake = Time.time + w.seconds; return;

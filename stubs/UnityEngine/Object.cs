@@ -82,7 +82,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
 
-		// Every live component of the type (interfaces too) on live scene objects; active ones only unless asked.
+		// Every component of the type (interfaces too) on active scene objects, as Unity's FindObject(s)OfType.
 		internal static List<Object> FindAll(Type type, bool firstOnly)
 		{
 			var res = new List<Object>();
@@ -94,7 +94,6 @@ namespace UnityEngine
 				foreach (Component c in g.comps)
 				{
 					if (!type.IsInstanceOfType(c) || c.destroyed) continue;
-					if (c is Behaviour b && !b.enabled) continue;
 					res.Add(c);
 					if (firstOnly) return res;
 				}
@@ -109,7 +108,6 @@ namespace UnityEngine
 			{
 				var all = new List<GameObject>();
 				g.Collect(all, true);
-				bool wasActive = g.activeInHierarchy;
 				foreach (GameObject x in all)
 					foreach (Component c in x.comps.ToArray())
 						if (c is MonoBehaviour b) Unload(b);
@@ -197,7 +195,6 @@ namespace UnityEngine
 		}
 
 		static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
-		static readonly Assembly engineAsm = typeof(Object).Assembly;
 
 		// Fields Unity would serialize: for the game's own types, public or [SerializeField] ones; for stand-in
 		// types (this engine, the plug-in stand-ins) every instance field. Never [NonSerialized], readonly or const.
@@ -236,14 +233,14 @@ namespace UnityEngine
 			{
 				var na = Array.CreateInstance(t.GetElementType(), a.Length);
 				map[v] = na;
-				for (int i = 0; i < a.Length; i++) na.SetValue(TryCopy(a.GetValue(i), map, out object e) ? e : null, i);
+				for (int i = 0; i < a.Length; i++) na.SetValue(TryCopy(a.GetValue(i), map, out object e) ? e : a.GetValue(i), i);
 				result = na; return true;
 			}
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				var nl = (IList)Activator.CreateInstance(t);
 				map[v] = nl;
-				foreach (object e in (IList)v) nl.Add(TryCopy(e, map, out object ce) ? ce : null);
+				foreach (object e in (IList)v) nl.Add(TryCopy(e, map, out object ce) ? ce : e);
 				result = nl; return true;
 			}
 			if (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly

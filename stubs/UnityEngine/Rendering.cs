@@ -217,7 +217,6 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class ParticleSystemRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer { public Color color = Color.white; }
 	public class TrailRenderer : Renderer { public float time = 5f, startWidth = 1f, endWidth = 1f; }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's WWW and WWWForm (UnityEngine): real asynchronous HTTP (GET, or POST with
 // the form's fields) through System.Net.Http. When env GAME_SERVER_URL is set, http(s)://HOST/PATH?Q goes to
-// GAME_SERVER_URL/HOST/PATH?Q instead. error is set on failure or a non-2xx answer.
+// GAME_SERVER_URL/HOST/PATH?Q instead. error is set on failure or a non-2xx answer. A request is answered
+// by the next frame: each frame waits for the requests started in earlier frames.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,7 +59,23 @@ namespace UnityEngine
 		WWW(string url, WWWForm form, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
-			_ = Run(form, postData, headers);
+			Task t = Run(form, postData, headers);
+			lock (inFlight) inFlight.Add((t, Time.frameCount));
+		}
+
+		// Frames run faster than wall-clock time here, so each frame first lets the requests started in
+		// earlier frames finish (bounded by the client's timeout): the game sees them done a frame later,
+		// the same in every run.
+		static readonly List<(Task task, int frame)> inFlight = new List<(Task, int)>();
+		internal static void AwaitEarlier()
+		{
+			Task[] wait;
+			lock (inFlight)
+			{
+				inFlight.RemoveAll(x => x.task.IsCompleted);
+				wait = inFlight.Where(x => x.frame < Time.frameCount).Select(x => x.task).ToArray();
+			}
+			if (wait.Length > 0) Task.WaitAll(wait, TimeSpan.FromSeconds(35));
 		}
 
 		internal static string Target(string url)
