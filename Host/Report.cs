@@ -22,6 +22,9 @@ namespace Host
 			foreach (GameObject go in all)
 			{
 				if (!go.activeInHierarchy) continue;
+				UIBasicSprite bar = go.GetComponent<UIBasicSprite>();
+				if (bar != null && bar.enabled && bar.type == UIBasicSprite.Type.Filled)
+					System.Console.WriteLine("[bar] " + Program.PathOf(go) + ": " + Mathf.RoundToInt(bar.fillAmount * 100) + "%");
 				UILabel l = go.GetComponent<UILabel>();
 				if (l == null || !l.enabled || string.IsNullOrEmpty(l.text)) continue;
 				System.Console.WriteLine("[label] " + Program.PathOf(go) + ": " + l.text.Replace("\n", "\\n"));

@@ -309,6 +309,7 @@ namespace Host
 			{
 				hc.star_sockets[i] = B.P<UITexture>(hud, "Stars/Socket" + i);
 				hc.stars[i] = B.P<UITexture>(hud, "Stars/Star" + i);
+				hc.stars[i].type = UIBasicSprite.Type.Filled;
 			}
 			UIButton pause = Button(hud, "PauseButton");
 			pause.simpleClick = () => NGUIManager.instance.NGUILoadScreen("Screen - Pause");

@@ -76,6 +76,7 @@ namespace Host
 			B.N(ui, "Camera", typeof(Camera), typeof(UICamera));
 			GameObject bar = B.N(ui, "ProgressBar", typeof(UITexture), typeof(TweenAlpha));
 			ps.progressBar = bar.GetComponent<UITexture>();
+			ps.progressBar.type = UIBasicSprite.Type.Filled;
 			ps.progressBarTweener = bar.GetComponent<TweenAlpha>();
 			B.Label(ui, "LoadingText", "Loading...");
 			UILabel tip = B.Label(ui, "Tip", "");

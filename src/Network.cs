@@ -10,6 +10,8 @@ using ByteArrayExtensionMethods;
 /// main thread and keeps the caches.
 /// </summary>
 public class Network : MonoBehaviour {
+    public static string serverHost = "203.0.113.10";
+    public static int serverPort = 7281;
     private TcpClient clientSocket;
     private Thread newThread;
 
@@ -35,7 +37,7 @@ public class Network : MonoBehaviour {
 
         receivedPacketStack = new Packet[PACKET_STACK_SIZE];
         clientSocket = new TcpClient();
-        clientSocket.Connect("203.0.113.10", 7281); // Server IP and Port
+        clientSocket.Connect(serverHost, serverPort); // Server IP and Port
 
         InitPacket initPack = new InitPacket(0, 1, 1124571689, 0 /* ACCOUNT_PASSWORD */);
         // INIT is sent before the reader thread starts, so the reply is read once that thread
