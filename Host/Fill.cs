@@ -104,7 +104,7 @@ namespace Host
 	{
 		static readonly Assembly Game = typeof(Logic).Assembly;
 		public static int DefaultArray = 3;
-		public static int ArtArray = 16;
+		public static int ArtArray = 20;
 		// "Type.field" -> array size
 		public static readonly Dictionary<string, int> Sizes = new Dictionary<string, int>();
 		// One object of a type that fields of that type point at instead of a new blank (managers).
@@ -220,7 +220,12 @@ namespace Host
 			}
 			if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 			{
-				if (val == null) f.SetValue(c, Activator.CreateInstance(ft));
+				if (val != null) return;
+				IList list = (IList)Activator.CreateInstance(ft);
+				Type et = ft.GetGenericArguments()[0];
+				if (IsArt(et))
+					for (int i = 0; i < ArtArray; i++) list.Add(Art(et, f.Name + "_" + i));
+				f.SetValue(c, list);
 				return;
 			}
 			if (Makeable(ft))

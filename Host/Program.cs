@@ -22,11 +22,13 @@ namespace Host
 				if (!File.Exists(args[0])) { System.Console.WriteLine("[host] no such file: " + args[0]); return 1; }
 				input = new StreamReader(args[0]);
 			}
+			// HOST_TRACE=1: the game's call stack at each exception (the engine logs only the top line).
 			if (Environment.GetEnvironmentVariable("HOST_TRACE") == "1")
 				AppDomain.CurrentDomain.FirstChanceException += (o, e) =>
 				{
-					if (e.Exception is NullReferenceException || e.Exception is IndexOutOfRangeException || e.Exception is InvalidCastException || e.Exception is KeyNotFoundException || e.Exception is ArgumentException)
-						System.Console.WriteLine("[trace] " + e.Exception.GetType().Name + "\n" + string.Join("\n", Environment.StackTrace.Split('\n').Where(l => l.Contains(" in /work/main/src/")).Take(8)));
+					if (e.Exception is SystemException && !(e.Exception is IOException) && !(e.Exception is System.Net.Sockets.SocketException))
+						System.Console.WriteLine("[trace] " + e.Exception.GetType().Name + ": " + e.Exception.Message + "\n" + string.Join("\n",
+							Environment.StackTrace.Split('\n').Where(l => l.Contains(".cs:line") && !l.Contains("/Host/") && !l.Contains("/stubs/")).Take(8)));
 				};
 			EngineHost.SceneLoaded += name => System.Console.WriteLine("[scene] " + name);
 			EngineHost.SoundPlayed += (src, clip) => System.Console.WriteLine("[sound] " + (clip != null ? clip.name : "(no clip)"));
@@ -44,6 +46,8 @@ namespace Host
 				Guard(() => Run(line));
 			}
 			System.Console.Out.Flush();
+			// The player quits: threads the game started (the chat client's reader) end with it.
+			Environment.Exit(0);
 			return 0;
 		}
 
@@ -135,16 +139,22 @@ namespace Host
 			}
 		}
 
-		// Active object by name, or by path a/b/c (the end of its path).
+		// Active object by name, or by path a/b/c (the end of its path); "NAME#N" picks the N-th of several
+		// (in hierarchy order), else the preferred one found last.
 		public static GameObject FindActive(string name, Func<GameObject, bool> prefer = null)
 		{
+			int nth = 0, hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
+			else nth = 0;
 			List<GameObject> hits = new List<GameObject>();
 			foreach (GameObject go in EngineHost.AllObjects())
 			{
 				if (go == null || !go.activeInHierarchy) continue;
-				if (name.Contains("/") ? PathOf(go).EndsWith(name) && (PathOf(go) == name || PathOf(go).EndsWith("/" + name)) : go.name == name)
+				string path = PathOf(go);
+				if (name.Contains("/") ? path == name || path.EndsWith("/" + name) : go.name == name)
 					hits.Add(go);
 			}
+			if (nth > 0) return nth <= hits.Count ? hits[nth - 1] : null;
 			if (hits.Count == 0) return null;
 			if (prefer != null) { GameObject p = hits.LastOrDefault(prefer); if (p != null) return p; }
 			return hits[hits.Count - 1];
@@ -170,7 +180,19 @@ namespace Host
 		static void Tree(Transform t, string indent)
 		{
 			string comps = string.Join(", ", t.gameObject.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name));
-			System.Console.WriteLine("[tree] " + indent + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + comps + "]");
+			System.Console.WriteLine("[tree] " + indent + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + comps + "]" + (Environment.GetEnvironmentVariable("HOST_TRACE") == "1" ? " #" + t.gameObject.GetInstanceID() : ""));
+			if (Environment.GetEnvironmentVariable("HOST_TRACE") == "1")
+				foreach (Component c in t.gameObject.GetComponents<Component>())
+					foreach (var f in c.GetType().GetFields())
+						if (typeof(Object).IsAssignableFrom(f.FieldType) && c.GetType().Assembly == typeof(Logic).Assembly)
+						{
+							Object v = f.GetValue(c) as Object;
+							System.Console.WriteLine("[tree] " + indent + "  ." + f.Name + " = " + (v == null ? "null" : v is GameObject ? PathOf((GameObject)v) : v.name));
+						}
+						else if (f.FieldType == typeof(string) && c.GetType().Assembly == typeof(Logic).Assembly)
+							System.Console.WriteLine("[tree] " + indent + "  ." + f.Name + " = \"" + f.GetValue(c) + "\"");
+						else if (f.GetValue(c) is System.Collections.IList list && c.GetType().Assembly == typeof(Logic).Assembly)
+							System.Console.WriteLine("[tree] " + indent + "  ." + f.Name + " = [" + string.Join(", ", list.Cast<object>().Select(o => o is GameObject g ? PathOf(g) + "#" + g.GetInstanceID() : o == null ? "null" : o.ToString())) + "]");
 			foreach (Transform k in t) Tree(k, indent + "  ");
 		}
 
@@ -195,8 +217,8 @@ namespace Host
 				if (rest.Length == 0) { System.Console.WriteLine("[host] usage: tap NAME | tap X Y"); return; }
 				GameObject go = FindActive(rest);
 				if (go == null) { System.Console.WriteLine("[host] no active object named " + rest); return; }
-				Camera cam = Camera.main;
-				if (cam == null) { System.Console.WriteLine("[host] no main camera"); return; }
+				Camera cam = ViewOf(go);
+				if (cam == null) { System.Console.WriteLine("[host] no camera sees " + rest); return; }
 				Vector3 sp = cam.WorldToScreenPoint(go.transform.position);
 				p = new Vector2(sp.x, sp.y);
 			}
@@ -205,6 +227,16 @@ namespace Host
 			Frame();
 			EngineHost.TouchUp(0);
 			Frame();
+		}
+
+		// The camera an object is seen through: its UI root's camera for NGUI objects, else the main camera.
+		static Camera ViewOf(GameObject go)
+		{
+			UIRoot root = go.GetComponentInParent<UIRoot>();
+			if (root != null)
+				foreach (UICamera uc in root.GetComponentsInChildren<UICamera>())
+					if (uc.GetComponent<Camera>() != null) return uc.GetComponent<Camera>();
+			return Camera.main;
 		}
 
 		static void Swipe(string[] w)

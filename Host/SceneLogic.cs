@@ -62,9 +62,12 @@ namespace Host
 			M<MapManager>(logicRoot);
 			M<SocialManager>(logicRoot);
 			TalbeniaManager tm = M<TalbeniaManager>(logicRoot);
-			tm.talbeniaTextures = new TalbeniaStatesContainer[6];
-			string[] art = { "alp", "nya", "prim", "clock", "bin", "bot" };
-			for (int i = 0; i < tm.talbeniaTextures.Length; i++) tm.talbeniaTextures[i] = Art(art[i]);
+			// the characters' art packs: the class packs (indexes 0, 2, 3, 4 are the fallbacks the code uses),
+			// then one per character; their frames come from the media host (CDNManager)
+			string[] art = { "alp", "nya", "primer", "overclocker", "binary", "alp_orange", "alp_red", "primer_blue",
+				"primer_red", "overclocker_green", "overclocker_red", "binary_blockpop", "binary_wildcard", "binary_chromabomb" };
+			tm.talbeniaTextures = new TalbeniaStatesContainer[art.Length];
+			for (int i = 0; i < art.Length; i++) tm.talbeniaTextures[i] = Art(art[i]);
 			logic.talbeniaHandler = M<TalbeniaHandler>(logicRoot);
 			M<TalbeniaResearchManager>(logicRoot);
 			M<Economy>(logicRoot);
@@ -95,23 +98,21 @@ namespace Host
 			go.GetComponent<Renderer>().sharedMaterials = m;
 		}
 
-		// The chat client (Network) joins only when MESSAGE_SERVER (host:port) names the server stand-in and the
-		// client has the settings (static Network.serverHost / serverPort) to be pointed there; it never
-		// connects to the fixed address written in its code.
+		// The chat client (Network) joins only when MESSAGE_SERVER (host:port) names the chat server (the server
+		// stand-in); it is pointed there through its settings and never connects to the address in its code.
 		static void ChatClient()
 		{
 			string ms = Environment.GetEnvironmentVariable("MESSAGE_SERVER");
 			if (string.IsNullOrEmpty(ms)) return;
 			int colon = ms.LastIndexOf(':');
 			int port;
-			System.Reflection.FieldInfo h = typeof(Network).GetField("serverHost"), p = typeof(Network).GetField("serverPort");
-			if (colon <= 0 || !int.TryParse(ms.Substring(colon + 1), out port) || h == null || p == null || !h.IsStatic || !p.IsStatic)
+			if (colon <= 0 || !int.TryParse(ms.Substring(colon + 1), out port))
 			{
-				System.Console.WriteLine("[host] MESSAGE_SERVER needs host:port and static Network.serverHost/serverPort; chat client left out");
+				System.Console.WriteLine("[host] MESSAGE_SERVER must be host:port; the chat client is left out");
 				return;
 			}
-			h.SetValue(null, ms.Substring(0, colon));
-			p.SetValue(null, port);
+			Network.serverHost = ms.Substring(0, colon);
+			Network.serverPort = port;
 			B.N(logicRoot, "Network").AddComponent<Network>();
 		}
 
@@ -120,7 +121,7 @@ namespace Host
 			TalbeniaStatesContainer c = new TalbeniaStatesContainer();
 			c.name = name;
 			c.idle = State(1); c.charged = State(1); c.deployed = State(1); c.locked = State(1);
-			c.zapped = State(name == "bin" ? 1 : 2);
+			c.zapped = State(name.Contains("binary") ? 1 : 2);
 			return c;
 		}
 
@@ -222,9 +223,7 @@ namespace Host
 			Logic logic = (Logic)Fill.Known[typeof(Logic)];
 
 			// helpers kept out of the SceneBank
-			GameObject hudCam = B.N(nguiRoot, "HUD_Camera", typeof(Camera), typeof(UICamera));
-			hudCam.GetComponent<Camera>().orthographic = true;
-			logic.hudCam = hudCam.GetComponent<Camera>();
+			logic.hudCam = UiSpace(nguiRoot, new Vector3(1000, 0, 0), "HUD_Camera");
 			ScoreFlash sf = B.N(nguiRoot, "ScoreFlash").AddComponent<ScoreFlash>();
 			sf.font = Fill.Art(typeof(Font), "Amadeus50") as Font;
 			B.N(nguiRoot, "ParticleSystemManager").AddComponent<ParticleEffectManager>();
@@ -325,7 +324,8 @@ namespace Host
 			hc.cryptoHUDGameObject = B.N(hud, "CryptoHUD");
 			hc.cryptoHUDBackgroundGameObject = B.N(hud, "CryptoHUDBackground", typeof(UITexture));
 			CryptoModeDock dock = hc.cryptoHUDGameObject.AddComponent<CryptoModeDock>();
-			dock.blockMapPrefab = Template("CryptoBlock", typeof(UITexture));
+			Fill.Register(dock);
+			dock.blockMapPrefab = Template("CryptoBlock", typeof(UITexture), typeof(CryptoblockRenderer));
 			B.N(dock.blockMapPrefab, "CryptoGlow", typeof(UITexture));
 
 			GameObject hint = B.N(hud, "LevelGoalHint", typeof(UIAnchor));
@@ -352,6 +352,7 @@ namespace Host
 			for (int i = 0; i < 4; i++)
 			{
 				GameObject slot = B.N(podiums, "Slot " + i, typeof(UIPanel), typeof(BoxCollider));
+				slot.GetComponent<BoxCollider>().size = new Vector3(160, 160, 10);
 				slot.transform.localPosition = new Vector3(-300 + 200 * i, -300, 0);
 				B.N(slot, "Portrait", typeof(UITexture), typeof(PortraitRenderer));
 				B.N(slot, "PowerCircle", typeof(UITexture), typeof(AbilityPulsating));
@@ -414,9 +415,10 @@ namespace Host
 			t.OKButton = Button(igt, "OKButton", "BUTTON_OK");
 			GameObject mini = Screen("MiniMessage", typeof(UIAnchor));
 			mini.AddComponent<MiniMessage>().label = B.Label(mini, "Label", "");
-			GameObject glass = Screen("Crypto Glass Layer");
-			CryptoCubeOverlay cco = glass.AddComponent<CryptoCubeOverlay>();
+			Screen("Crypto Glass Layer");
+			CryptoCubeOverlay cco = B.N(hud, "CryptoOverlay").AddComponent<CryptoCubeOverlay>();
 			Fill.Register(cco);
+			((CryptoModeDock)Fill.Known[typeof(CryptoModeDock)]).overlay = cco;
 			cco.glassPanelPrefab = Template("GlassPanel", typeof(UITexture));
 			cco.glassGridPrefab = Template("GlassGrid", typeof(UITexture));
 		}

@@ -40,7 +40,8 @@ namespace Host
 			atlv.backToGameButtonLabel = Label(Button(atl, "BuyMoreTime", atlv, "BuyMoreTime"));
 			atlv.quitButtonLabel = Label(Button(atl, "Quit", atlv, "QuitButtonCallback"));
 			GameObject info = Screen("Screen - Character Info");
-			info.AddComponent<CharacterInfoScreen>();
+			CharacterInfoScreen cinfo = info.AddComponent<CharacterInfoScreen>();
+			cinfo.portrait = B.N(info, "portrait", typeof(UITexture), typeof(PortraitRenderer)).GetComponent<UITexture>();
 			Button(info, "Close", ngui, "closeScreen");
 
 			GameObject core = Screen("Screen - Core");
@@ -134,7 +135,9 @@ namespace Host
 			for (int i = 1; i <= 3; i++)
 			{
 				GameObject r = B.N(mb, "MB" + i + " root");
-				B.N(r, "MysteryBox_" + i, typeof(UITexture), typeof(BoxCollider), typeof(UIButton));
+				Animation anim = B.N(r, "MysteryBox_" + i, typeof(UITexture), typeof(BoxCollider), typeof(UIButton), typeof(Animation)).GetComponent<Animation>();
+				Clip(anim, "mysterybox_idle", 2f);
+				Clip(anim, "mysterybox_explode", 1.6f);
 				B.N(r, "selected_effect", typeof(UITexture));
 				B.N(mb, "UIPriceLabel_" + i, typeof(UILabel));
 				B.N(mb, "container_" + i, typeof(UITexture));
@@ -248,7 +251,26 @@ namespace Host
 			GameObject unl = Screen("Screen - Character unlocked");
 			UnlockCharacterScreen ucs = unl.AddComponent<UnlockCharacterScreen>();
 			ucs.buttonLabel = Label(Button(unl, "Close", ucs, "closeScreen"));
-			Screen("Screen - Language");
+			// the language list: one button per language the game has strings for
+			GameObject lang = Screen("Screen - Language");
+			foreach (string l in new[] { "american-english", "german" })
+			{
+				LanguageButton lb = B.N(lang, l, typeof(UITexture), typeof(BoxCollider), typeof(UIButton)).AddComponent<LanguageButton>();
+				lb.language = l;
+				lb.checkmark = B.N(lb.gameObject, "checkmark", typeof(UITexture));
+				B.LocLabel(lb.gameObject, "Label", "LANGUAGE_" + l.ToUpper());
+				lb.GetComponent<UIButton>().onClick.Add(new EventDelegate(lb, "OnTap"));
+			}
+			Button(lang, "Close", svc, "ToggleLanguageButton");
+		}
+
+		// An animation clip the object's Animation holds (only its name and length matter here).
+		static void Clip(Animation anim, string name, float length)
+		{
+			AnimationClip c = new AnimationClip();
+			c.name = name;
+			c.length = length;
+			anim.AddClip(c, name);
 		}
 
 		// The label on a button (the view's own label field points at it).
@@ -278,7 +300,7 @@ namespace Host
 			tss.turnsContainer = B.N(ts, "Turns");
 			B.N(tss.timerContainer, "TimeLabel", typeof(UILabel));
 			B.N(tss.turnsContainer, "TimeLabel", typeof(UILabel));
-			UIButton play = Button(ts, "PlayButton", tss, "Play");
+			UIButton play = Button(ts, "StartButton", tss, "SpinAll");
 			tss.spinLabel = B.Label(play.gameObject, "Label", "");
 			Button(ts, "Close", tss, "CloseView");
 			GameObject sm = B.N(ts, "SlotMachine");

@@ -22,7 +22,9 @@ namespace Host
 			Fill.Sizes["StoreView.miscButtons"] = 6;
 			Fill.Sizes["TeamSelectSetup.superchargeButtons"] = 4;
 			Fill.Sizes["PickWeapons.friendFaces"] = 5;
-			Fill.Sizes["System.Console.textLines"] = 12;
+			Fill.Sizes["CryptoblockRenderer.blocks"] = 9;
+			foreach (string f in new[] { "gainChargeParticleSystems", "fullyChargedParticleSystems", "starBurstParticleSystems", "fireWorksParticleSystems" })
+				Fill.Sizes["ParticleEffectManager." + f] = 4;
 			EngineHost.RegisterScene("Preload", Preload);
 			EngineHost.RegisterScene("Preload_Logic", PreloadLogic);
 			EngineHost.RegisterScene("WorldMap", WorldMap);
@@ -44,6 +46,21 @@ namespace Host
 			go.tag = "MainCamera";
 			go.transform.position = pos;
 			Camera cam = go.AddComponent<Camera>();
+			return cam;
+		}
+
+		// An NGUI root: widgets are laid out in screen pixels around the root (scale 2/screen height) and seen by
+		// an orthographic UI camera, the root standing apart from the 3D scene so UI rays do not hit the cube.
+		static Camera UiSpace(GameObject root, Vector3 at, string cameraName)
+		{
+			root.transform.position = at;
+			root.transform.localScale = Vector3.one * (2f / UnityEngine.Screen.height);
+			GameObject go = B.N(root, cameraName, typeof(Camera), typeof(UICamera));
+			go.transform.localPosition = new Vector3(0, 0, -1000);
+			Camera cam = go.GetComponent<Camera>();
+			cam.orthographic = true;
+			cam.orthographicSize = 1;
+			cam.clearFlags = CameraClearFlags.Depth;
 			return cam;
 		}
 
@@ -73,7 +90,7 @@ namespace Host
 			shine.transform.localScale = Vector3.zero;
 			MainCamera(root, new Vector3(0, 0, -10));
 			GameObject ui = B.N(root, "UI Root", typeof(UIRoot));
-			B.N(ui, "Camera", typeof(Camera), typeof(UICamera));
+			UiSpace(ui, new Vector3(-1000, 0, 0), "Camera");
 			GameObject bar = B.N(ui, "ProgressBar", typeof(UITexture), typeof(TweenAlpha));
 			ps.progressBar = bar.GetComponent<UITexture>();
 			ps.progressBar.type = UIBasicSprite.Type.Filled;

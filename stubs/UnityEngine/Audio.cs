@@ -12,6 +12,8 @@ namespace UnityEngine
 		public int frequency { get; internal set; } = 44100;
 		public int channels { get; internal set; } = 2;
 		public int samples => (int)(length * frequency);
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+			new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0, channels = channels, frequency = frequency };
 	}
 
 	public class AudioListener : Behaviour

@@ -200,8 +200,9 @@ namespace UnityEngine
 				bool more;
 				try { more = c.it.MoveNext(); }
 				catch (Exception e) { LogException(e); more = false; }
-				if (c.done) return;
+				// a routine that ran to its end completes (and wakes its waiter) even if it was stopped in that step
 				if (!more) { Finish(c); return; }
+				if (c.done) return;
 				object y = c.it.Current;
 				// between frames (the host calling in) counts as the end of the last frame
 				c.frame = inFrame ? Time.frameCount : Time.frameCount - 1;
