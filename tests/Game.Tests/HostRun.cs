@@ -44,6 +44,7 @@ namespace Game.Tests
 			info.Environment["GAME_SERVER_PORT"] = web.ToString();
 			info.Environment["MESSAGE_SERVER_PORT"] = chat.ToString();
 			info.Environment["SERVER_LIFETIME_SECONDS"] = "600";
+			info.Environment["GAME_DATA_DIR"] = Path.Combine(AppContext.BaseDirectory, "Resources", "apicache");
 			var server = Process.Start(info);
 			Env["GAME_SERVER_URL"] = "http://127.0.0.1:" + web;
 			Env["MESSAGE_SERVER"] = "127.0.0.1:" + chat;
