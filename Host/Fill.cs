@@ -14,7 +14,7 @@ namespace Host
 		public static GameObject N(Transform parent, string name, params Type[] comps)
 		{
 			GameObject go = new GameObject(name);
-			if (parent != null) go.transform.parent = parent;
+			if (parent != null) go.transform.SetParent(parent, false);
 			foreach (Type t in comps) go.AddComponent(t);
 			return go;
 		}
@@ -107,6 +107,8 @@ namespace Host
 		public static int ArtArray = 20;
 		// "Type.field" -> array size
 		public static readonly Dictionary<string, int> Sizes = new Dictionary<string, int>();
+		// "Type.field": fields that hold run-time state, not a scene reference; left null.
+		public static readonly HashSet<string> Skip = new HashSet<string> { "NGUIManager.shownScreen", "Portal.slashLoopObject" };
 		// One object of a type that fields of that type point at instead of a new blank (managers).
 		public static readonly Dictionary<Type, Object> Known = new Dictionary<Type, Object>();
 
@@ -184,7 +186,7 @@ namespace Host
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!Serialized(f)) continue;
+					if (!Serialized(f) || Skip.Contains(t.Name + "." + f.Name)) continue;
 					try { Field(c, f, depth); }
 					catch (Exception e) { System.Console.WriteLine("[host] fill " + t.Name + "." + f.Name + ": " + e.Message); }
 				}

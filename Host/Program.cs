@@ -140,7 +140,7 @@ namespace Host
 		}
 
 		// Active object by name, or by path a/b/c (the end of its path); "NAME#N" picks the N-th of several
-		// (in hierarchy order), else the preferred one found last.
+		// (in creation order), else the last made of those preferred (buttons, colliders).
 		public static GameObject FindActive(string name, Func<GameObject, bool> prefer = null)
 		{
 			int nth = 0, hash = name.LastIndexOf('#');
@@ -167,32 +167,33 @@ namespace Host
 			return p;
 		}
 
-		// Prints an object's hierarchy with components and active flags (for looking at a scene).
+		// A debugging aid beside the user's commands: `tree NAME` prints the object's hierarchy with components
+		// and (HOST_TRACE=1) the game components' object, string and list fields.
 		static void Tree(string name)
 		{
-			GameObject go = null;
-			foreach (GameObject g in EngineHost.AllObjects())
-				if (g.name == name || PathOf(g).EndsWith(name)) { go = g; break; }
+			GameObject go = EngineHost.AllObjects().FirstOrDefault(g => g.name == name || PathOf(g).EndsWith("/" + name));
 			if (go == null) { System.Console.WriteLine("[host] no object named " + name); return; }
 			Tree(go.transform, "");
 		}
 
 		static void Tree(Transform t, string indent)
 		{
-			string comps = string.Join(", ", t.gameObject.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name));
-			System.Console.WriteLine("[tree] " + indent + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + comps + "]" + (Environment.GetEnvironmentVariable("HOST_TRACE") == "1" ? " #" + t.gameObject.GetInstanceID() : ""));
-			if (Environment.GetEnvironmentVariable("HOST_TRACE") == "1")
-				foreach (Component c in t.gameObject.GetComponents<Component>())
+			bool trace = Environment.GetEnvironmentVariable("HOST_TRACE") == "1";
+			Component[] comps = t.gameObject.GetComponents<Component>().Where(c => !(c is Transform)).ToArray();
+			System.Console.WriteLine("[tree] " + indent + t.name + (t.gameObject.activeSelf ? "" : " (off)")
+				+ " [" + string.Join(", ", comps.Select(c => c.GetType().Name)) + "]");
+			if (trace)
+				foreach (Component c in comps.Where(c => c.GetType().Assembly == typeof(Logic).Assembly))
 					foreach (var f in c.GetType().GetFields())
-						if (typeof(Object).IsAssignableFrom(f.FieldType) && c.GetType().Assembly == typeof(Logic).Assembly)
-						{
-							Object v = f.GetValue(c) as Object;
-							System.Console.WriteLine("[tree] " + indent + "  ." + f.Name + " = " + (v == null ? "null" : v is GameObject ? PathOf((GameObject)v) : v.name));
-						}
-						else if (f.FieldType == typeof(string) && c.GetType().Assembly == typeof(Logic).Assembly)
-							System.Console.WriteLine("[tree] " + indent + "  ." + f.Name + " = \"" + f.GetValue(c) + "\"");
-						else if (f.GetValue(c) is System.Collections.IList list && c.GetType().Assembly == typeof(Logic).Assembly)
-							System.Console.WriteLine("[tree] " + indent + "  ." + f.Name + " = [" + string.Join(", ", list.Cast<object>().Select(o => o is GameObject g ? PathOf(g) + "#" + g.GetInstanceID() : o == null ? "null" : o.ToString())) + "]");
+					{
+						object v = f.GetValue(c);
+						string text = v is GameObject g ? PathOf(g) : v is Object o ? (o == null ? "null" : o.name)
+							: v is string str ? "\"" + str + "\"" : v is System.Collections.IList list
+							? "[" + string.Join(", ", list.Cast<object>().Select(e => e is GameObject eg ? PathOf(eg) : e == null ? "null" : e.ToString())) + "]"
+							: null;
+						if (text != null || (v == null && !f.FieldType.IsValueType))
+							System.Console.WriteLine("[tree] " + indent + "  ." + f.Name + " = " + (text ?? "null"));
+					}
 			foreach (Transform k in t) Tree(k, indent + "  ");
 		}
 

@@ -85,7 +85,6 @@ namespace Host
 			M<UnlockTimer>(logicRoot);
 			M<NyaBonusModeHandler>(logicRoot);
 			M<ActionBlocker>(logicRoot).blockerPrefab = Template("Blocker", typeof(UITexture), typeof(BoxCollider));
-			M<GameTimer>(logicRoot);
 			ChatClient();
 			BuildAudio(B.N(logicRoot, "AudioSystem"));
 		}
@@ -145,41 +144,35 @@ namespace Host
 			return clip;
 		}
 
+		// One player per clip key, as AudioSystem registers its children by clip name.
+		static T Player<T>(GameObject parent, string key) where T : AudioPlayer
+		{
+			GameObject go = B.N(parent, key);
+			AudioSource src = go.AddComponent<AudioSource>();
+			src.playOnAwake = false;
+			src.clip = Clip(key);
+			return go.AddComponent<T>();
+		}
+
 		static void BuildAudio(GameObject sys)
 		{
 			List<string> keys = new List<string>(Clips);
 			foreach (string v in CharVoices)
 				foreach (string c in CharClips)
 					keys.Add("ccb_char_" + v + "_" + c);
-			foreach (string key in keys)
-			{
-				GameObject go = B.N(sys, key);
-				AudioSource src = go.AddComponent<AudioSource>();
-				src.playOnAwake = false;
-				src.clip = Clip(key);
-				go.AddComponent<AudioPlayer>();
-			}
+			foreach (string key in keys) Player<AudioPlayer>(sys, key);
+			// the players the code drives with a pitch (ccb_ui_StarFillingUp, the meters' MeterUp)
 			List<string> pitched = new List<string> { "ccb_ui_StarFillingUp" };
 			foreach (string v in CharVoices) pitched.Add("ccb_char_" + v + "_MeterUp");
 			foreach (string key in pitched)
-			{
-				GameObject star = B.N(sys, key);
-				AudioSource ss = star.AddComponent<AudioSource>();
-				ss.playOnAwake = false;
-				ss.clip = Clip(key);
-				B.Set(star.AddComponent<AudioPlayerFactorPitch>(), "retriggerTimeThreshold", 0.5f);
-			}
-
-			GameObject music = B.N(sys, "ccb_main_theme_map");
-			AudioSource ms = music.AddComponent<AudioSource>();
-			ms.playOnAwake = false;
-			ms.clip = Clip("ccb_main_theme_map");
-			AudioPlayerMusic apm = music.AddComponent<AudioPlayerMusic>();
+				B.Set(Player<AudioPlayerFactorPitch>(sys, key), "retriggerTimeThreshold", 0.5f);
+			// the music: one player per MusicState (Ingame, Map, EPower, GPower, Won)
+			AudioPlayerMusic apm = Player<AudioPlayerMusic>(sys, "ccb_main_theme_map");
 			string[] tracks = { "Ingame", "Map", "EPower", "GPower", "Won" };
 			MusicPlayer[] players = new MusicPlayer[tracks.Length];
 			for (int i = 0; i < tracks.Length; i++)
 			{
-				GameObject t = B.N(music, "music_" + tracks[i]);
+				GameObject t = B.N(apm.gameObject, "music_" + tracks[i]);
 				AudioSource s = t.AddComponent<AudioSource>();
 				s.playOnAwake = false;
 				s.loop = true;
@@ -218,6 +211,8 @@ namespace Host
 		static void BuildNGUI()
 		{
 			nguiRoot = B.Root("NGUI", typeof(UIRoot));
+			nguiRoot.GetComponent<UIRoot>().activeHeight = UnityEngine.Screen.height;
+			nguiRoot.AddComponent<DisplaySize>();
 			NGUIManager ngui = nguiRoot.AddComponent<NGUIManager>();
 			Fill.Register(ngui);
 			Logic logic = (Logic)Fill.Known[typeof(Logic)];
@@ -286,6 +281,10 @@ namespace Host
 			hud = Screen("Game HUD", typeof(Animation));
 			foreach (string n in new[] { "TopLeftPanel", "TopRightPanel", "LeftpanelBG", "RightpanelBG", "TwistBackgroundTexture" })
 				B.N(hud, n, typeof(UITexture));
+			// the timer sits on the HUD itself (HudCommander reads it with GetComponent), before the commander,
+			// whose Awake uses GameTimer.mainTimer
+			GameTimer gt = hud.AddComponent<GameTimer>();
+			Fill.Register(gt);
 			HudCommander hc = hud.AddComponent<HudCommander>();
 			GameObject scorePanel = B.P(hud, "TopLeftPanel/ScorePanel");
 			hc.score = B.Label(scorePanel, "Score", "0");
@@ -318,7 +317,6 @@ namespace Host
 			hc.turnsGraphicsContainer = B.N(clock, "Turns");
 			hc.timeStringLabel = B.Label(hc.timeGraphicsContainer, "TimeString", "");
 			hc.turnsStringLabel = B.Label(hc.turnsGraphicsContainer, "TurnsString", "");
-			GameTimer gt = (GameTimer)Fill.Known[typeof(GameTimer)];
 			gt.slicedClock = B.P<UISprite>(hc.timeGraphicsContainer, "Clock");
 			gt.timerLabel = B.Label(hc.timeGraphicsContainer, "Timer", "");
 			hc.cryptoHUDGameObject = B.N(hud, "CryptoHUD");
@@ -355,14 +353,27 @@ namespace Host
 				slot.GetComponent<BoxCollider>().size = new Vector3(160, 160, 10);
 				slot.transform.localPosition = new Vector3(-300 + 200 * i, -300, 0);
 				B.N(slot, "Portrait", typeof(UITexture), typeof(PortraitRenderer));
-				B.N(slot, "PowerCircle", typeof(UITexture), typeof(AbilityPulsating));
+				B.N(slot, "PowerCircle", typeof(UITexture), typeof(AbilityPulsating)).GetComponent<UITexture>().type = UIBasicSprite.Type.Filled;
 				th.hireSlots[i] = slot;
 				ChargeReadyNotifier n = B.N(slot, "ChargeReady", typeof(UITexture)).AddComponent<ChargeReadyNotifier>();
 				n.uit = n.GetComponent<UITexture>();
 				th.chargeReadyNotifiers[i] = n;
 				th.sparkleParticleSystems[i] = B.N(slot, "Sparkles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 				th.slotParticles[i] = B.N(slot, "SlotParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+				Portal(slot);
 			}
+		}
+
+		// The portal a character comes through (TalbeniaHandler finds it under the podium).
+		static void Portal(GameObject parent)
+		{
+			GameObject p = B.N(parent, "Portal");
+			B.N(p, "DarkCircle");
+			B.N(p, "Revolve", typeof(Revolve));
+			Portal portal = p.AddComponent<Portal>();
+			portal.smoke = B.N(p, "smoke", typeof(MeshRenderer));
+			portal.stand = B.N(p, "stand", typeof(MeshRenderer));
+			portal.electricity = B.N(p, "electricity", typeof(MeshRenderer));
 		}
 
 		static void CurrencyPane()

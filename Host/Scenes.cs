@@ -90,6 +90,7 @@ namespace Host
 			shine.transform.localScale = Vector3.zero;
 			MainCamera(root, new Vector3(0, 0, -10));
 			GameObject ui = B.N(root, "UI Root", typeof(UIRoot));
+			ui.GetComponent<UIRoot>().activeHeight = UnityEngine.Screen.height;
 			UiSpace(ui, new Vector3(-1000, 0, 0), "Camera");
 			GameObject bar = B.N(ui, "ProgressBar", typeof(UITexture), typeof(TweenAlpha));
 			ps.progressBar = bar.GetComponent<UITexture>();
@@ -162,18 +163,7 @@ namespace Host
 			bg.transform.position = new Vector3(0, 0, 20);
 			bg.AddComponent<LevelBackground>();
 
-			GameObject portals = B.Root("Portals");
-			for (int i = 0; i < 4; i++)
-			{
-				GameObject p = B.N(portals, "Portal " + i);
-				B.N(p, "DarkCircle");
-				B.N(p, "Revolve", typeof(Revolve));
-				Portal portal = p.AddComponent<Portal>();
-				portal.smoke = B.N(p, "smoke", typeof(MeshRenderer));
-				portal.stand = B.N(p, "stand", typeof(MeshRenderer));
-				portal.electricity = B.N(p, "electricity", typeof(MeshRenderer));
-			}
-			Activate(rot, portalPoint, bg, portals);
+			Activate(rot, portalPoint, bg);
 		}
 
 		// ---------------------------------------------------------------- prefabs
@@ -187,7 +177,7 @@ namespace Host
 		{
 			EngineHost.RegisterPrefab("Effects/BugMinigame", () =>
 			{
-				GameObject go = Asset("BugMinigame", typeof(UITexture), typeof(BoxCollider), typeof(UIButton), typeof(BugMinigame));
+				GameObject go = Asset("BugMinigame", typeof(UITexture), typeof(UITextureAnimator), typeof(BoxCollider), typeof(UIButton), typeof(BugMinigame));
 				Fill.Tree(go);
 				return go;
 			});
@@ -196,6 +186,25 @@ namespace Host
 			EngineHost.RegisterPrefab("PortalActivationRing", () => Asset("PortalActivationRing", typeof(MeshRenderer)));
 			EngineHost.RegisterPrefab("DarkBackground", () => Asset("DarkBackground", typeof(MeshRenderer)));
 			EngineHost.RegisterPrefab("TutorialSpotlight", () => Asset("TutorialSpotlight", typeof(MeshRenderer), typeof(TutorialSpotlight)));
+			// particle effects the characters' portals spawn (their ParticleSystems get the character's colour)
+			foreach (string fx in new[] { "Effects/Slash", "Effects/SlashLoop", "Effects/DarkCircle" })
+			{
+				string n = fx;
+				EngineHost.RegisterPrefab(n, () =>
+				{
+					GameObject go = Asset(n.Substring(n.IndexOf('/') + 1));
+					B.N(go, "Particles", typeof(ParticleSystem));
+					return go;
+				});
+			}
+			// the power-suit and pro-weapon overlays drawn over a portrait, per render state and class
+			foreach (string state in new[] { "idle", "charged", "deployed", "zapped", "locked" })
+				foreach (string cls in new[] { "alp", "prim", "clock" })
+				{
+					string suit = "Powersuits/Powersuit_" + state + "_" + cls, weapon = "Powersuits/weapons/PW_" + state + "_" + cls;
+					EngineHost.RegisterPrefab(suit, () => Asset(suit.Substring(suit.LastIndexOf('/') + 1), typeof(UITexture)));
+					EngineHost.RegisterPrefab(weapon, () => Asset(weapon.Substring(weapon.LastIndexOf('/') + 1), typeof(UITexture)));
+				}
 			foreach (string hint in new[] { "TutorialArrow", "Tutorial_1_2_tapping", "Tutorial_2_arrow", "Tutorial_10_crypto" })
 			{
 				string n = hint;

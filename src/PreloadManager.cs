@@ -207,7 +207,6 @@ public class PreloadManager : MonoBehaviour
 			PlayerPrefs.Save();
 			GameStateManager.Unpause();
 			MapManager.moveToMapNode(0, true, true);
-			Logic.mainLogic.NewGame();
 		} 
 		else 
 		{	
