@@ -266,6 +266,9 @@ namespace Host
 			string text = line.Substring(line.IndexOf(w[1], StringComparison.Ordinal) + w[1].Length).Trim();
 			GameObject go = FindActive(w[1], g => g.GetComponent<UIInput>() != null);
 			UIInput input = go == null ? null : (go.GetComponent<UIInput>() ?? go.GetComponentInChildren<UIInput>());
+			UIPopupList list = go == null ? null : go.GetComponent<UIPopupList>();
+			// a popup list: TEXT picks its item, as the player's choice in the list would
+			if (list != null && input == null) { list.value = text; Frame(); return; }
 			if (input == null) { System.Console.WriteLine("[host] no active input named " + w[1]); return; }
 			input.value = text;
 			Frame();

@@ -33,6 +33,9 @@ namespace UnityEngine
 				if (prefab is GameObject g && typeof(Component).IsAssignableFrom(type)) return g.GetComponent(type);
 			}
 			if (cache.TryGetValue((path, type), out Object o) && Object.Alive(o)) return o;
+			if (type == typeof(Object))
+				foreach (var kv in cache)
+					if (kv.Key.Item1 == path && Object.Alive(kv.Value)) return kv.Value; // an untyped load gives what a typed one found
 			return cache[(path, type)] = Find(path, type) ?? Placeholder(path, type);
 		}
 
