@@ -32,6 +32,7 @@ namespace Host
 				};
 			EngineHost.SceneLoaded += name => System.Console.WriteLine("[scene] " + name);
 			EngineHost.SoundPlayed += (src, clip) => System.Console.WriteLine("[sound] " + (clip != null ? clip.name : "(no clip)"));
+			EngineHost.SoundStopped += src => System.Console.WriteLine("[sound] stop " + (src.clip != null ? src.clip.name : "(no clip)"));
 			Scenes.Register();
 			ClickDriver.Create();
 			Guard(() => EngineHost.LoadFirstScene("Preload"));

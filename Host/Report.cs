@@ -12,6 +12,8 @@ namespace Host
 	static class Report
 	{
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+		// the character a portrait shows (the renderer keeps its key private)
+		static readonly System.Reflection.FieldInfo Assigned = typeof(PortraitRenderer).GetField("assignedTalbenia", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
 		public static void Screen()
 		{
@@ -25,6 +27,9 @@ namespace Host
 				UIBasicSprite bar = go.GetComponent<UIBasicSprite>();
 				if (bar != null && bar.enabled && bar.type == UIBasicSprite.Type.Filled)
 					System.Console.WriteLine("[bar] " + Program.PathOf(go) + ": " + Mathf.RoundToInt(bar.fillAmount * 100) + "%");
+				PortraitRenderer pr = go.GetComponent<PortraitRenderer>();
+				if (pr != null && Assigned.GetValue(pr) is string who && who.Length > 0)
+					System.Console.WriteLine("[portrait] " + Program.PathOf(go) + ": " + who);
 				UILabel l = go.GetComponent<UILabel>();
 				if (l == null || !l.enabled || string.IsNullOrEmpty(l.text)) continue;
 				System.Console.WriteLine("[label] " + Program.PathOf(go) + ": " + l.text.Replace("\n", "\\n"));
@@ -66,11 +71,14 @@ namespace Host
 			if (pts.Count == 0) { System.Console.WriteLine("[blocks] (none active)"); return; }
 			float near = pts.Min(p => p.Value.z);
 			var front = pts.Where(p => p.Value.z < near + 0.5f).OrderByDescending(p => Mathf.Round(p.Value.y)).ThenBy(p => p.Value.x);
+			System.Console.WriteLine("[cube] " + pts.Count + " blocks");
 			System.Console.WriteLine("[blocks] side " + side + ":");
 			foreach (var p in front)
 			{
 				int col = p.Key.GetSideColor(side, false);
-				System.Console.WriteLine("[block] " + CubeManager.debugColor(col) + " at " + p.Value.x.ToString("0", Inv) + " " + p.Value.y.ToString("0", Inv));
+				// the idle hint: blocks linked to their colour glow (CubeFXRenderer's highlight)
+				bool glow = CubeFXRenderer.highlightHint && p.Key.innerCubeRenderer.linkedRenderers[side] != null && p.Key.innerCubeRenderer.linkedRenderers[side].Count > 0;
+				System.Console.WriteLine("[block] " + CubeManager.debugColor(col) + " at " + p.Value.x.ToString("0", Inv) + " " + p.Value.y.ToString("0", Inv) + (glow ? " (hint)" : ""));
 			}
 		}
 

@@ -182,6 +182,14 @@ namespace Host
 				B.Set(players[i], "volume", 1f);
 			}
 			B.Set(apm, "musicPlayers", players);
+			// the audio test buttons (play, stop, reset) and key (1) of a test scene, on one player (J20)
+			GameObject loop = sys.transform.Find("ccb_ingame_RotateCube_Loop").gameObject;
+			AudioTestButton atb = loop.AddComponent<AudioTestButton>();
+			B.Set(atb, "stopButton", true);
+			B.Set(atb, "resetButton", true);
+			AudioPlayerTestKey atk = loop.AddComponent<AudioPlayerTestKey>();
+			B.Set(atk, "keyCode", KeyCode.Alpha1);
+			B.Set(atk, "audioPlayer", loop.GetComponent<AudioPlayer>());
 			Fill.Register(sys.AddComponent<AudioSystem>());
 		}
 
@@ -221,7 +229,11 @@ namespace Host
 			logic.hudCam = UiSpace(nguiRoot, new Vector3(1000, 0, 0), "HUD_Camera");
 			ScoreFlash sf = B.N(nguiRoot, "ScoreFlash").AddComponent<ScoreFlash>();
 			sf.font = Fill.Art(typeof(Font), "Amadeus50") as Font;
-			B.N(nguiRoot, "ParticleSystemManager").AddComponent<ParticleEffectManager>();
+			ParticleEffectManager pem = B.N(nguiRoot, "ParticleSystemManager").AddComponent<ParticleEffectManager>();
+			// effect prefabs the game plays as particle systems (crypto glass and dock bursts, the ice break)
+			pem.cryptoGlassPanelEffect = B.N(pem.gameObject, "cryptoGlassPanelEffect", typeof(ParticleSystem));
+			pem.cryptoHUDEffect = B.N(pem.gameObject, "cryptoHUDEffect", typeof(ParticleSystem), typeof(MeshRenderer));
+			pem.iceBreakEffect = B.N(pem.gameObject, "iceBreakEffect", typeof(ParticleSystem));
 			Tutorials(B.N(nguiRoot, "Tutorial Animations"));
 
 			MapScreen(ngui);
@@ -262,6 +274,8 @@ namespace Host
 			Fill.Register(nm);
 			nm.playerPin = B.N(map, "PlayerPin", typeof(UITexture));
 			B.N(nm.playerPin, "Face", typeof(UITexture), typeof(FBPlayerFace));
+			nm.livesLabel = B.Label(map, "Lives", "");
+			nm.livesTimerLabel = B.Label(map, "Lives/Timer", "");
 			GameObject panel = B.N(map, "MapUIPanel");
 			ngui.MapUIPanel = panel;
 			GameObject grid = B.N(panel, "UIGrid", typeof(UIGrid));
@@ -286,6 +300,7 @@ namespace Host
 			GameTimer gt = hud.AddComponent<GameTimer>();
 			Fill.Register(gt);
 			HudCommander hc = hud.AddComponent<HudCommander>();
+			hud.AddComponent<HudIntroClip>();
 			GameObject scorePanel = B.P(hud, "TopLeftPanel/ScorePanel");
 			hc.score = B.Label(scorePanel, "Score", "0");
 			hc.scoreStringLabel = B.Label(scorePanel, "ScoreString", "");
@@ -309,8 +324,7 @@ namespace Host
 				hc.stars[i] = B.P<UITexture>(hud, "Stars/Star" + i);
 				hc.stars[i].type = UIBasicSprite.Type.Filled;
 			}
-			UIButton pause = Button(hud, "PauseButton");
-			pause.simpleClick = () => NGUIManager.instance.NGUILoadScreen("Screen - Pause");
+			UIButton pause = Button(hud, "PauseButton", hc, "pauseMenu");
 			hc.pauseUiTex = pause.GetComponent<UITexture>();
 			GameObject clock = B.N(hud, "ClockPanel", typeof(UIPanel));
 			hc.timeGraphicsContainer = B.N(clock, "Time");
@@ -318,7 +332,8 @@ namespace Host
 			hc.timeStringLabel = B.Label(hc.timeGraphicsContainer, "TimeString", "");
 			hc.turnsStringLabel = B.Label(hc.turnsGraphicsContainer, "TurnsString", "");
 			gt.slicedClock = B.P<UISprite>(hc.timeGraphicsContainer, "Clock");
-			gt.timerLabel = B.Label(hc.timeGraphicsContainer, "Timer", "");
+			// one label for the seconds or the moves (GameTimer writes either; SetClockCounter shows it apart from both)
+			gt.timerLabel = B.Label(clock, "Timer", "");
 			hc.cryptoHUDGameObject = B.N(hud, "CryptoHUD");
 			hc.cryptoHUDBackgroundGameObject = B.N(hud, "CryptoHUDBackground", typeof(UITexture));
 			CryptoModeDock dock = hc.cryptoHUDGameObject.AddComponent<CryptoModeDock>();
@@ -346,12 +361,13 @@ namespace Host
 			th.chargeReadyNotifiers = new ChargeReadyNotifier[4];
 			th.sparkleParticleSystems = new ParticleSystem[4];
 			th.slotParticles = new ParticleSystem[4];
-			GameObject podiums = B.N(hud, "Podiums");
+			// the podiums stand beside the HUD (team selection hires into them while the HUD is off), below the cube
+			GameObject podiums = B.N(nguiRoot, "Podiums");
 			for (int i = 0; i < 4; i++)
 			{
 				GameObject slot = B.N(podiums, "Slot " + i, typeof(UIPanel), typeof(BoxCollider));
 				slot.GetComponent<BoxCollider>().size = new Vector3(160, 160, 10);
-				slot.transform.localPosition = new Vector3(-300 + 200 * i, -300, 0);
+				slot.transform.localPosition = new Vector3(-270 + 180 * i, -470, 0);
 				B.N(slot, "Portrait", typeof(UITexture), typeof(PortraitRenderer));
 				B.N(slot, "PowerCircle", typeof(UITexture), typeof(AbilityPulsating)).GetComponent<UITexture>().type = UIBasicSprite.Type.Filled;
 				th.hireSlots[i] = slot;
@@ -423,7 +439,7 @@ namespace Host
 			GameObject igt = B.N(bubble, "InGameTutorial", typeof(UITexture), typeof(UITextureAnimator));
 			B.P(igt, "SideYeller/BG - Box/Body", typeof(UILabel));
 			InGameTutorial t = igt.AddComponent<InGameTutorial>();
-			t.OKButton = Button(igt, "OKButton", "BUTTON_OK");
+			t.OKButton = ok; // the bubble's one OK: it closes the bubble and stops the panel's loop
 			GameObject mini = Screen("MiniMessage", typeof(UIAnchor));
 			mini.AddComponent<MiniMessage>().label = B.Label(mini, "Label", "");
 			Screen("Crypto Glass Layer");

@@ -88,7 +88,7 @@ namespace Host
 
 			GameObject gate = Screen("Screen - Friendgate");
 			RequestHelpScreen rhs = gate.AddComponent<RequestHelpScreen>();
-			Button(gate, "Request", ngui, "requestUnlockLevel", "BUTTON_REQUEST");
+			Button(gate, "Request", ngui, "requestUnlockLevel", "BUTTON_REQUEST_HELP");
 			Button(gate, "BuyAll", rhs, "PurchaseAllFriendSlots");
 			Button(gate, "Close", ngui, "closeScreen");
 
@@ -105,6 +105,7 @@ namespace Host
 			Button(inbox, "CheckAll", mm, "checkAll");
 			Button(inbox, "Accept", mm, "processCheckedMarks");
 			Button(inbox, "SendLives", ngui, "shareLivesWithFriends");
+			Button(inbox, "AskLives", mm, "requestHelpFromFriends", "BUTTON_ASKFRIENDS");
 			Button(inbox, "Close", ngui, "closeScreen");
 
 			GameObject like = Screen("Screen - LikeRateUs", typeof(UITexture));
@@ -168,6 +169,12 @@ namespace Host
 			Button(set, "Language", svc, "ToggleLanguageButton");
 			Button(set, "GameCenter", svc, "LoginToGamecenter");
 			svc.buttonLabel = Label(Button(set, "Done", svc, "OnDoneButton"));
+			// the video controls (EveryplayUIContainer): record/watch toggle and share
+			EveryplayUIContainer evc = B.N(set, "Video").AddComponent<EveryplayUIContainer>();
+			UIButton play = Button(evc.gameObject, "Play", evc, "OnEveryplayPlayClick", "EVERYPLAY_WATCH");
+			evc.playIconUI = play.GetComponent<UITexture>();
+			evc.labelController = play.transform.Find("Label").GetComponent<LocalizedUILabel>();
+			Button(evc.gameObject, "Share", evc, "OnEveryplayOpenClick");
 
 			GameObject shop = Screen("Screen - Shop");
 			StoreView sv = shop.AddComponent<StoreView>();
@@ -193,11 +200,18 @@ namespace Host
 			slv.chipCoinContainer = ScoreBox(win, "ChipCoins", false);
 			slv.secondGoalContainer = ScoreBox(win, "SecondGoal", true);
 			slv.friendScorePrefab = FriendRow();
+			slv.stars = new UITexture[3];
+			for (int i = 0; i < 3; i++)
+			{
+				slv.stars[i] = B.P<UITexture>(win, "Stars/Star" + i);
+				slv.stars[i].type = UIBasicSprite.Type.Filled;
+			}
 			slv.uiGrid = ScrollGrid(win, "Leaderboard");
 			slv.everyplayIconButton = Button(win, "Everyplay/Button");
 			slv.everyplayIconObject = slv.everyplayIconButton.GetComponent<UITexture>();
 			slv.nextButtonLabel = Label(Button(win, "Next", slv, "NextButtonHandler"));
 			slv.shareButtonlabel = Label(Button(win, "Share", ngui, "OpenEveryplayShare"));
+			Button(win, "Watch", ngui, "OpenEveryplay");
 			Button(win, "Close", slv, "CancelButtonHandler");
 
 			GameObject fail = Screen("Screen - Level fail");
@@ -211,13 +225,15 @@ namespace Host
 			sd.everyplayIconObject = sd.everyplayIconButton.GetComponent<UITexture>();
 			sd.retryButtonlabel = Label(Button(fail, "Retry", ngui, "retryLevel"));
 			sd.toCoreButtonLabel = Label(Button(fail, "Core", sd, "GoToCore"));
+			Button(fail, "Watch", ngui, "OpenEveryplay");
 			Button(fail, "Close", sd, "CancelButtonHandler");
 
 			GameObject ool = Screen("Screen - Out of lives");
 			OutOfLivesView oolv = ool.AddComponent<OutOfLivesView>();
+			oolv.mapTimerMeter = ((NGUImap)Fill.Known[typeof(NGUImap)]).livesTimerLabel;
 			Button(ool, "WatchVideo", oolv, "watchVideoForLife");
-			Button(ool, "BuyLives", oolv, "PurchaseLives");
-			oolv.button2UILabel = Label(Button(ool, "BuyLivesIAP", oolv, "PurchaseLivesIAP"));
+			oolv.button2UILabel = Label(Button(ool, "BuyLives", oolv, "PurchaseLives"));
+			Button(ool, "BuyLivesIAP", oolv, "PurchaseLivesIAP");
 			oolv.button1UILabel = Label(Button(ool, "AskFriends", ngui, "requestLivesFromFriends"));
 			Button(ool, "Close", ngui, "closeScreen");
 
@@ -295,15 +311,16 @@ namespace Host
 		static void TeamSelection()
 		{
 			GameObject ts = Screen("Screen - Team Selection");
-			TeamSelectSetup tss = ts.AddComponent<TeamSelectSetup>();
+			// the reels (and their supercharge buttons) reload on enable before the setup marks the result kept
+			GameObject sm = B.N(ts, "SlotMachine");
+			TeamSelectSetup tss = B.N(ts, "Setup").AddComponent<TeamSelectSetup>();
 			tss.timerContainer = B.N(ts, "Timer");
 			tss.turnsContainer = B.N(ts, "Turns");
-			B.N(tss.timerContainer, "TimeLabel", typeof(UILabel));
-			B.N(tss.turnsContainer, "TimeLabel", typeof(UILabel));
+			B.LocLabel(tss.timerContainer, "TimeLabel", "HUD_TIME");
+			B.LocLabel(tss.turnsContainer, "TimeLabel", "HUD_MOVES");
 			UIButton play = Button(ts, "StartButton", tss, "SpinAll");
 			tss.spinLabel = B.Label(play.gameObject, "Label", "");
 			Button(ts, "Close", tss, "CloseView");
-			GameObject sm = B.N(ts, "SlotMachine");
 			string[] classes = { "alp", "prim", "clock", "bin" };
 			tss.superchargeButtons = new UIButton[3];
 			tss.enabledAfterSpin = new GameObject[4];

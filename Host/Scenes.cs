@@ -137,6 +137,12 @@ namespace Host
 		{
 			Camera cam = MainCamera(null, new Vector3(0, 0, -10));
 			cam.gameObject.AddComponent<MapCamera>();
+			// the rotate-cube and scroll-list sound tests (a test scene's in the original; J20)
+			AudioSource scroll = cam.gameObject.AddComponent<AudioSource>();
+			scroll.playOnAwake = false;
+			scroll.clip = Clip("ccb_ui_ScrollList");
+			cam.gameObject.AddComponent<AudioTestScrollList>();
+			cam.gameObject.AddComponent<AudioTestRotateCube>();
 			Activate(cam.gameObject);
 		}
 
@@ -153,6 +159,7 @@ namespace Host
 			console.textLines = new TextMesh[12];
 			for (int i = 0; i < console.textLines.Length; i++)
 				console.textLines[i] = B.N(con, "Line " + i, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>();
+			con.AddComponent<ConsoleFeed>();
 			rot.AddComponent<Rotator>();
 			rot.AddComponent<CubeShake>();
 
@@ -224,5 +231,15 @@ namespace Host
 				return go;
 			});
 		}
+	}
+
+	// Hands each log line to the debug console beside it (the game's Console.Log has no caller in src).
+	class ConsoleFeed : MonoBehaviour
+	{
+		int thread;
+		void Start() { thread = Environment.CurrentManagedThreadId; EngineHost.Logged += Feed; }
+		void OnDestroy() { EngineHost.Logged -= Feed; }
+		// only the game thread's lines (the chat client's reader thread logs too)
+		void Feed(string line) { if (Environment.CurrentManagedThreadId == thread) GetComponent<global::Console>().Log(line); }
 	}
 }

@@ -138,8 +138,8 @@ public class CharInspectorScreen : MonoBehaviour, ILocalizable {
 				System.Action onBoughtAction = delegate {
 					TalbeniaManager.sharedManager().startTalbeniaResearch(charToFocus);
 				};
-				// Research starts only through the callback run after the coins are removed.
-				Statistics.globalStats.RemoveCoins(charToFocus.regularResearchCoinCost, resultAction: onBoughtAction);
+				// Research starts once the coins are removed, or after netrinos pay for the missing coins.
+				if (Statistics.globalStats.RemoveCoins(charToFocus.regularResearchCoinCost, resultAction: onBoughtAction)) onBoughtAction();
 				NGUIManager.instance.closeScreen();
 			};
 			NGUIManager.instance.popup("Would you like to spend " + charToFocus.regularResearchCoinCost + " Chipcoins on upgrading " + charToFocus.Name + "?", "Character upgrades", currencyIcons[0], confirmation);

@@ -210,9 +210,8 @@ public class GameStateManager : MonoBehaviour
 
         // Pausing only changes PLAY or COUNTDOWN; other states stay as they are, yet Rotator and
         // particles are paused regardless.
-        cachedState = state;
-        if (state == GameState.PAUSE)
-            cachedState = GameState.PLAY;
+        if (state != GameState.PAUSE)
+            cachedState = state;
         if (state == GameState.PLAY || state == GameState.COUNTDOWN)
             state = GameState.PAUSE;
     }

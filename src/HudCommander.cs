@@ -575,6 +575,7 @@ public class HudCommander : MonoBehaviour, ILocalizable {
 
     public void pauseMenu()
     {
+        GameStateManager.Pause();
         NGUIManager.instance.loadScreen("Screen - Pause");
     }
 }

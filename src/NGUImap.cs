@@ -18,6 +18,9 @@ public class NGUImap : MonoBehaviour
 	public GameObject playerPin;
 	public UIButton dailyRewardButton;
 	public UILabel dailyRewardLabel;
+	// The lives meter: the lives held and the countdown to the next one.
+	public UILabel livesLabel;
+	public UILabel livesTimerLabel;
 	// One container per world (path); missing ones are created under this object.
 	public List<GameObject> nodesContainers = new List<GameObject>();
 	public float pinMoveTime = 1f;
@@ -52,6 +55,9 @@ public class NGUImap : MonoBehaviour
 		}
 		int seconds = Mathf.CeilToInt(dailyRewardCountdown);
 		dailyRewardLabel.text = seconds > 0 ? string.Format("{0:00}:{1:00}:{2:00}", seconds / 3600, seconds / 60 % 60, seconds % 60) : string.Empty;
+		// countDownText also credits the lives whose recharge time has passed.
+		livesTimerLabel.text = LivesManager.countDownText();
+		livesLabel.text = LivesManager.playerLives().ToString();
 	}
 
 	public static void togglePath(bool show)
@@ -187,11 +193,6 @@ public class NGUImap : MonoBehaviour
 			return;
 		}
 
-		if (Statistics.globalStats.GetLives() <= 0)
-		{
-			MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.OutOfLives, "Screen - Out of lives");
-			return;
-		}
 		MapManager.moveToMapNode(node.orderKey, true);
 	}
 

@@ -211,6 +211,7 @@ public class Rotator : Touchable {
 			transform.rotation = Quaternion.Euler(snapTarget);
 			cam.orthographic = true;
 			snapping = false;
+			CheckTutorials();
 		}
 	}
 

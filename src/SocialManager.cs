@@ -427,7 +427,7 @@ public class SocialManager : MonoBehaviour
 
     /// <summary>
     /// Sends the score and current balances to the server and keeps the best score per level
-    /// locally under "levelscore:&lt;node&gt;:points".
+    /// locally under the level's node key (MapNode.nodeKey).
     /// </summary>
     public IEnumerator pushScore(int score, string levelnode)
     {
@@ -445,14 +445,9 @@ public class SocialManager : MonoBehaviour
             GA.API.Design.NewEvent("score:" + levelnode + ":" + score);
         WWW urlFetch = new WWW("https://server.example/pushscores", form);
 
-        string scoreKey = LevelManager.activeLevel.nodeKey();
-        // A missing key reads as 0, so any positive first score is stored.
-        int oldScore = UnityEngine.PlayerPrefs.GetInt(scoreKey);
-        if (oldScore < score)
-        {
-            UnityEngine.PlayerPrefs.SetInt(scoreKey, score);
-            UnityEngine.PlayerPrefs.Save();
-        }
+        // The best score is kept under the level's node key; a node without one (a gate) keeps none.
+        LevelManager.activeLevel.setScore(score);
+        UnityEngine.PlayerPrefs.Save();
 
         if (FB.IsLoggedIn)
         {

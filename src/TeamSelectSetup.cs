@@ -179,7 +179,7 @@ public class TeamSelectSetup : MonoBehaviour, ILocalizable
         hasSpinned = false;
 
 		if(hireSlotPos == null){
-			hireSlotPos = new Vector3[4];
+			hireSlotPos = new Vector3[3];
 			for(int i = 0; i < hireSlotPos.Length; i++)
 			{
 				if(i >= 3){

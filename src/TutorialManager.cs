@@ -49,6 +49,8 @@ public class TutorialManager : MonoBehaviour {
 
 		// Initialize the dictionary that keeps track of played tutorials.
 		tutorials = new Dictionary<string, Tutorial>();
+		// A key saved as played gets no entry, and HasPlayed counts a missing key as played.
+		if(PlayerPrefs.GetInt("Swipe") == 0) tutorials.Add("Swipe", new Tutorial(new string[] {"TUTORIAL_SWIPE"}));
 		StartCoroutine(BuildTutorials());
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's audio (UnityEngine): AudioSource keeps its state (clip, volume, pitch, loop,
-// playing, time) and plays nothing; each Play* raises EngineHost.SoundPlayed. A non-looping source stops once
-// its clip's length has passed (placeholder clips have length 0).
+// playing, time) and plays nothing; each Play* raises EngineHost.SoundPlayed, the code's Stop of a playing source
+// SoundStopped. A non-looping source stops once its clip's length has passed (placeholder clips have length 0).
 using System;
 using System.Collections.Generic;
 
@@ -57,7 +57,8 @@ namespace UnityEngine
 		public void PlayScheduled(double dspTime) => Begin((float)(dspTime - AudioSettings.dspTime));
 		public void PlayOneShot(AudioClip oneShot) => EngineHost.RaiseSound(this, oneShot);
 		public void PlayOneShot(AudioClip oneShot, float volumeScale) => EngineHost.RaiseSound(this, oneShot);
-		public void Stop() { isPlay = false; paused = false; t = 0; playing.Remove(this); }
+		public void Stop() { if (isPlay) EngineHost.RaiseStop(this); End(); }
+		void End() { isPlay = false; paused = false; t = 0; playing.Remove(this); }
 		public void Pause() { if (isPlay) paused = true; }
 		public void UnPause() => paused = false;
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
@@ -82,7 +83,7 @@ namespace UnityEngine
 				if (s.t >= len)
 				{
 					if (s.loop && len > 0) s.t %= len;
-					else if (!s.loop) s.Stop();
+					else if (!s.loop) s.End();
 				}
 			}
 		}

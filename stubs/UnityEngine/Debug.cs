@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Debug (UnityEngine): log lines to standard output, one line per call
-// (warnings prefixed "WARNING: ", errors "ERROR: "); drawing helpers do nothing.
+// (warnings prefixed "WARNING: ", errors "ERROR: "), each also raised as EngineHost.Logged; drawing helpers do nothing.
 using System;
 
 namespace UnityEngine
@@ -9,7 +9,9 @@ namespace UnityEngine
 		static readonly object sync = new object();
 		static void Write(string prefix, object message)
 		{
-			lock (sync) Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+			string line = prefix + (message == null ? "Null" : message.ToString());
+			lock (sync) Console.Out.WriteLine(line);
+			EngineHost.RaiseLog(line);
 		}
 		public static void Log(object message) => Write("", message);
 		public static void Log(object message, Object context) => Write("", message);

@@ -1,8 +1,8 @@
 // Not a Unity API: the face this engine stand-in shows to the host program, which plays the part of Unity's
 // player. The host registers scene builders and prefab builders, loads the first scene, feeds input (touches,
-// keys) and runs frames; it can list the live objects and hear of scene loads and played sounds.
+// keys) and runs frames; it can list the live objects and hear of scene loads, played and stopped sounds and log lines.
 // Frame order: input; WWW requests started in earlier frames are let finish; Start (behaviours not yet
-// started); FixedUpdate + physics; Update; coroutines; Invokes; LateUpdate; end-of-frame coroutines; queued
+// started); FixedUpdate + physics; Update; coroutines; Invokes; LateUpdate; OnGUI; end-of-frame coroutines; queued
 // destroys; a pending level load; time advances.
 // While a scene builder runs, Awake/OnEnable wait until it returns (then run in creation order); prefab
 // builders run in asset mode (their objects are not live and get no messages; Instantiate makes live copies).
@@ -20,11 +20,17 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
 		static readonly List<Action> later = new List<Action>();
 		static (string name, bool additive)? pendingLoad;
+		// objects alive when a level load was asked for: only these go with the old level; as in Unity, objects
+		// made later in that frame (after the LoadLevel call) are kept in the new level
+		static HashSet<GameObject> beforeLoad;
 		static float fixedAccum;
 
 		public static float FrameTime = 1f / 30f;
 		public static event Action<string> SceneLoaded;
 		public static event Action<AudioSource, AudioClip> SoundPlayed;
+		// a playing source stopped by the code; each Debug.Log line (as a scene's log viewer would get it)
+		public static event Action<AudioSource> SoundStopped;
+		public static event Action<string> Logged;
 
 		public static void RegisterScene(string name, Action build)
 		{
@@ -84,6 +90,7 @@ namespace UnityEngine
 			Engine.ResumeRoutines(false);
 			Engine.RunInvokes();
 			foreach (MonoBehaviour b in Behaviours()) if (b.live && b.started) Engine.Send(b, "LateUpdate");
+			foreach (MonoBehaviour b in Behaviours()) if (b.live && b.started) Engine.Send(b, "OnGUI");
 			AudioSource.Tick(Time.unscaledDeltaTime);
 			Engine.ResumeRoutines(true);
 			Engine.RunDestroyQueue();
@@ -120,6 +127,8 @@ namespace UnityEngine
 		// ---- engine-internal services ----
 		internal static void Later(Action a) => later.Add(a);
 		internal static void RaiseSound(AudioSource s, AudioClip c) => SoundPlayed?.Invoke(s, c);
+		internal static void RaiseStop(AudioSource s) => SoundStopped?.Invoke(s);
+		internal static void RaiseLog(string line) => Logged?.Invoke(line);
 		internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
 		internal static string SceneName(int index) => index >= 0 && index < scenes.Count ? scenes[index].name : null;
 		internal static void RequestLoad(string name, bool additive)
@@ -130,6 +139,7 @@ namespace UnityEngine
 				return;
 			}
 			pendingLoad = (name, additive);
+			if (beforeLoad == null) beforeLoad = new HashSet<GameObject>(Engine.objects);
 		}
 
 		static void DoLoad(string name, bool additive)
@@ -138,7 +148,8 @@ namespace UnityEngine
 			if (index < 0) { Debug.LogError("Level '" + name + "' couldn't be loaded: no such scene."); return; }
 			if (!additive)
 				foreach (GameObject g in Engine.objects.ToArray())
-					if (Object.Alive(g) && g.transform.parentT == null && !g.dontDestroy) Engine.DestroyNow(g);
+					if (Object.Alive(g) && g.transform.parentT == null && !g.dontDestroy && (beforeLoad == null || beforeLoad.Contains(g))) Engine.DestroyNow(g);
+			beforeLoad = null;
 			Application.loadedLevelName = name;
 			Application.loadedLevel = index;
 			Time.levelStart = Time.time;

@@ -279,7 +279,8 @@ namespace UnityEngine
 		public GUIContent(Texture image) { this.image = image; }
 	}
 
-	// immediate-mode GUI: never drawn here, so controls are never pressed
+	// immediate-mode GUI: never drawn; a button is pressed when the mouse button (finger 0) is released over its
+	// rectangle (GUI coordinates: pixels from the top left)
 	public static class GUI
 	{
 		public static Color color { get; set; } = Color.white;
@@ -293,9 +294,10 @@ namespace UnityEngine
 		public static void Box(Rect position, Texture image) { }
 		public static void Box(Rect position, string text, GUIStyle style) { }
 		public static void Box(Rect position, Texture image, GUIStyle style) { }
-		public static bool Button(Rect position, string text) => false;
-		public static bool Button(Rect position, string text, GUIStyle style) => false;
-		public static bool Button(Rect position, Texture image) => false;
+		public static bool Button(Rect position, string text) => Pressed(position);
+		public static bool Button(Rect position, string text, GUIStyle style) => Pressed(position);
+		public static bool Button(Rect position, Texture image) => Pressed(position);
+		static bool Pressed(Rect r) => Input.GetMouseButtonUp(0) && r.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
 		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, string text, GUIStyle style) { }
 		public static void Label(Rect position, Texture image) { }

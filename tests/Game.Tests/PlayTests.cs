@@ -1,0 +1,186 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// J4: playing a level; J5: its end (win, more time, fail).
+	public class PlayTests
+	{
+		const string Title = "wait 8\ntap TitleCube\nwait 6\n";
+		// level 1's tutorial asks for a tap anywhere before the goal banner and the countdown
+		const string Level1 = Title + "tap 320 100\n";
+		// level 2 from the map: the pre-level screen, team selection, its tutorial tap, then idle long enough for the hint
+		const string Level2 = Title + "click World 0/1\nwait 3\nclick Play\nwait 5\nclick StartButton\nwait 8\ntap 320 100\nwait 8\nscreen\n";
+
+		// The output of each `screen` command, in order.
+		static string[] Screens(string output)
+		{
+			return output.Split("\n> ").Where(p => p.StartsWith("screen")).ToArray();
+		}
+
+		static int Number(string screen, string pattern)
+		{
+			Match m = Regex.Match(screen, pattern);
+			Assert.True(m.Success, "no '" + pattern + "' in:\n" + screen);
+			return int.Parse(m.Groups[1].Value);
+		}
+
+		[Fact]
+		public void LevelCountsDownScoresTapsHintsPausesAndTurns()
+		{
+			var run = new HostRun();
+			string countdown = string.Concat(Enumerable.Repeat("wait 0.4\nscreen\n", 12));
+			string[] s = Screens(run.Run(Level1 + "screen\n" + countdown + "tap 62 826\nwait 1\nscreen\nwait 2.5\nscreen\n"
+				+ "click PauseButton\nwait 5\nscreen\nclick Resume\nwait 0.5\nscreen\ntap 320 568\nwait 0.5\nscreen\nwait 20"));
+			Assert.Contains("[cube] 27 blocks", s[0]);
+			Assert.Equal(9, Regex.Matches(s[0], @"\[block\]").Count);
+			// the countdown (READY, then GO) after the goal banner, with the HUD's score and time
+			int ready = Array.FindIndex(s, 1, x => x.Contains("Flash 0: READY"));
+			Assert.True(ready > 0, string.Join("", s.Take(13)));
+			Assert.Contains("ScorePanel/Score: 0", s[ready]);
+			Assert.Contains("Timer: 60", s[ready]);
+			int go = Array.FindIndex(s, ready, x => x.Contains("Flash 0: GO!"));
+			Assert.InRange(go, ready + 1, 12);
+			Assert.DoesNotContain("(hint)", s[go]);
+			s = s.Skip(13).ToArray();
+			// a lone block scores nothing; three idle seconds later the linked blocks glow
+			Assert.Contains("[state] score 0,", s[0]);
+			Assert.DoesNotContain("(hint)", s[0]);
+			Assert.Contains("(hint)", s[1]);
+			int before = Number(s[1], @"Timer: (\d+)");
+			Assert.Contains("active: Screen - Pause", s[2]);
+			int paused = Number(s[2], @"Timer: (\d+)");
+			Assert.Contains("active: (none)", s[3]);
+			int resumed = Number(s[3], @"Timer: (\d+)");
+			Assert.InRange(before - paused, 0, 1);
+			Assert.InRange(paused - resumed, 0, 1);
+			// the tutorial's line of three: GameEventManager's points for 3
+			Assert.Contains("ScorePanel/Score: 300", s[4]);
+
+			// level 2 from the map: a look at the idle hint finds a linked block; the same run again taps it and turns the cube
+			string prefs = run.Prefs();
+			string look = Screens(run.Run(Level2)).Last();
+			Match linked = Regex.Match(look, @"\[block\] \w+ at (\d+ \d+) \(hint\)");
+			Assert.True(linked.Success, look);
+			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], prefs);
+			s = Screens(run.Run(Level2 + "tap " + linked.Groups[1].Value + "\nwait 4\nscreen\nswipe 100 500 540 500 1\nwait 1\nscreen"));
+			Assert.Contains("[blocks] side 0:", s[0]);
+			Assert.True(Number(s[1], @"\[state\] score (\d+),") >= 300, s[1]);
+			Assert.Equal(9, Regex.Matches(s[1], @"\[block\]").Count);
+			Assert.DoesNotContain("[blocks] side 0:", s[2]);
+		}
+
+		[Fact]
+		public void TimeRunsOutMoreTimeIsBoughtTheLevelIsWonAndThenLost()
+		{
+			var run = new HostRun();
+			string o = run.Run(Level1 + "wait 70\nscreen\nclick BuyMoreTime\nwait 1\nclick OK Button\nwait 2\nscreen\ntap 320 568\nwait 20\nscreen\nprefs");
+			string[] s = Screens(o);
+			Assert.Contains("active: Screen - AboutToLoose", s[0]);
+			int price = Number(s[0], @"Get more time for (\d+) netrinos");
+			int netrinos = Number(s[0], @"netrinos (\d+), lives");
+			Assert.Contains("active: (none)", s[1]);
+			Assert.Equal(netrinos - price, Number(s[1], @"netrinos (\d+), lives"));
+			Assert.InRange(Number(s[1], @"Timer: (\d+)"), 1, 15);
+			// the goal reached: the outro, leftover seconds paid as coins, three stars saved and the next level open
+			Assert.Contains("[sound] ccb_ingame_WonIngame", o);
+			Assert.Contains("active: Screen - Map, Screen - Level success", s[2]);
+			int coins = Number(s[2], @"\[state\] score \d+, coins (\d+)");
+			Assert.InRange(coins, 1, 15);
+			Assert.Contains("Level success/ChipCoins/Scoreline: " + coins, s[2]);
+			Assert.Contains("Level success/Stars/Star2: 100%", s[2]);
+			Assert.Contains("World 0/1/State: open", s[2]);
+			int score = Number(s[2], @"\[state\] score (\d+),");
+			Assert.Contains("[prefs] levelscore_0 = 3", o);
+			Assert.Contains("[prefs] levelscore:1:points = " + score, o);
+
+			// played again from the map and quit when time runs out: the fail screen and one life fewer
+			o = run.Run(Title + "click World 0/0\nwait 6\ntap 320 100\nwait 70\nscreen\nclick Quit\nwait 1\nclick OK Button\nwait 3\nscreen\nprefs");
+			s = Screens(o);
+			Assert.Contains("active: Screen - AboutToLoose", s[0]);
+			Assert.Contains("active: Screen - Map, Screen - Level fail", s[1]);
+			Assert.Contains("lives 4", s[1]);
+			Assert.Contains("[prefs] lives = 4", o);
+		}
+
+		// A root with what scoring reaches: the logic, the character handler with no team, the score flash.
+		static void Scoring()
+		{
+			GameObject root = new GameObject("PlayTests");
+			NGUIManager.instance = root.AddComponent<NGUIManager>();
+			new GameObject("ScoreFlash").AddComponent<ScoreFlash>().transform.parent = root.transform;
+			GameObject off = new GameObject("off");
+			off.SetActive(false);
+			TalbeniaHandler.mainHandler = off.AddComponent<TalbeniaHandler>();
+			TalbeniaHandler.talbeniaSlotHired = new Talbenia[4];
+			Logic.mainLogic = off.AddComponent<Logic>();
+			Logic.mainLogic.talbeniaHandler = TalbeniaHandler.mainHandler;
+			Logic.mainLogic.holder = new CubeHolder();
+			// long after the last match, so no quick-clear bonus is added
+			typeof(Logic).GetField("scoreTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Logic.mainLogic, 10f);
+			CubeManager.currentCubes = null;
+		}
+
+		[Theory]
+		[InlineData(eGameEvent.blockpop, 0, 0)]
+		[InlineData(eGameEvent.blockpop, 1, 100)]
+		[InlineData(eGameEvent.blockpop, 3, 300)]
+		[InlineData(eGameEvent.blockpop, 4, 160)]
+		[InlineData(eGameEvent.blockpop, 5, 1000)]
+		[InlineData(eGameEvent.blockpop, 6, 1800)]
+		[InlineData(eGameEvent.blockpop, 7, 2800)]
+		[InlineData(eGameEvent.blockpop, 8, 4000)]
+		[InlineData(eGameEvent.blockpop, 9, 5400)]
+		[InlineData(eGameEvent.combination, 3, 300)]
+		public void PopScoresThePointsForItsBlockCount(eGameEvent evt, int count, int points)
+		{
+			Scoring();
+			new GameObject("events").AddComponent<GameEventManager>().triggerOccured(evt, count, 2);
+			Assert.Equal(points, Logic.mainLogic.score);
+		}
+
+		// Won only with the level goal done and the score at or over the goal; anything else offers more time.
+		[Theory]
+		[InlineData(true, 300, true)]
+		[InlineData(true, 299, false)]
+		[InlineData(false, 5000, false)]
+		public void LevelIsWonOnlyWithGoalDoneAndScoreReached(bool goalDone, int score, bool won)
+		{
+			GameObject off = new GameObject("off");
+			off.SetActive(false);
+			Logic.mainLogic = off.AddComponent<Logic>();
+			Logic.mainLogic.score = score;
+			MenuManager.mainMenuManager = off.AddComponent<MenuManager>();
+			MenuManager.mainMenuManager.menuState = (int)MenuManager.States.Game;
+			NGUIManager.instance = null;
+			LevelManager.activeLevel = new MapNode { completionScoreGoal = 300 };
+			HudCommander.currentLevelGoalCompleted = goalDone;
+			AboutToLooseView.levelFailCount = -1;
+			GameTimer timer = off.AddComponent<GameTimer>();
+
+			timer.CheckWinningCondition();
+
+			Assert.Equal(won, timer.IsInvoking("FinishLevel"));
+			Assert.Equal(won ? MenuManager.States.Game : MenuManager.States.Pause, (MenuManager.States)MenuManager.mainMenuManager.menuState);
+			Assert.Equal(won ? -1 : 0, AboutToLooseView.levelFailCount);
+			timer.CancelInvoke();
+		}
+
+		// A banner pausing a countdown (it pauses every frame) hands the countdown back, so READY and GO still show.
+		[Theory]
+		[InlineData(GameState.COUNTDOWN, 2, GameState.COUNTDOWN)]
+		[InlineData(GameState.PLAY, 2, GameState.PLAY)]
+		[InlineData(GameState.END, 1, GameState.END)]
+		public void UnpauseReturnsToTheStateBeforeThePauses(GameState from, int pauses, GameState back)
+		{
+			GameStateManager.state = from;
+			for (int i = 0; i < pauses; i++) GameStateManager.Pause();
+			GameStateManager.Unpause();
+			Assert.Equal(back, GameStateManager.state);
+		}
+	}
+}
