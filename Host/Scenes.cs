@@ -159,7 +159,6 @@ namespace Host
 			console.textLines = new TextMesh[12];
 			for (int i = 0; i < console.textLines.Length; i++)
 				console.textLines[i] = B.N(con, "Line " + i, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>();
-			con.AddComponent<ConsoleFeed>();
 			rot.AddComponent<Rotator>();
 			rot.AddComponent<CubeShake>();
 
@@ -231,15 +230,5 @@ namespace Host
 				return go;
 			});
 		}
-	}
-
-	// Hands each log line to the debug console beside it (the game's Console.Log has no caller in src).
-	class ConsoleFeed : MonoBehaviour
-	{
-		int thread;
-		void Start() { thread = Environment.CurrentManagedThreadId; EngineHost.Logged += Feed; }
-		void OnDestroy() { EngineHost.Logged -= Feed; }
-		// only the game thread's lines (the chat client's reader thread logs too)
-		void Feed(string line) { if (Environment.CurrentManagedThreadId == thread) GetComponent<global::Console>().Log(line); }
 	}
 }

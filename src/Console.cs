@@ -23,6 +23,7 @@ public class Console : MonoBehaviour {
 		
 		bufferUpdated = true;
 		showTimer = ShowTime;
+		Application.RegisterLogCallback((text, stackTrace, type) => Log(text));
 	}
 	
 	public void Log( string text ) {

@@ -18,8 +18,19 @@ namespace UnityEngine
 	}
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
 	public static class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		static LogCallback logCallback;
+		static int logThread;
+		// As in Unity, the callback gets the main thread's log lines only.
+		public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; logThread = Environment.CurrentManagedThreadId; }
+		internal static void HandleLog(string line, LogType type)
+		{
+			if (logCallback != null && Environment.CurrentManagedThreadId == logThread) logCallback(line, string.Empty, type);
+		}
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int loadedLevel { get; internal set; } = -1;
 		public static bool isLoadingLevel => false;

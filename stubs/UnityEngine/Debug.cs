@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Debug (UnityEngine): log lines to standard output, one line per call
-// (warnings prefixed "WARNING: ", errors "ERROR: "), each also raised as EngineHost.Logged; drawing helpers do nothing.
+// (warnings prefixed "WARNING: ", errors "ERROR: "), each also handed to Application's log callback; drawing helpers do nothing.
 using System;
 
 namespace UnityEngine
@@ -11,7 +11,7 @@ namespace UnityEngine
 		{
 			string line = prefix + (message == null ? "Null" : message.ToString());
 			lock (sync) Console.Out.WriteLine(line);
-			EngineHost.RaiseLog(line);
+			Application.HandleLog(line, prefix == "" ? LogType.Log : prefix == "ERROR: " ? LogType.Error : LogType.Warning);
 		}
 		public static void Log(object message) => Write("", message);
 		public static void Log(object message, Object context) => Write("", message);

@@ -28,9 +28,8 @@ namespace UnityEngine
 		public static float FrameTime = 1f / 30f;
 		public static event Action<string> SceneLoaded;
 		public static event Action<AudioSource, AudioClip> SoundPlayed;
-		// a playing source stopped by the code; each Debug.Log line (as a scene's log viewer would get it)
+		// a playing source stopped by the code
 		public static event Action<AudioSource> SoundStopped;
-		public static event Action<string> Logged;
 
 		public static void RegisterScene(string name, Action build)
 		{
@@ -128,7 +127,6 @@ namespace UnityEngine
 		internal static void Later(Action a) => later.Add(a);
 		internal static void RaiseSound(AudioSource s, AudioClip c) => SoundPlayed?.Invoke(s, c);
 		internal static void RaiseStop(AudioSource s) => SoundStopped?.Invoke(s);
-		internal static void RaiseLog(string line) => Logged?.Invoke(line);
 		internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
 		internal static string SceneName(int index) => index >= 0 && index < scenes.Count ? scenes[index].name : null;
 		internal static void RequestLoad(string name, bool additive)

@@ -177,6 +177,7 @@ namespace Game.Tests
 		[InlineData(GameState.END, 1, GameState.END)]
 		public void UnpauseReturnsToTheStateBeforeThePauses(GameState from, int pauses, GameState back)
 		{
+			typeof(Rotator).GetField("sRotator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			GameStateManager.state = from;
 			for (int i = 0; i < pauses; i++) GameStateManager.Pause();
 			GameStateManager.Unpause();
