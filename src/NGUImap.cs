@@ -29,6 +29,8 @@ public class NGUImap : MonoBehaviour
 	public int furthestPlayerProgress;
 
 	private int pinNode = -1;
+	// The character of a won character level, handed over once the map is the screen shown.
+	private string characterToUnlock;
 
 	void Start()
 	{
@@ -48,6 +50,13 @@ public class NGUImap : MonoBehaviour
 		if (redrawMapArmed && MapManager.MapNodes != null)
 		{
 			popuplateMap();
+		}
+		if (characterToUnlock != null && PreloadScene.isReady && MenuManager.mainMenuManager.menuState == (int)MenuManager.States.WorldMap)
+		{
+			TalbeniaManager.sharedTalbeniaManager.unlockTalbenia(characterToUnlock);
+			characterToUnlock = null;
+			UnlockCharacterScreen.updateMapAfter = true;
+			MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.NewCharacter, "Screen - Character unlocked");
 		}
 		if (dailyRewardCountdown > 0f)
 		{
@@ -129,6 +138,10 @@ public class NGUImap : MonoBehaviour
 			view.transform.localPosition = new Vector3(node.mapPos.x, node.mapPos.y, 0);
 			node.nguiNode = view.gameObject;
 			showNode(view, node);
+			if (node.levelMode == LevelModes.FreeChar && node.hasScore() && !PlayerPrefs.HasKey("qooblevel_" + node.unlocksOnCompletion))
+			{
+				characterToUnlock = node.unlocksOnCompletion;
+			}
 
 			paths[paths.Count - 1].Add(view.transform.localPosition);
 			pathEnds[pathEnds.Count - 1] = i;

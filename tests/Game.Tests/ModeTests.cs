@@ -11,11 +11,12 @@ namespace Game.Tests
 	public class ModeTests
 	{
 		// A returning player who has scored every level up to the last, opened the friend gate and hired the first team
-		// (level 1's), so any node can be entered and team selection has characters to offer.
+		// (level 1's), so any node can be entered and team selection has characters to offer; the character level's
+		// character was handed over (and is still locked).
 		static HostRun Progressed()
 		{
 			var run = new HostRun();
-			var prefs = new StringBuilder("int\tLives\t5\nint\tlives\t5\nint\tGo To Map\t1\nint\tgatekey_1_3\t1\n");
+			var prefs = new StringBuilder("int\tLives\t5\nint\tlives\t5\nint\tGo To Map\t1\nint\tgatekey_1_3\t1\nint\tqooblevel_02_E_RED\t0\n");
 			foreach (string badge in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "gift:9", "unlock:02ERED", "11" })
 				prefs.Append("int\tlevelscore:" + badge + ":points\t5000\n");
 			foreach (string character in new[] { "00_E_ORANGE", "01_PRIMER_BLUE", "03_OC_GREEN", "BOT_BLOCKPOP" })
@@ -50,6 +51,20 @@ namespace Game.Tests
 		const string Powers = "tap Slot 0|tap Slot 1|tap Slot 2|tap Slot 3";
 		// a tap on a bug of the bug minigame (a popped bug block lets one out), and again: a caught bug counts once
 		const string Bugs = "click BugMinigame(Clone)|wait 0.3|click BugMinigame(Clone)";
+
+		// A won character level hands its character over once, back on the map: the unlock screen shows it and it is saved.
+		[Fact]
+		public void WonCharacterLevelUnlocksItsCharacterOnceOnTheMap()
+		{
+			var run = new HostRun();
+			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], "int\tLives\t5\nint\tGo To Map\t1\nint\tlevelscore:unlock:02ERED:points\t5000\n");
+			string first = run.Run("wait 8\ntap TitleCube\nwait 4\nscreen\nclick Close\nwait 2");
+			Assert.Contains("[screen] open Screen - Character unlocked", first);
+			Assert.Contains("Screen - Character unlocked/charPortrait: 02_E_RED", first);
+			Assert.Contains("qooblevel_02_E_RED\t1", run.Prefs());
+			string second = run.Run("wait 8\ntap TitleCube\nwait 4");
+			Assert.DoesNotContain("Character unlocked", second);
+		}
 
 		// Each level of the world map: its goal banner, then the HUD lines expected in this order as it is played
 		// (the goal meter counting what the mode counts up to done, or the moves counting down).
