@@ -575,7 +575,6 @@ public class HudCommander : MonoBehaviour, ILocalizable {
 
     public void pauseMenu()
     {
-        GameStateManager.Pause();
         NGUIManager.instance.loadScreen("Screen - Pause");
     }
 }

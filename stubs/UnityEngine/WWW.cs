@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's WWW and WWWForm (UnityEngine): real asynchronous HTTP (GET, or POST with
 // the form's fields) through System.Net.Http. When env GAME_SERVER_URL is set, http(s)://HOST/PATH?Q goes to
-// GAME_SERVER_URL/HOST/PATH?Q instead. error is set on failure or a non-2xx answer. A request is answered
-// by the next frame: each frame waits for the requests started in earlier frames.
+// GAME_SERVER_URL/HOST/PATH?Q instead. error is set on failure or a non-2xx answer. A request is seen done
+// from the frame after the one that made it, never sooner: each frame waits for the earlier frames' requests.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,7 +44,8 @@ namespace UnityEngine
 	public sealed class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-		volatile bool done;
+		volatile bool finished;
+		readonly int frame = Time.frameCount;
 		string err;
 		byte[] body;
 		Texture2D tex;
@@ -111,8 +112,10 @@ namespace UnityEngine
 				err = e is TaskCanceledException ? "Request timeout" : e.InnerException?.Message ?? e.Message;
 				body ??= new byte[0];
 			}
-			finally { done = true; }
+			finally { finished = true; }
 		}
+
+		bool done => finished && Time.frameCount > frame;
 
 		public bool isDone => done;
 		public float progress => done ? 1f : 0f;

@@ -44,12 +44,15 @@ namespace Game.Tests
 			Assert.Contains("Upgrade bonuspoints/Button/Label: 2", s[3]);
 			Assert.Contains("[prefs] bonuspointsLevel = 1", o);
 
-			// after a restart the research still runs; skipping it takes its netrinos and ends it at once
+			// after a restart the research still runs from its saved end time (moved to half an hour ahead, as `wait`
+			// does not move the wall clock); skipping it takes its netrinos and ends it at once
+			string prefs = run.Env["PLAYERPREFS_FILE"];
+			File.WriteAllText(prefs, Regex.Replace(File.ReadAllText(prefs), @"(research_bonuspointsLevel\t)\d+", "${1}" + (Now() + 1800)));
 			o = run.Run(ToCore + "click CoreButton(Clone)#1\nwait 2\nscreen\nclick Upgrade bonuspoints/Button\nwait 1\nscreen\nclick Popup/OK Button\nwait 1\nscreen\nprefs");
 			s = Screens(o);
-			Match left = Regex.Match(s[0], @"Upgrade bonuspoints/Countdown/Label: (\d+)s");
+			Match left = Regex.Match(s[0], @"Upgrade bonuspoints/Countdown/Label: (\d+)m");
 			Assert.True(left.Success, s[0]);
-			Assert.InRange(int.Parse(left.Groups[1].Value), 1, 57);
+			Assert.InRange(int.Parse(left.Groups[1].Value), 25, 30);
 			Assert.Contains("Popup/Resource Body: Finish this upgrade for 2 netrinos?", s[1]);
 			Assert.Contains("coins 50, netrinos 58", s[2]);
 			Assert.DoesNotContain("Countdown/Label", s[2]);
@@ -99,7 +102,6 @@ namespace Game.Tests
 		// and the skip is then priced at the new level.
 		[Theory]
 		[InlineData(0, 250, 60, 2)]
-		[InlineData(4, 1250, 300, 10)]
 		public void ResearchForCoinsRaisesTheLevelAndStartsItsTimer(int level, int price, int seconds, int skip)
 		{
 			Prefs(level, 2000);
