@@ -144,12 +144,13 @@ namespace Host
 			return clip;
 		}
 
-		// One player per clip key, as AudioSystem registers its children by clip name.
+		// One player per clip key, as AudioSystem registers its children by clip name; a loop sound loops until stopped.
 		static T Player<T>(GameObject parent, string key) where T : AudioPlayer
 		{
 			GameObject go = B.N(parent, key);
 			AudioSource src = go.AddComponent<AudioSource>();
 			src.playOnAwake = false;
+			src.loop = key.EndsWith("Loop");
 			src.clip = Clip(key);
 			return go.AddComponent<T>();
 		}
@@ -418,7 +419,8 @@ namespace Host
 			B.N(p, "CurrencyIcon", typeof(UITexture));
 			B.N(p, "UpgradeTimerLabel", typeof(UILabel));
 			B.N(p, "selected_effect", typeof(UITexture));
-			UIButton ok = Button(p, "OK Button");
+			// its OK closes its own popup, before the game's callback (which may open another)
+			UIButton ok = Button(p, "OK Button", (NGUIManager)Fill.Known[typeof(NGUIManager)], big ? "closePopupBig" : "closePopup");
 			B.N(ok.gameObject, "UILabel", typeof(UILabel));
 			B.N(ok.gameObject, "OK Button Texture", typeof(UITexture));
 			B.N(ok.gameObject, "ButtonCurrencyIcon", typeof(UITexture));
