@@ -94,7 +94,7 @@ public class EventDelegate
 	public string methodName;
 	Callback mCallback;
 
-	public EventDelegate() { }
+	public EventDelegate() { } // called through reflection: Instantiate's copy (Activator)
 
 	public EventDelegate(Callback call)
 	{
