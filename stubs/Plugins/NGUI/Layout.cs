@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Arrangement { Horizontal }
 	public enum Sorting { None, Alphabetic }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
@@ -56,7 +56,7 @@ public class UIGrid : MonoBehaviour
 
 public class UIScrollView : MonoBehaviour
 {
-	public enum Movement { Horizontal, Vertical }
+	public enum Movement { Horizontal }
 
 	public Movement movement = Movement.Horizontal;
 
