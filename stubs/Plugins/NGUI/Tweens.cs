@@ -84,13 +84,6 @@ public abstract class UITweener : MonoBehaviour
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }
 
-	public void ResetToBeginning()
-	{
-		mFactor = mDirection > 0f ? 0f : 1f;
-		mDelayLeft = -1f;
-		Sample(mFactor);
-	}
-
 	// Gets (or adds) the tween of that type on go and starts it forward from the beginning.
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
