@@ -16,27 +16,6 @@ public class UIWidget : MonoBehaviour
 		set { Color c = color; c.a = value; color = c; }
 	}
 
-	// Alpha as seen on screen: this widget's alpha times that of every UIPanel above it (host-facing).
-	public float finalAlpha
-	{
-		get
-		{
-			float a = color.a;
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				UIPanel p = t.GetComponent<UIPanel>();
-				if (p != null) a *= p.alpha;
-			}
-			return a;
-		}
-	}
-
-	// Shown at all: enabled, active in the hierarchy and not faded out (host-facing).
-	public bool isVisible
-	{
-		get { return enabled && gameObject.activeInHierarchy && finalAlpha > 0.001f; }
-	}
-
 	// No geometry is built here, so there are no draw calls.
 	public UIDrawCall drawCall { get { return null; } }
 
@@ -52,7 +31,7 @@ public class UIDrawCall
 
 public class UIBasicSprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
+	public enum Type { Simple, Filled = 3 }
 
 	public Type type = Type.Simple;
 	float mFill = 1f;
@@ -74,12 +53,12 @@ public class UITexture : UIBasicSprite
 
 public static class NGUIText
 {
-	public enum Alignment { Automatic, Left, Center, Right, Justified }
+	public enum Alignment { Automatic, Left, Center }
 }
 
 public class UILabel : UIWidget
 {
-	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+	public enum Overflow { ShrinkContent, ClampContent }
 
 	public string text = "";
 	public int fontSize = 16;
@@ -124,8 +103,6 @@ public class UI2DSpriteAnimation : MonoBehaviour
 	int mIndex;
 	float mTime;
 	bool mPlaying;
-
-	public bool isPlaying { get { return enabled && mPlaying; } }
 
 	void OnEnable()
 	{
