@@ -4,18 +4,16 @@ using System;
 
 namespace UnityEngine.Advertisements
 {
-	public enum ShowResult { Failed, Skipped, Finished }
+	public enum ShowResult { Finished = 2 }
 
 	public class ShowOptions
 	{
 		public Action<ShowResult> resultCallback { get; set; }
-		public bool pause { get; set; }
-		public string gamerSid { get; set; }
 	}
 
 	public static class Advertisement
 	{
-		public enum DebugLevel { NONE = 0, ERROR = 1, WARNING = 2, INFO = 4, DEBUG = 8 }
+		public enum DebugLevel { NONE = 0 }
 		public static DebugLevel debugLevel { get; set; }
 		public static bool allowPrecache { get; set; }
 		public static bool isSupported => true;
