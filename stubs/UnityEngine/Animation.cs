@@ -7,15 +7,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum PlayMode { StopSameLayer = 0 }
 
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
 		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{ this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
 	[Serializable]
@@ -23,22 +21,8 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys = new Keyframe[0];
 		public WrapMode preWrapMode, postWrapMode;
-		public AnimationCurve() { }
+		public AnimationCurve() { } // called through reflection: Instantiate's copy (Activator)
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-		public int length => keys.Length;
-		public Keyframe this[int index] => keys[index];
-		public int AddKey(float time, float value)
-		{
-			keys = keys.Append(new Keyframe(time, value)).OrderBy(k => k.time).ToArray();
-			return Array.FindIndex(keys, k => k.time == time);
-		}
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float s = timeEnd == timeStart ? 0 : (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, s), new Keyframe(timeEnd, valueEnd, s, 0));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-			new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
 		public float Evaluate(float time)
 		{
@@ -69,7 +53,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public WrapMode wrapMode { get; set; }
 	}
 
 	public class AnimationState
@@ -90,7 +73,6 @@ namespace UnityEngine
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		[NonSerialized] string playingName;
 
-		public bool isPlaying => playingName != null;
 		public bool IsPlaying(string name) => playingName == name;
 		public AnimationState this[string name] => State(name);
 		AnimationState State(string name)
@@ -100,7 +82,6 @@ namespace UnityEngine
 		}
 		public void AddClip(AnimationClip c, string name) => State(name).clip = c;
 		public bool Play() => Play(clip != null ? clip.name : "");
-		public bool Play(PlayMode mode) => Play();
 		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
 		{
 			playingName = animation;
@@ -108,70 +89,41 @@ namespace UnityEngine
 			s.enabled = true; s.time = 0; s.normalizedTime = 0;
 			return true;
 		}
-		public void CrossFade(string animation, float fadeLength = 0.3f) => Play(animation);
 		public void Stop() { playingName = null; foreach (var s in states.Values) s.enabled = false; }
 		public void Stop(string name) { if (playingName == name) playingName = null; State(name).enabled = false; }
 		public void Rewind() { foreach (var s in states.Values) s.time = 0; }
-		public void Sample() { }
 		public IEnumerator<AnimationState> GetEnumerator() => states.Values.ToList().GetEnumerator();
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 		internal override void EngineAwake() { if (playAutomatically && clip != null) Play(); }
 	}
 
-	public class RuntimeAnimatorController : Object { }
-
 	public class Animator : Behaviour
 	{
-		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-		public float speed { get; set; } = 1f;
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public string currentState { get; private set; }
 		public bool isPlayingBack { get; private set; }
-		public void SetTrigger(string name) => parameters[name] = true;
-		public void ResetTrigger(string name) => parameters[name] = false;
-		public void SetBool(string name, bool v) => parameters[name] = v;
-		public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-		public void SetInteger(string name, int v) => parameters[name] = v;
-		public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-		public void SetFloat(string name, float v) => parameters[name] = v;
-		public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => currentState = stateName;
 		public void StartPlayback() => isPlayingBack = true;
 		public void StopPlayback() => isPlayingBack = false;
-		public void Rebind() { }
 	}
 
 	public class ParticleSystem : Component
 	{
-		public float emissionRate = 10f, startSpeed = 5f, startSize = 1f, startLifetime = 5f, startRotation, duration = 5f;
-		public float playbackSpeed = 1f, gravityModifier;
+		public float emissionRate = 10f, startSpeed = 5f;
 		public Color startColor = Color.white;
-		public bool loop = true, playOnAwake = true, enableEmission = true;
+		public bool loop = true, playOnAwake = true;
 		[NonSerialized] bool playing, paused;
 		[NonSerialized] int count;
 
-		public bool isPlaying => playing && !paused;
-		public bool isPaused => paused;
-		public bool isStopped => !playing;
-		public int particleCount => count;
 		IEnumerable<ParticleSystem> Tree(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 		public void Play(bool withChildren = true) { foreach (var p in Tree(withChildren)) { p.playing = true; p.paused = false; } }
 		public void Stop(bool withChildren = true) { foreach (var p in Tree(withChildren)) { p.playing = false; p.paused = false; } }
-		public void Pause(bool withChildren = true) { foreach (var p in Tree(withChildren)) p.paused = true; }
 		public void Clear(bool withChildren = true) { foreach (var p in Tree(withChildren)) p.count = 0; }
-		public void Emit(int n) => count += Math.Max(0, n);
-		public bool IsAlive(bool withChildren = true) => Tree(withChildren).Any(p => p.playing || p.count > 0);
 		internal override void EngineAwake() { if (playOnAwake) playing = true; }
 	}
 
 	public class ParticleEmitter : Component
 	{
-		public bool emit = true, enabled = true, useWorldSpace = true;
-		public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 3f, maxEnergy = 3f, minEmission = 50f, maxEmission = 50f;
+		public bool emit = true;
+		public float minEmission = 50f;
 		[NonSerialized] int count;
-		public int particleCount => count;
 		public void Emit() => count += (int)minEmission;
-		public void Emit(int n) => count += Math.Max(0, n);
-		public void ClearParticles() => count = 0;
 	}
 }
