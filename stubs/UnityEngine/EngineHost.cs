@@ -128,7 +128,6 @@ namespace UnityEngine
 		internal static void RaiseSound(AudioSource s, AudioClip c) => SoundPlayed?.Invoke(s, c);
 		internal static void RaiseStop(AudioSource s) => SoundStopped?.Invoke(s);
 		internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
-		internal static string SceneName(int index) => index >= 0 && index < scenes.Count ? scenes[index].name : null;
 		internal static void RequestLoad(string name, bool additive)
 		{
 			if (SceneIndex(name) < 0)
