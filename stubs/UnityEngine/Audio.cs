@@ -11,30 +11,25 @@ namespace UnityEngine
 		public float length { get; internal set; }
 		public int frequency { get; internal set; } = 44100;
 		public int channels { get; internal set; } = 2;
-		public int samples => (int)(length * frequency);
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
 			new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0, channels = channels, frequency = frequency };
 	}
 
 	public class AudioListener : Behaviour
 	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	public static class AudioSettings
 	{
 		public static double dspTime => Time.unscaledTime;
-		public static int outputSampleRate => 44100;
 	}
 
 	public class AudioSource : Behaviour
 	{
 		static readonly List<AudioSource> playing = new List<AudioSource>();
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, panStereo, minDistance = 1f, maxDistance = 500f;
-		public bool loop, mute, playOnAwake = true, ignoreListenerVolume, ignoreListenerPause;
-		public int priority = 128;
+		public float volume = 1f, pitch = 1f;
+		public bool loop, playOnAwake = true;
 		[NonSerialized] bool isPlay, paused;
 		[NonSerialized] float t, delay;
 
@@ -52,24 +47,9 @@ namespace UnityEngine
 			EngineHost.RaiseSound(this, clip);
 		}
 		public void Play() => Begin(0);
-		public void Play(ulong delaySamples) => Begin(delaySamples / 44100f);
-		public void PlayDelayed(float delay) => Begin(delay);
 		public void PlayScheduled(double dspTime) => Begin((float)(dspTime - AudioSettings.dspTime));
-		public void PlayOneShot(AudioClip oneShot) => EngineHost.RaiseSound(this, oneShot);
-		public void PlayOneShot(AudioClip oneShot, float volumeScale) => EngineHost.RaiseSound(this, oneShot);
 		public void Stop() { if (isPlay) EngineHost.RaiseStop(this); End(); }
 		void End() { isPlay = false; paused = false; t = 0; playing.Remove(this); }
-		public void Pause() { if (isPlay) paused = true; }
-		public void UnPause() => paused = false;
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
-		{
-			var g = new GameObject("One shot audio");
-			g.transform.position = position;
-			var s = g.AddComponent<AudioSource>();
-			s.clip = clip; s.volume = volume;
-			s.Play();
-			Destroy(g, clip != null ? clip.length : 0f);
-		}
 
 		internal static void Tick(float dt)
 		{
