@@ -5,29 +5,22 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-		public float depth;
+		public float nearClipPlane = 0.3f;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect = new Rect(0, 0, 1, 1);
 		float aspectSet = -1;
 
 		public static Camera main => All().FirstOrDefault(c => c.CompareTag("MainCamera"));
-		public static Camera[] allCameras => All();
-		public static Camera current => null;
-		public static int allCamerasCount => All().Length;
 		static Camera[] All() => Engine.FindAll(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToArray();
 
 		public float aspect { get => aspectSet > 0 ? aspectSet : pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; set => aspectSet = value; }
-		public void ResetAspect() => aspectSet = -1;
 		public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
 		public int pixelWidth => (int)pixelRect.width;
 		public int pixelHeight => (int)pixelRect.height;
@@ -57,6 +50,5 @@ namespace UnityEngine
 			return new Ray(origin, orthographic ? transform.forward : origin - transform.position);
 		}
 		public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
-		public void Render() { }
 	}
 }
