@@ -81,12 +81,10 @@ namespace UnityEngine
 			return AttachNew(t, true);
 		}
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(string className) => AddComponent(Engine.FindType(className));
 
 		internal IEnumerable<Component> Live => comps.Where(c => !c.destroyed);
 		public Component GetComponent(Type t) => t == null ? null : Live.FirstOrDefault(t.IsInstanceOfType);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type) => Live.FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type);
 		public Component[] GetComponents(Type t) => Live.Where(t.IsInstanceOfType).ToArray();
 		public T[] GetComponents<T>() => Live.OfType<T>().ToArray();
 
@@ -108,33 +106,11 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var res = new List<T>();
-			for (Transform x = transform; x != null; x = x.parentT)
-				if (includeInactive || x.gameObject.QueryActive) res.AddRange(x.gameObject.GetComponents<T>());
-			return res.ToArray();
-		}
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) =>
 			Engine.SendTo(new[] { this }, methodName, value, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			var list = new List<GameObject>();
-			for (Transform x = transform; x != null; x = x.parentT) list.Add(x.gameObject);
-			Engine.SendTo(list, methodName, value, options);
-		}
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			var list = new List<GameObject>();
-			Collect(list, false);
-			Engine.SendTo(list, methodName, value, options);
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
 
 		// Unity 4 shortcut properties
 		public Renderer renderer => GetComponent<Renderer>();
@@ -144,7 +120,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody => GetComponent<Rigidbody>();
 		public Animation animation => GetComponent<Animation>();
 		public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-		public Light light => GetComponent<Light>();
 
 		public static GameObject Find(string name)
 		{
@@ -170,10 +145,6 @@ namespace UnityEngine
 				}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag) =>
-			Engine.objects.Where(g => Alive(g) && g.activeInHierarchy && g.tagName == tag).ToArray();
 	}
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
