@@ -16,7 +16,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
@@ -33,7 +32,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal bool started, live, destroyedMsg;
-		public bool useGUILayout = true;
 
 		public static void print(object message) => Debug.Log(message);
 
@@ -64,16 +62,11 @@ namespace UnityEngine
 			return Engine.StartRoutine(this, routine, method);
 		}
 		public void StopCoroutine(string methodName) => Engine.StopRoutines(this, c => c.method == methodName);
-		public void StopCoroutine(IEnumerator routine) => Engine.StopRoutines(this, c => c.it == routine);
-		public void StopCoroutine(Coroutine routine) => Engine.StopRoutines(this, c => c == routine);
 		public void StopAllCoroutines() => Engine.StopRoutines(this, null);
 
 		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { owner = this, name = methodName, at = Time.time + time, rate = -1 });
-		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
-			Engine.invokes.Add(new Engine.Invocation { owner = this, name = methodName, at = Time.time + time, rate = Math.Max(repeatRate, 0.0001f) });
 		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
 		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.name == methodName);
-		public bool IsInvoking() => Engine.invokes.Any(i => i.owner == this);
 		public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.owner == this && i.name == methodName);
 	}
 
@@ -130,16 +123,6 @@ namespace UnityEngine
 			if (e == null) return;
 			string first = e.StackTrace?.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0);
 			Debug.LogError(e.GetType().Name + ": " + e.Message + (first != null ? " (" + first + ")" : ""));
-		}
-
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
-				if (t != null) return t;
-			}
-			return null;
 		}
 
 		// ---- Awake / OnEnable / OnDisable as objects are created, activated, enabled ----
