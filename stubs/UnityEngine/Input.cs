@@ -74,7 +74,6 @@ namespace UnityEngine
 		static Touch? Finger0 => current.Where(t => t.fingerId == 0).Select(t => (Touch?)t).FirstOrDefault();
 
 		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static Touch[] touches => current.ToArray();
 		public static int touchCount => current.Count;
 		public static Touch GetTouch(int index) => current[index];
@@ -86,31 +85,23 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) => keysDown.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
 		public static bool GetKeyDown(string name) => GetKeyDown(Key(name));
-		public static bool GetKey(string name) => GetKey(Key(name));
-		public static bool GetKeyUp(string name) => GetKeyUp(Key(name));
 		// Unity's key names: "escape", "space", "a", "left ctrl"...
 		static KeyCode Key(string name)
 		{
 			string n = (name ?? "").Replace(" ", "").Replace("ctrl", "control");
 			return System.Enum.TryParse(n, true, out KeyCode k) ? k : KeyCode.None;
 		}
-		public static bool anyKeyDown => keysDown.Count > 0 || GetMouseButtonDown(0);
-		public static bool anyKey => keysDown.Count > 0 || GetMouseButton(0);
 		public static bool GetButtonDown(string name) => name == "Fire1" && (GetMouseButtonDown(0) || GetKeyDown(KeyCode.LeftControl));
 		public static bool GetButtonUp(string name) => name == "Fire1" && (GetMouseButtonUp(0) || GetKeyUp(KeyCode.LeftControl));
 		public static bool GetButton(string name) => name == "Fire1" && (GetMouseButton(0) || GetKey(KeyCode.LeftControl));
-		public static float GetAxis(string name) => 0f;
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-		Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+		None = 0, Escape = 27, Space = 32, // Escape: by name only (src's GetKeyDown("escape"), the host's "key Escape")
+		Alpha1 = 49,
+		N = 110,
+		LeftControl = 306
 	}
 }
 
@@ -120,6 +111,5 @@ namespace UnityEngine
 	public class TouchScreenKeyboard
 	{
 		public static bool hideInput { get; set; }
-		public static bool visible => false;
 	}
 }
