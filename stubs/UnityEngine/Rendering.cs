@@ -17,7 +17,6 @@ namespace UnityEngine
 			if (!found.TryGetValue(name, out Shader s)) found[name] = s = new Shader { name = name };
 			return s;
 		}
-		public static int PropertyToID(string name) => name.GetHashCode();
 	}
 
 	public class Material : Object
@@ -49,7 +48,6 @@ namespace UnityEngine
 		internal override Object CloneAsset() => new Material(this) { name = name + "(Clone)" };
 
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 		// the shader is a placeholder: every property is taken to exist
@@ -59,11 +57,6 @@ namespace UnityEngine
 		public void SetColor(string n, Color c) => colors[n] = c;
 		public Color GetColor(string n) => colors.TryGetValue(n, out Color c) ? c : Color.white;
 		public void SetFloat(string n, float f) => floats[n] = f;
-		public float GetFloat(string n) => floats.TryGetValue(n, out float f) ? f : 0f;
-		public void SetInt(string n, int i) => floats[n] = i;
-		public int GetInt(string n) => (int)GetFloat(n);
-		public void SetVector(string n, Vector4 v) => vectors[n] = v;
-		public Vector4 GetVector(string n) => vectors.TryGetValue(n, out Vector4 v) ? v : Vector4.zero;
 		public void SetTextureOffset(string n, Vector2 o) { Vector4 v = GetST(n); vectors[n + "_ST"] = new Vector4(v.x, v.y, o.x, o.y); }
 		public Vector2 GetTextureOffset(string n) { Vector4 v = GetST(n); return new Vector2(v.z, v.w); }
 		public void SetTextureScale(string n, Vector2 s) { Vector4 v = GetST(n); vectors[n + "_ST"] = new Vector4(s.x, s.y, v.z, v.w); }
@@ -71,9 +64,8 @@ namespace UnityEngine
 		Vector4 GetST(string n) => vectors.TryGetValue(n + "_ST", out Vector4 v) ? v : new Vector4(1, 1, 0, 0);
 	}
 
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, PVRTC_RGBA4 = 33, ETC_RGB4 = 34 }
+	public enum TextureWrapMode { Clamp = 1 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
@@ -81,8 +73,6 @@ namespace UnityEngine
 		public virtual int width { get => w; set => w = value; }
 		public virtual int height { get => h; set => h = value; }
 		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public class Texture2D : Texture
@@ -100,16 +90,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		Color[] Pixels => pixels ??= Enumerable.Repeat(Color.white, Math.Max(0, w * h)).ToArray();
-		public Color GetPixel(int x, int y) => Pixels.Length == 0 ? Color.clear : Pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)];
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) Pixels[y * w + x] = c; }
-		public Color[] GetPixels() => (Color[])Pixels.Clone();
-		public void SetPixels(Color[] colors) { if (colors != null) Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length)); }
-		public Color32[] GetPixels32() => Pixels.Select(c => (Color32)c).ToArray();
-		public void SetPixels32(Color32[] colors) => SetPixels(colors?.Select(c => (Color)c).ToArray());
-		public void Apply() { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-		public bool Resize(int width, int height) { w = width; h = height; pixels = null; return true; }
 		// keeps the image bytes; a PNG's size is read from its header
 		public bool LoadImage(byte[] data)
 		{
@@ -123,12 +103,6 @@ namespace UnityEngine
 			}
 			return true;
 		}
-		public byte[] EncodeToPNG() => encoded != null ? (byte[])encoded.Clone() : new byte[0];
-	}
-
-	public class RenderTexture : Texture
-	{
-		public RenderTexture(int width, int height, int depth) { w = width; h = height; }
 	}
 
 	public class Font : Object
@@ -139,25 +113,12 @@ namespace UnityEngine
 	public class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Color[] colors { get; set; } = new Color[0];
 		int[][] subs = { new int[0] };
-		public int[] triangles { get => subs.SelectMany(t => t).ToArray(); set { subs = new[] { value ?? new int[0] }; } }
 		public int subMeshCount { get => subs.Length; set { int n = subs.Length; Array.Resize(ref subs, Math.Max(1, value)); for (int i = n; i < subs.Length; i++) subs[i] = new int[0]; } }
 		public void SetTriangles(int[] tris, int submesh) { if (submesh >= 0 && submesh < subs.Length) subs[submesh] = tris ?? new int[0]; }
-		public int[] GetTriangles(int submesh) => subs[submesh];
 		public Bounds bounds { get; set; }
 		public Mesh() { }
-		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; subs = new[] { new int[0] }; }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = default; return; }
-			var b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
-		public void RecalculateNormals() => normals = Enumerable.Repeat(Vector3.back, vertices.Length).ToArray();
 	}
 
 	public class MeshFilter : Component
@@ -172,8 +133,6 @@ namespace UnityEngine
 		[SerializeField] Material[] m_Materials = new Material[0];
 		[NonSerialized] bool ownMaterials;
 		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public bool castShadows { get; set; }
 		public bool receiveShadows { get; set; }
 		public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
@@ -190,7 +149,6 @@ namespace UnityEngine
 			get { OwnMaterials(); return sharedMaterial; }
 			set { sharedMaterial = value; }
 		}
-		public Material[] materials { get { OwnMaterials(); return (Material[])m_Materials.Clone(); } set => sharedMaterials = value; }
 		void OwnMaterials()
 		{
 			if (ownMaterials) return;
@@ -217,66 +175,33 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
-	public class SpriteRenderer : Renderer { public Color color = Color.white; }
-	public class TrailRenderer : Renderer { public float time = 5f, startWidth = 1f, endWidth = 1f; }
 
 	public class LineRenderer : Renderer
 	{
 		[SerializeField] Vector3[] positions = new Vector3[0];
 		public bool useWorldSpace = true;
 		public float startWidth = 1f, endWidth = 1f;
-		public Color startColor = Color.white, endColor = Color.white;
 		public int positionCount { get => positions.Length; set => Array.Resize(ref positions, Math.Max(0, value)); }
 		public void SetVertexCount(int count) => positionCount = count;
 		public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < positions.Length) positions[index] = position; }
-		public Vector3 GetPosition(int index) => positions[index];
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { UpperLeft, MiddleCenter = 4 }
 
 	[RequireComponent(typeof(MeshRenderer))]
 	public class TextMesh : Component
 	{
 		public string text = "";
 		public Font font;
-		public int fontSize;
-		public float characterSize = 1f, lineSpacing = 1f, offsetZ;
-		public Color color = Color.white;
 		public TextAnchor anchor = TextAnchor.UpperLeft;
-		public TextAlignment alignment = TextAlignment.Left;
-		public FontStyle fontStyle;
-		public bool richText = true;
-	}
-
-	public enum LightType { Spot, Directional, Point, Area }
-	public class Light : Behaviour
-	{
-		public LightType type = LightType.Point;
-		public Color color = Color.white;
-		public float intensity = 1f, range = 10f, spotAngle = 30f;
 	}
 
 	public class GUIStyle
 	{
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { if (other != null) { fontSize = other.fontSize; font = other.font; alignment = other.alignment; wordWrap = other.wordWrap; } }
 		public int fontSize;
 		public Font font;
-		public TextAnchor alignment;
-		public bool wordWrap;
-	}
-
-	public class GUIContent
-	{
-		public string text;
-		public Texture image;
-		public GUIContent(string text) { this.text = text; }
-		public GUIContent(Texture image) { this.image = image; }
 	}
 
 	// immediate-mode GUI: never drawn; a button is pressed when the mouse button (finger 0) is released over its
@@ -284,23 +209,11 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static Color color { get; set; } = Color.white;
-		public static Color backgroundColor { get; set; } = Color.white;
-		public static int depth { get; set; }
-		public static bool enabled { get; set; } = true;
 		public static void BeginGroup(Rect position) { }
-		public static void BeginGroup(Rect position, string text) { }
 		public static void EndGroup() { }
-		public static void Box(Rect position, string text) { }
-		public static void Box(Rect position, Texture image) { }
-		public static void Box(Rect position, string text, GUIStyle style) { }
 		public static void Box(Rect position, Texture image, GUIStyle style) { }
 		public static bool Button(Rect position, string text) => Pressed(position);
-		public static bool Button(Rect position, string text, GUIStyle style) => Pressed(position);
-		public static bool Button(Rect position, Texture image) => Pressed(position);
 		static bool Pressed(Rect r) => Input.GetMouseButtonUp(0) && r.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
 		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static void Label(Rect position, Texture image) { }
-		public static void DrawTexture(Rect position, Texture image) { }
 	}
 }
