@@ -10,20 +10,16 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int nextId;
 		[NonSerialized] internal bool destroyed;
 		[NonSerialized] int instanceId = ++nextId;
 		[NonSerialized] string objName = "";
-		[NonSerialized] public HideFlags hideFlags;
 
 		public string name { get => GetName(); set => SetName(value); }
 		internal virtual string GetName() => objName;
 		internal virtual void SetName(string n) => objName = n ?? "";
-		public int GetInstanceID() => instanceId;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override int GetHashCode() => instanceId;
 		public override bool Equals(object o) => o is Object ob ? this == ob : o == null && destroyed;
@@ -45,8 +41,6 @@ namespace UnityEngine
 			Engine.destroyQueue.Add((obj, Time.time + t));
 		}
 		public static void DestroyObject(Object obj, float t = 0f) => Destroy(obj, t);
-		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject g = target as GameObject ?? (target as Component)?.gameObject;
@@ -59,7 +53,6 @@ namespace UnityEngine
 			return null;
 		}
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object[] FindObjectsOfType(Type type) => Engine.FindAll(type, false).ToArray();
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindAll(typeof(T), false).ConvertAll(o => (T)o).ToArray();
 
 		public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
