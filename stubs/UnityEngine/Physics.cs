@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
 	public struct RaycastHit
 	{
@@ -16,36 +16,14 @@ namespace UnityEngine
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-	}
-
-	public struct LayerMask
-	{
-		public int value;
-		public static implicit operator int(LayerMask m) => m.value;
-		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 	}
 
 	public class Collider : Component
 	{
 		[SerializeField] bool m_Enabled = true;
 		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-		public bool isTrigger;
-		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		internal virtual Vector3 BoxCenter => Vector3.zero;
 		internal virtual Vector3 BoxSize => Vector3.one;
-		public Bounds bounds
-		{
-			get
-			{
-				var b = new Bounds(transform.TransformPoint(BoxCenter), Vector3.zero);
-				Vector3 h = BoxSize * 0.5f;
-				for (int i = 0; i < 8; i++)
-					b.Encapsulate(transform.TransformPoint(BoxCenter + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z)));
-				return b;
-			}
-		}
 
 		// slab test in the collider's local space; returns the world distance along the (normalized) ray
 		internal bool Hit(Ray ray, out float dist, out Vector3 normal)
@@ -97,8 +75,6 @@ namespace UnityEngine
 		internal override Vector3 BoxSize => Vector3.one * radius * 2;
 	}
 
-	public class MeshCollider : Collider { }
-
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
@@ -120,19 +96,13 @@ namespace UnityEngine
 			hitInfo = all.FirstOrDefault();
 			return all.Length > 0;
 		}
-		public static bool Raycast(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-			RaycastAll(ray, distance, layerMask).Length > 0;
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-			Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-			Raycast(new Ray(origin, direction), distance, layerMask);
 	}
 
 	public class Rigidbody : Component
 	{
-		public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
-		public bool isKinematic, useGravity = true;
-		public Vector3 velocity, angularVelocity;
+		public float mass = 1f, angularDrag = 0.05f, maxAngularVelocity = 7f;
+		public bool isKinematic;
+		public Vector3 angularVelocity;
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
 		{
