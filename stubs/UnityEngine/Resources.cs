@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal byte[] data = new byte[0];
 		public string text => Encoding.UTF8.GetString(data);
-		public byte[] bytes => data;
 		public override string ToString() => text;
 	}
 
@@ -67,13 +66,5 @@ namespace UnityEngine
 			o.name = path;
 			return o;
 		}
-
-		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-	}
-
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone => true;
-		public float progress => 1f;
 	}
 }
