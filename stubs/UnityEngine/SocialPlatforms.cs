@@ -9,7 +9,6 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface IUserProfile
 	{
-		string userName { get; }
 		string id { get; }
 	}
 
@@ -21,15 +20,11 @@ namespace UnityEngine.SocialPlatforms
 
 	public interface IAchievement
 	{
-		string id { get; set; }
-		double percentCompleted { get; set; }
-		bool completed { get; }
 	}
 
 	internal sealed class LocalUser : ILocalUser
 	{
 		public bool authenticated { get; private set; }
-		public string userName => authenticated ? "Player" : "";
 		public string id => authenticated ? "local-player" : "";
 		public void Authenticate(Action<bool> callback) => EngineHost.Later(() => { authenticated = true; callback?.Invoke(true); });
 	}
@@ -38,7 +33,6 @@ namespace UnityEngine.SocialPlatforms
 	{
 		public string id { get; set; }
 		public double percentCompleted { get; set; }
-		public bool completed => percentCompleted >= 100;
 	}
 }
 
