@@ -13,9 +13,7 @@ namespace UnityEngine
 		public static float smoothDeltaTime => dt;
 		public static float unscaledDeltaTime => udt;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime => time;
 		public static float timeSinceLevelLoad => time - levelStart;
-		public static float realtimeSinceStartup => unscaledTime;
 		public static int frameCount { get; private set; }
 		public static float timeScale { get => scale; set => scale = value < 0 ? 0 : value; }
 
