@@ -17,10 +17,7 @@ namespace UnityEngine
 		public Dictionary<string, string> headers { get; } = new Dictionary<string, string>();
 		public void AddField(string fieldName, string value) => fields.Add((fieldName, value ?? "", null, null, null));
 		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) =>
-			fields.Add((fieldName, null, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
 		internal bool Multipart => fields.Any(f => f.data != null);
-		public byte[] data => Multipart ? null : Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.name) + "=" + Uri.EscapeDataString(f.value))));
 
 		internal HttpContent Content()
 		{
@@ -53,8 +50,6 @@ namespace UnityEngine
 		public string url { get; }
 		public WWW(string url) : this(url, null, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form, null, form?.headers) { }
-		public WWW(string url, byte[] postData) : this(url, null, postData, null) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, null, postData, headers) { }
 
 		WWW(string url, WWWForm form, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -115,12 +110,9 @@ namespace UnityEngine
 		}
 
 		public bool isDone => done;
-		public float progress => done ? 1f : 0f;
-		public float uploadProgress => done ? 1f : 0f;
 		public string error => done ? err : null;
 		public byte[] bytes => done ? body ?? new byte[0] : new byte[0];
 		public string text => done && body != null ? Encoding.UTF8.GetString(body) : "";
-		public Dictionary<string, string> responseHeaders => done ? respHeaders : new Dictionary<string, string>();
 		public Texture2D texture
 		{
 			get
@@ -130,9 +122,6 @@ namespace UnityEngine
 				return tex;
 			}
 		}
-		public void LoadImageIntoTexture(Texture2D t) { if (done && body != null) t.LoadImage(body); }
 		public void Dispose() { }
-		public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-		public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
 	}
 }
