@@ -22,14 +22,6 @@ namespace Host
 				if (!File.Exists(args[0])) { System.Console.WriteLine("[host] no such file: " + args[0]); return 1; }
 				input = new StreamReader(args[0]);
 			}
-			// HOST_TRACE=1: the game's call stack at each exception (the engine logs only the top line).
-			if (Environment.GetEnvironmentVariable("HOST_TRACE") == "1")
-				AppDomain.CurrentDomain.FirstChanceException += (o, e) =>
-				{
-					if (e.Exception is SystemException && !(e.Exception is IOException) && !(e.Exception is System.Net.Sockets.SocketException))
-						System.Console.WriteLine("[trace] " + e.Exception.GetType().Name + ": " + e.Exception.Message + "\n" + string.Join("\n",
-							Environment.StackTrace.Split('\n').Where(l => l.Contains(".cs:line") && !l.Contains("/Host/") && !l.Contains("/stubs/")).Take(8)));
-				};
 			EngineHost.SceneLoaded += name => System.Console.WriteLine("[scene] " + name);
 			EngineHost.SoundPlayed += (src, clip) => System.Console.WriteLine("[sound] " + (clip != null ? clip.name : "(no clip)"));
 			EngineHost.SoundStopped += src => System.Console.WriteLine("[sound] stop " + (src.clip != null ? src.clip.name : "(no clip)"));
@@ -128,9 +120,6 @@ namespace Host
 				case "screen":
 					Report.Screen();
 					break;
-				case "tree":
-					Tree(rest);
-					break;
 				case "prefs":
 					Report.Prefs();
 					break;
@@ -166,36 +155,6 @@ namespace Host
 			string p = go.name;
 			for (Transform t = go.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
 			return p;
-		}
-
-		// A debugging aid beside the user's commands: `tree NAME` prints the object's hierarchy with components
-		// and (HOST_TRACE=1) the game components' object, string and list fields.
-		static void Tree(string name)
-		{
-			GameObject go = EngineHost.AllObjects().FirstOrDefault(g => g.name == name || PathOf(g).EndsWith("/" + name));
-			if (go == null) { System.Console.WriteLine("[host] no object named " + name); return; }
-			Tree(go.transform, "");
-		}
-
-		static void Tree(Transform t, string indent)
-		{
-			bool trace = Environment.GetEnvironmentVariable("HOST_TRACE") == "1";
-			Component[] comps = t.gameObject.GetComponents<Component>().Where(c => !(c is Transform)).ToArray();
-			System.Console.WriteLine("[tree] " + indent + t.name + (t.gameObject.activeSelf ? "" : " (off)")
-				+ " [" + string.Join(", ", comps.Select(c => c.GetType().Name)) + "]");
-			if (trace)
-				foreach (Component c in comps.Where(c => c.GetType().Assembly == typeof(Logic).Assembly))
-					foreach (var f in c.GetType().GetFields())
-					{
-						object v = f.GetValue(c);
-						string text = v is GameObject g ? PathOf(g) : v is Object o ? (o == null ? "null" : o.name)
-							: v is string str ? "\"" + str + "\"" : v is System.Collections.IList list
-							? "[" + string.Join(", ", list.Cast<object>().Select(e => e is GameObject eg ? PathOf(eg) : e == null ? "null" : e.ToString())) + "]"
-							: null;
-						if (text != null || (v == null && !f.FieldType.IsValueType))
-							System.Console.WriteLine("[tree] " + indent + "  ." + f.Name + " = " + (text ?? "null"));
-					}
-			foreach (Transform k in t) Tree(k, indent + "  ");
 		}
 
 		static void Click(string name)

@@ -45,9 +45,6 @@ namespace Host
 				+ ", coins " + Try(() => Statistics.globalStats.GetCoins().ToString())
 				+ ", netrinos " + Try(() => Statistics.globalStats.GetNetrinos().ToString())
 				+ ", lives " + Try(() => Statistics.globalStats.GetLives().ToString()));
-			if (Environment.GetEnvironmentVariable("HOST_TRACE") == "1")
-				System.Console.WriteLine("[trace] state " + GameStateManager.state + " tutorial " + TutorialManager.isPlaying + " " + TutorialManager.currentTutorial + " hired " + string.Join(",", TalbeniaHandler.talbeniaSlotHired.Select(t => t == null ? "-" : t.CharacterKey)) + " hint " + LevelGoalHint.animating
-					+ (Rotator.mainRotator != null ? " rotating " + Rotator.mainRotator.rotating + " snapping " + Rotator.mainRotator.snapping : ""));
 			if (Application.loadedLevelName == "Game") Blocks();
 		}
 

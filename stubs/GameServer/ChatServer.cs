@@ -1,7 +1,8 @@
 // Stand-in for the game's chat (message) server: not rebuilt, plain answers from memory over the
 // wire format the game's client reads (src/Network.cs, Packet.cs, *Packet.cs): a frame is a 2-byte
 // big-endian length (code + data), a 2-character code, then data; numbers are big-endian, text is
-// one byte per character. Holds two threads by two authors at start so a client has something to fetch.
+// one byte per character. Starts empty: threads, messages and nicks come from the clients' requests and the
+// web API's /chat/thread.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -24,12 +25,6 @@ class ChatServer
 	public ChatServer(int port)
 	{
 		listener = new TcpListener(IPAddress.Loopback, port);
-		nicks[1001] = "Mira";
-		nicks[1002] = "Otto";
-		uint t1 = AddThread(0, 1001, "Welcome to the chat!");
-		uint t2 = AddThread(0, 1002, "Anyone past the first gate?");
-		AddMessage(t1, 1002, "Hello Mira!");
-		AddMessage(t2, 1001, "Not yet, need one more key.");
 	}
 
 	static uint Now() { return (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
@@ -63,11 +58,15 @@ class ChatServer
 
 	public void Stop() { listener.Stop(); }
 
-	// Used by the web API's /chat/thread: a thread created by someone else, announced to every client.
-	public uint CreateThread(uint uid, string text)
+	// Used by the web API's /chat/thread: a thread created by someone else (with their nick, when given),
+	// announced to every client.
+	public uint CreateThread(uint uid, string nick, string text)
 	{
 		uint id;
-		lock (gate) id = AddThread(0, uid, text);
+		lock (gate) {
+			if (nick != "") nicks[uid] = nick;
+			id = AddThread(0, uid, text);
+		}
 		Broadcast(null, Frame("TS", U32(0), U16(0), U32(id)));
 		Program.Log("chat: THREAD_CREATE " + id + " by " + uid + " (from web)");
 		return id;

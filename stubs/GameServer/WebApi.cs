@@ -129,7 +129,7 @@ class WebApi
 		if (host == "chat" && first == "thread") {
 			uint uid;
 			if (!uint.TryParse(Get(f, "uid"), out uid)) uid = 1002;
-			uint id = chat.CreateThread(uid, Get(f, "text") == "" ? "New thread" : Get(f, "text"));
+			uint id = chat.CreateThread(uid, Get(f, "nick"), Get(f, "text") == "" ? "New thread" : Get(f, "text"));
 			return Answer.Json(new JsonObject { ["status"] = "success", ["thread"] = id }, "chat thread " + id + " created");
 		}
 		switch (first) {

@@ -22,6 +22,8 @@ namespace Game.Tests
 		{
 			var run = new HostRun();
 			var server = run.StartServer();
+			run.Post("/chat/thread", "uid", "1001", "nick", "Mira", "text", "Welcome to the chat!");
+			run.Post("/chat/thread", "uid", "1002", "nick", "Otto", "text", "Anyone past the first gate?");
 			string output = run.Run("wait 8\ntap TitleCube\nwait 4");
 			string log = HostRun.StopServer(server);
 			Assert.Contains("Init --- platform: 0 - version: 1 - uid: 1124571689", output);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using Xunit;
@@ -54,6 +55,24 @@ namespace Game.Tests
 				catch (SocketException) { Thread.Sleep(100); }
 			}
 			return server;
+		}
+
+		// What another player's game would send to the server (a score, a gift, a request, a chat thread).
+		public void Post(string path, params string[] fields)
+		{
+			var form = new Dictionary<string, string>();
+			for (int i = 0; i + 1 < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+			// the server may still be starting: a refused or reset first request is tried again
+			for (int attempt = 0; ; attempt++)
+			{
+				try
+				{
+					using (var http = new HttpClient())
+						http.PostAsync(Env["GAME_SERVER_URL"] + path, new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
+					return;
+				}
+				catch (AggregateException) when (attempt < 20) { Thread.Sleep(250); }
+			}
 		}
 
 		public static string StopServer(Process server)

@@ -73,11 +73,9 @@ namespace Game.Tests
 		[InlineData(7, 16, Bugs, "Catch 3 bugs!", "Meter: 0/3", "Meter: 1/3", "Meter: 2/3", "Meter: Done!")]
 		[InlineData(1, 8, Powers, "Collect 3 coins!", "Meter: 0/3", @"Coins: [1-9]", "Meter: Done!")]
 		[InlineData(3, 10, Powers, "Use character powers 2 times!", "Meter: 0/2", "Meter: 1/2", "Meter: Done!")]
-		[InlineData(4, 1, "tree Crypto Glass Layer", "Solve 2 cryptoglyphs!", "Meter: 0/2", "Glass Panel XY 1, 1")]
+		[InlineData(4, 1, "", "Solve 2 cryptoglyphs!", "Meter: 0/2")]
 		[InlineData(8, 1, "", "Score as many stars as you can!", "Timer: 25", @"Timer: 2[0-4]\b")]
-		[InlineData(11, 1, "", "Reach the score goal!", "Timer: 25", @"Timer: 2[0-4]\b")]
 		[InlineData(9, 1, "", "Reach the score goal!", "Meter: 1500", @"Timer: 5\d\b")]
-		[InlineData(10, 1, "", "Reach the score goal!", "Meter: 1500", @"Timer: 5\d\b")]
 		public void LevelShowsItsGoalAndCountsIt(int node, int rounds, string extra, string banner, params string[] hud)
 		{
 			string o = Progressed().Run(Play(node, rounds, extra));

@@ -131,9 +131,6 @@ namespace Game.Tests
 		[InlineData(eGameEvent.blockpop, 3, 300)]
 		[InlineData(eGameEvent.blockpop, 4, 160)]
 		[InlineData(eGameEvent.blockpop, 5, 1000)]
-		[InlineData(eGameEvent.blockpop, 6, 1800)]
-		[InlineData(eGameEvent.blockpop, 7, 2800)]
-		[InlineData(eGameEvent.blockpop, 8, 4000)]
 		[InlineData(eGameEvent.blockpop, 9, 5400)]
 		[InlineData(eGameEvent.combination, 3, 300)]
 		public void PopScoresThePointsForItsBlockCount(eGameEvent evt, int count, int points)

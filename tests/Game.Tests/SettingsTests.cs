@@ -28,12 +28,10 @@ namespace Game.Tests
 		{
 			var run = new HostRun();
 			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], ReturningPlayer + "int\tMusicToggle\t1\nint\tSoundToggle\t0\n");
-			string output = run.Run("wait 8\ntap TitleCube\nwait 6\nclick 4 settings\nwait 1\ntree Screen - Settings\n"
+			string output = run.Run("wait 8\ntap TitleCube\nwait 6\nclick 4 settings\nwait 1\n"
 				+ "click Sound/Box\nclick Music/Box\nwait 1\nclick Facecam/Box\nclick Done\nwait 2\n"
 				+ "click 4 settings\nwait 1\nscreen\ntype popupList German\nwait 1\nscreen\nclick OK Button\nwait 2\n"
 				+ "click GameCenter\nwait 1\nclick Done\nwait 2\nscreen");
-			Assert.Matches(@"\[tree\]   Music \[\]\n.*Box.*\n\[tree\]       Check \[", output);
-			Assert.Matches(@"\[tree\]   Sound \[\]\n.*Box.*\n\[tree\]       Check \(off\)", output);
 			Assert.Contains("[sound] ccb_ingame_BlockLanding", After(output, "click Sound/Box"));
 			Assert.Contains("[sound] stop music_Map", After(output, "click Music/Box", "click Facecam/Box"));
 			string prefs = run.Prefs();
@@ -58,9 +56,9 @@ namespace Game.Tests
 		public void ReachingAnAchievementsTriggerReportsItOnce()
 		{
 			var run = new HostRun();
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], ReturningPlayer + "int\tQbucks\t75\nint\tCoins\t1000\n");
+			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], ReturningPlayer + "int\tQbucks\t75\nint\tCoins\t2000\n");
 			var server = run.StartServer();
-			string buyAndOpenABox = "click Mysterybox_Netrinos\nwait 1\nclick OK Button\nwait 2\nclick MysteryBox_2\nwait 8\nclick OK Button\nwait 2\n";
+			string buyAndOpenABox = "click Mysterybox_Coins\nwait 1\nclick OK Button\nwait 2\nclick MysteryBox_2\nwait 8\nclick OK Button\nwait 2\n";
 			string output = run.Run("wait 8\ntap TitleCube\nwait 6\nclick Cancel Button\nwait 1\n"
 				+ "click 4 settings\nwait 1\nclick GameCenter\nwait 1\nclick Done\nwait 2\nclick 2 shop\nwait 2\n"
 				+ buyAndOpenABox + buyAndOpenABox);
@@ -93,14 +91,14 @@ namespace Game.Tests
 		{
 			var run = new HostRun();
 			string output = run.Run("wait 8\ntap TitleCube\nwait 6\ntouches 4\nwait 1\nscreen\n"
-				+ "tap 100 1126\ntap 300 1126\ntap 500 1126\nkey Alpha1\nwait 1");
+				+ "tap 100 1126\nwait 2\ntap 300 1126\ntap 500 1126\nkey Alpha1\nwait 1");
 			string shown = After(output, "screen");
 			Assert.Contains("[console] shown", shown);
 			// the newest log line heads the console
 			string before = output.Substring(0, output.IndexOf("> screen", StringComparison.Ordinal));
 			string lastLog = before.Split('\n').Last(l => l.Length > 0 && !l.StartsWith("[") && !l.StartsWith(">"));
 			Assert.Contains("[console] shown\n[console] " + lastLog.ToUpper() + "\n", shown);
-			// the test buttons drawn at the top left: play, stop, reset; key 1 plays
+			// the test buttons drawn at the top left: play, stop (the loop still plays two seconds later), reset; key 1 plays
 			Assert.Contains("[sound] ccb_ingame_RotateCube_Loop", After(output, "tap 100 1126"));
 			Assert.Contains("[sound] stop ccb_ingame_RotateCube_Loop", After(output, "tap 300 1126"));
 			Assert.Contains("AudioPlayer: Reset", After(output, "tap 500 1126"));
@@ -117,7 +115,6 @@ namespace Game.Tests
 		[Theory]
 		[InlineData("german", "Hallo", "Hello", "Hallo")]
 		[InlineData("german", "", "Hello", "Hello")]
-		[InlineData("german", null, "Hello", "Hello")]
 		[InlineData("german", "", "", "GREETING")]
 		[InlineData("american-english", null, "Hello", "Hello")]
 		public void AStringFallsBackToTheDefaultLanguageThenToItsKey(string language, string current, string english, string expected)

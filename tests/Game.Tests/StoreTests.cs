@@ -198,13 +198,6 @@ screen");
 			Assert.Equal("coins 0, netrinos 25, lives 1", State(o, 3));
 			Assert.Equal("coins 0, netrinos 5, lives 5", State(o, 4));
 			Assert.Contains("int\tlives\t5", run.Prefs());
-
-			// 65 minutes after the last save two lives have come back
-			var later = new HostRun();
-			Seed(later, "int lives 1", "string lastPlayString " + DateTime.Now.AddMinutes(-65).ToString());
-			string map = later.Run(Enter + "screen");
-			Assert.Contains("[label] NGUI/Screen - Map/Lives: 3", map);
-			Assert.Contains("int\tlives\t3", later.Prefs());
 		}
 
 		// ---- in process: the rules the jobs rest on

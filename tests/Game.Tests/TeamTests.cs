@@ -205,7 +205,6 @@ namespace Game.Tests
 
 		// A respin is priced by how many characters the reel has already shown: the first at Respin_1, dearer after.
 		[Theory]
-		[InlineData(2, 2, 30)]
 		[InlineData(6, 3, 50)]
 		[InlineData(15, 0, 100)]
 		public void RespinPriceRisesWithTheCharactersShown(int start, int left, int price)

@@ -28,7 +28,7 @@ namespace Game.Tests
 		{
 			var run = new HostRun();
 			string o = run.Run("wait 8\ntap TitleCube\nwait 6\nscreen\ntap 320 1050\nwait 2\nswipe 100 568 500 568\nwait 4\nscreen\n"
-				+ "tap 320 568\nwait 2\nscreen\ntap 320 1050\nwait 2\ntree Hint\nswipe 100 568 500 568\nwait 2\nscreen\ntree SpeechBubble\n"
+				+ "tap 320 568\nwait 2\nscreen\ntap 320 1050\nwait 2\nswipe 100 568 500 568\nwait 2\nscreen\n"
 				+ "click Button\nwait 1\nswipe 100 568 500 568\nwait 2\nprefs");
 			string[] steps = { "twistbutton:hide", "cube:rotator:lock", "speech:left", "goaldisplay:show", "cube:forcecombo:front",
 				"hint:tap", "speech:right", "twistbutton:show", "cube:rotator:unlock", "hintimage:show", "hintimage:hide" };
@@ -39,7 +39,7 @@ namespace Game.Tests
 			// each wait: the tap, the combination, the tap, the swipe
 			Assert.InRange(at[3], Cmd("tap 320 1050"), Cmd("swipe 100 568 500 568"));
 			Assert.InRange(at[6], Cmd("tap 320 568"), Cmd("tap 320 1050", 2));
-			Assert.InRange(at[7], Cmd("tap 320 1050", 2), Cmd("tree Hint"));
+			Assert.InRange(at[7], Cmd("tap 320 1050", 2), Cmd("swipe 100 568 500 568", 2));
 			Assert.InRange(at[10], Cmd("swipe 100 568 500 568", 2), Cmd("screen", 4));
 			Assert.Contains("Architect/Speech: Welcome! Tap a group", o.Substring(Cmd("screen"), Cmd("tap 320 1050") - Cmd("screen")));
 			Assert.Contains("Architect/Speech: Great! Swipe to turn", o.Substring(Cmd("screen", 3)));
@@ -48,11 +48,10 @@ namespace Game.Tests
 			Assert.Contains("RotateCube_Tick", o.Substring(Cmd("swipe 100 568 500 568", 2), Cmd("screen", 4) - Cmd("swipe 100 568 500 568", 2)));
 			// 3 idle seconds: the hint on the blocks
 			Assert.Contains(" (hint)", o.Substring(Cmd("screen", 2), Cmd("tap 320 568") - Cmd("screen", 2)));
-			Assert.Contains("[tree] Hint [UIAnchor]", o);
 			// the keyed swipe tutorial: its text and button, the panel off for a plain key; OK closes it; saved; not again
 			Assert.Contains("SpeechBubble/Yeller/BG - Box/Body: Swipe to turn the cube!", o);
 			Assert.Contains("SpeechBubble/Button/UILabel: Got it", o);
-			Assert.Contains("[tree]   InGameTutorial (off)", o);
+			Assert.DoesNotContain("InGameTutorial/SideYeller", o);
 			Assert.True(o.IndexOf("[screen] close SpeechBubble") > Cmd("click Button"));
 			Assert.Single(o.Split("[screen] open SpeechBubble").Skip(1));
 			Assert.Contains("[prefs] Swipe = 1", o);
