@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (FB, FBResult, Facebook.HttpMethod): no Facebook here. FB.Login signs in
 // as the test user named by the setting FB_USER_ID (name from FB_USER_NAME, else "Test User"); with FB_USER_ID unset
 // the login answers with an error. Graph calls and app requests answer plainly from the test friends in FB_FRIENDS
-// ("id:name,id:name"); posts are accepted. Answers come on the next frame, as the SDK's do.
+// ("id:name,id:name"); posts are accepted. The access token names the user ("test-token:<id>"). Answers come on
+// the next frame, as the SDK's do.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -53,9 +54,9 @@ public static class FB
 			}
 			IsLoggedIn = true;
 			UserId = id;
-			AccessToken = "test-token";
+			AccessToken = "test-token:" + id;
 			Debug.Log("FB.Login: signed in as " + id);
-			Answer(callback, "{\"is_logged_in\":true,\"user_id\":" + Q(id) + ",\"access_token\":\"test-token\"}", null);
+			Answer(callback, "{\"is_logged_in\":true,\"user_id\":" + Q(id) + ",\"access_token\":" + Q(AccessToken) + "}", null);
 		});
 	}
 
