@@ -82,7 +82,6 @@ namespace Host
 			M<NotificationManager>(logicRoot);
 			M<CoreManager>(logicRoot);
 			M<OutOfNetrinosHandler>(logicRoot);
-			M<UnlockTimer>(logicRoot);
 			M<NyaBonusModeHandler>(logicRoot);
 			M<ActionBlocker>(logicRoot).blockerPrefab = Template("Blocker", typeof(UITexture), typeof(BoxCollider));
 			ChatClient();

@@ -143,7 +143,10 @@ namespace Host
 			scroll.clip = Clip("ccb_ui_ScrollList");
 			cam.gameObject.AddComponent<AudioTestScrollList>();
 			cam.gameObject.AddComponent<AudioTestRotateCube>();
-			Activate(cam.gameObject);
+			// the friend gate's wait runs with the map scene: it opens the gate on the map laid out for it (not
+			// during preload or a level)
+			GameObject timer = B.Root("UnlockTimer", typeof(UnlockTimer));
+			Activate(cam.gameObject, timer);
 		}
 
 		// ---------------------------------------------------------------- Game
