@@ -126,8 +126,8 @@ namespace Host
 			B.N(fr, "Face", typeof(UITexture), typeof(FBPlayerFace));
 			B.P(fr, "check/check_mark", typeof(UITexture));
 			mis.friendPrefab = fr;
-			mis.button1UILabel = Label(Button(mass, "Send", mis, "SendRequests"));
-			mis.button2UILabel = Label(Button(mass, "ToggleAll", mis, "ToggleAll"));
+			mis.button1UILabel = Label(Button(mass, "ToggleAll", mis, "ToggleAll"));
+			mis.button2UILabel = Label(Button(mass, "Send", mis, "SendRequests"));
 			Button(mass, "ToggleTabs", mis, "ToggleTabs");
 			Button(mass, "SearchButton", mis, "searchForFriends");
 			Button(mass, "Close", mis, "CloseMassInviteScreen");
