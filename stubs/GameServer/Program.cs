@@ -2,7 +2,7 @@
 // program that answers the game's requests plainly on 127.0.0.1, from the game's own data files and
 // from what earlier requests stored in memory. Settings: GAME_SERVER_PORT (5080), MESSAGE_SERVER_PORT
 // (5081), GAME_DATA_DIR (apicache folder), RANDOM_SEED, FB_USER_ID, FB_FRIENDS,
-// DAILY_REWARD_SECONDS, SERVER_LIFETIME_SECONDS.
+// SERVER_LIFETIME_SECONDS.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;

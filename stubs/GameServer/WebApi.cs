@@ -375,23 +375,22 @@ class WebApi
 	}
 
 	// Daily popup in the shape IntroPopup reads, from the pregame data (its first entry's keys and
-	// interval): the reward is ready at first, a claim (force_reset) starts the countdown
-	// (DAILY_REWARD_SECONDS, else the data's interval); coindoubler is 1 once the device saved the doubler.
+	// interval): the reward is ready at first, a claim (force_reset) starts the countdown of the data's
+	// interval; while it runs the entry has no leadtoview (no popup; the map shows the countdown);
+	// coindoubler is 1 once the device saved the doubler.
 	Answer Pregame(string device, bool reset)
 	{
 		string file = FindFile("pregame");
-		JsonNode entry = (file != null ? ParseFile(file)?["data"]?[0]?.DeepClone() : null) ?? new JsonObject {
-			["show"] = "1", ["leadtoview"] = "mysterybox", ["text_key"] = "FREE_MBOX_DESC", ["headline_key"] = "FREE_MBOX_HEADER" };
-		double interval;
-		if (!double.TryParse(Program.Env("DAILY_REWARD_SECONDS", entry["interval"]?.ToString() ?? "86400"), System.Globalization.NumberStyles.Float,
-			System.Globalization.CultureInfo.InvariantCulture, out interval)) interval = 86400;
+		if (file == null) return DataFile("pregame");
+		JsonObject entry = ParseFile(file)["data"][0].DeepClone().AsObject();
+		double interval = entry["interval"].GetValue<double>();
 		DateTime now = DateTime.UtcNow;
 		if (reset || !dailyNext.ContainsKey(device)) dailyNext[device] = reset ? now.AddSeconds(interval) : now;
 		double left = Math.Max(0, (dailyNext[device] - now).TotalSeconds);
 		bool ready = left <= 0;
 		bool doubler = devices.ContainsKey(device);
 		entry["reward"] = ready ? "true" : "false";
-		entry["interval"] = (int)interval;
+		if (!ready) entry.Remove("leadtoview");
 		return Answer.Json(new JsonObject { ["status"] = "success", ["loadup"] = (int)Math.Ceiling(left), ["countdown"] = ready ? -1 : Math.Round(left, 1),
 			["coindoubler"] = doubler ? 1 : 0, ["data"] = new JsonArray { entry } },
 			(ready ? "daily reward ready" : "daily reward in " + (int)Math.Ceiling(left) + "s") + (reset ? " (reset)" : "") + (doubler ? ", coin doubler" : "") + " for " + device);
