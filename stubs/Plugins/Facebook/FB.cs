@@ -1,8 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (FB, FBResult, Facebook.HttpMethod): no Facebook here. FB.Login signs in
 // as the test user named by the setting FB_USER_ID (name from FB_USER_NAME, else "Test User"); with FB_USER_ID unset
 // the login answers with an error. Graph calls and app requests answer plainly from the test friends in FB_FRIENDS
-// ("id:name,id:name"); posts are accepted. The access token names the user ("test-token:<id>"). Answers come on
-// the next frame, as the SDK's do.
+// ("id:name,id:name"), the user's page likes (me/likes) from FB_LIKES (the same form); posts are accepted. The
+// access token names the user ("test-token:<id>"). Answers come on the next frame, as the SDK's do.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -77,11 +77,11 @@ public static class FB
 			else if (path == "me")
 				Answer(callback, "{\"id\":" + Q(UserId) + ",\"name\":" + Q(UserName()) + "}", null);
 			else if (path == "me/friends")
-				Answer(callback, FriendList(true), null);
+				Answer(callback, PairList("FB_FRIENDS", true, null), null);
 			else if (path == "me/invitable_friends")
-				Answer(callback, FriendList(false), null);
+				Answer(callback, PairList("FB_FRIENDS", false, null), null);
 			else if (path.StartsWith("me/likes"))
-				Answer(callback, "{\"data\":[]}", null);
+				Answer(callback, PairList("FB_LIKES", false, path == "me/likes" ? null : path.Substring("me/likes/".Length)), null);
 			else
 				Answer(callback, string.Empty, "Unknown graph path: " + path);
 		});
@@ -113,18 +113,19 @@ public static class FB
 		return string.IsNullOrEmpty(name) ? "Test User" : name;
 	}
 
-	// {"data":[{"id":..,"name":..[,"installed":true]},...]} from FB_FRIENDS.
-	static string FriendList(bool installed)
+	// {"data":[{"id":..,"name":..[,"installed":true]},...]} from the id:name pairs of a setting (FB_FRIENDS,
+	// FB_LIKES); with `only` given, that id alone if listed (me/likes/<page id>).
+	static string PairList(string setting, bool installed, string only)
 	{
 		var sb = new StringBuilder("{\"data\":[");
-		string list = Environment.GetEnvironmentVariable("FB_FRIENDS") ?? string.Empty;
+		string list = Environment.GetEnvironmentVariable(setting) ?? string.Empty;
 		int n = 0;
 		foreach (string pair in list.Split(','))
 		{
 			string p = pair.Trim();
 			int c = p.IndexOf(':');
 			string id = (c >= 0 ? p.Substring(0, c) : p).Trim();
-			if (id.Length == 0) continue;
+			if (id.Length == 0 || (only != null && id != only)) continue;
 			string name = c >= 0 ? p.Substring(c + 1).Trim() : id;
 			sb.Append(n++ > 0 ? "," : string.Empty).Append("{\"id\":").Append(Q(id)).Append(",\"name\":").Append(Q(name));
 			if (installed) sb.Append(",\"installed\":true");
