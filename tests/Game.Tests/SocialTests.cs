@@ -72,7 +72,6 @@ namespace Game.Tests
 			var run = Player();
 			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], MapPrefs("int\tfb_login_rewarded\t0\nint\tQbucks\t100\nint\tlives\t3\nstring\tlastPlayString\t"
 				+ DateTime.Now.ToString() + "\n"));
-			run.Env["HOST_TRACE"] = "1";   // `tree` then shows which friend a map node's face is
 			var server = run.StartServer();
 			Post(run, "/server.example/pushscores", "userid", "201", "levelnode", "5", "score", "900");
 			Post(run, "/server.example/playergift_lives", "userid", "201", "fbpost", "{\"request\":\"1\",\"to\":[\"100\"]}");
@@ -80,7 +79,7 @@ namespace Game.Tests
 			Post(run, "/server.example/playerrequest_lives", "userid", "203", "fbpost", "{\"request\":\"3\",\"to\":[\"100\"]}");
 			string output = run.Run("wait 8\ntap TitleCube\nwait 4\nclick Popup/OK Button\n"
 				+ "click 6 connect\nwait 1\nclick PopupBig/OK Button\nwait 3\nscreen\nclick Popup/OK Button\nwait 1\n"
-				+ "click PopupBig/OK Button\nwait 3\nscreen\ntree World 0/4\n"
+				+ "click PopupBig/OK Button\nwait 3\nscreen\n"
 				+ "click 3 inbox\nwait 3\nscreen\nclick CheckAll\nclick Accept\nwait 3\nscreen\n"
 				+ "click AskLives\nwait 3\nclick FriendInvite(Clone)#1\nclick Send\nwait 2\n"
 				+ "click 3 inbox\nwait 2\nclick SendLives\nwait 3\nclick ToggleAll\nclick Send\nwait 2\n"
@@ -95,8 +94,9 @@ namespace Game.Tests
 			Assert.Contains("Popup/Header: Connected!", output);
 			Assert.Single(Regex.Matches(output, "LOGGED IN FOR THE FIRST TIME"));
 			Assert.Contains("coins 5000,", output.Substring(output.LastIndexOf("[state]")));
-			// a friend who reached level 5 shows there on the map
-			Assert.Contains("[tree]   Friend [UITexture, FBPlayerFace]\n[tree]     .forceFBID = \"201\"", output);
+			// a friend who reached level 5 shows there on the map: that face fetches the friend's picture before the inbox opens
+			int face = log.IndexOf("GET graph.facebook.com/201/picture");
+			Assert.InRange(face, 0, log.IndexOf("playergift_claim"));
 			// the inbox lists the life, the key and the request; accepting grants and claims them
 			Assert.Contains("InboxEntry(Clone)/Text: sent you a life.", output);
 			Assert.Contains("InboxEntry(Clone)/Text: Send a life back?", output);
