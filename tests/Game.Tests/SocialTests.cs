@@ -141,6 +141,38 @@ namespace Game.Tests
 			Assert.Contains("string\tgatekey_1_3\twaited", run.Prefs());
 		}
 
+		[Fact]
+		public void AGateWaitThatHasPassedOpensTheGateAtLaunch()
+		{
+			var run = Player();
+			// the wait at gate 1 (level 5) started 25 hours ago, saved as the game saves it
+			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], MapPrefs("string\tlastGateString\t" + DateTime.Now.AddHours(-25).ToString() + "\nint\tlastGateIndex\t1\n"));
+			var server = run.StartServer();
+			string output = run.Run("wait 8\ntap TitleCube\nwait 4\nscreen");
+			string log = HostRun.StopServer(server);
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("World 0/5/State: gate open", output);
+			Assert.Contains("playergift_clearkeys -> 200 cleared", log);
+			Assert.Contains("string\tgatekey_1_3\twaited", run.Prefs());
+			Assert.DoesNotContain("lastGateString", run.Prefs());
+		}
+
+		[Fact]
+		public void TheDailyPopupShowsOnceADay()
+		{
+			var run = Player();
+			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], MapPrefs(""));
+			var server = run.StartServer();
+			// the day's first run shows the popup and the reward is taken; a second run that day shows only the countdown
+			string first = run.Run("wait 8\ntap TitleCube\nwait 4\nscreen\nclick Popup/OK Button\nwait 1\nclick dailyRewardButton\nwait 2");
+			string second = run.Run("wait 8\ntap TitleCube\nwait 4\nscreen");
+			string log = HostRun.StopServer(server);
+			Assert.Contains("Popup/Header: Daily reward", first);
+			Assert.DoesNotContain("Daily reward", second);
+			Assert.Contains("dailyRewardLabel: 23:59:", second);
+			Assert.Matches(@"daily reward in \d+s for", log);
+		}
+
 		// In-process rules: the game's statics are set directly, prefs go to a file of the test's own.
 		static void FreshPrefs()
 		{
