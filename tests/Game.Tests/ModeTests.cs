@@ -10,17 +10,15 @@ namespace Game.Tests
 	/// J6: level modes and second goals.
 	public class ModeTests
 	{
-		// A returning player who has scored every level up to the last, opened the friend gate and hired the first team
-		// (level 1's), so any node can be entered and team selection has characters to offer; the character level's
-		// character was handed over (and is still locked).
+		// A returning player who has scored every level up to level 11 and opened the friend gate, so any of these nodes
+		// can be entered; each plays with the map's forced team (level 1's); the character level's character was handed
+		// over (and is still locked).
 		static HostRun Progressed()
 		{
 			var run = new HostRun();
 			var prefs = new StringBuilder("int\tLives\t5\nint\tlives\t5\nint\tGo To Map\t1\nint\tgatekey_1_3\t1\nint\tqooblevel_02_E_RED\t0\n");
 			foreach (string badge in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "gift:9", "unlock:02ERED", "11" })
 				prefs.Append("int\tlevelscore:" + badge + ":points\t5000\n");
-			foreach (string character in new[] { "00_E_ORANGE", "01_PRIMER_BLUE", "03_OC_GREEN", "BOT_BLOCKPOP" })
-				prefs.Append("int\tqooblevel_" + character + "\t1\n");
 			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], prefs.ToString());
 			return run;
 		}
@@ -49,8 +47,8 @@ namespace Game.Tests
 
 		// a tap on each character of the team: a full one uses its power (the orange one's puts coins on the blocks)
 		const string Powers = "tap Slot 0|tap Slot 1|tap Slot 2|tap Slot 3";
-		// a tap on a bug of the bug minigame (a popped bug block lets one out), and again: a caught bug counts once
-		const string Bugs = "click BugMinigame(Clone)|wait 0.3|click BugMinigame(Clone)";
+		// a tap on a bug of the bug minigame (a popped bug block lets one out), and again: a caught bug counts once; a look
+		const string Bugs = "click BugMinigame(Clone)|wait 0.3|click BugMinigame(Clone)|screen";
 
 		// A won character level hands its character over once, back on the map: the unlock screen shows it and it is saved.
 		[Fact]
@@ -67,10 +65,11 @@ namespace Game.Tests
 		}
 
 		// Each level of the world map: its goal banner, then the HUD lines expected in this order as it is played
-		// (the goal meter counting what the mode counts up to done, or the moves counting down).
+		// (the goal meter counting what the mode counts up to done, or the moves counting down). A second goal done
+		// before the score goal shows the score goal still due (1500).
 		[Theory]
 		[InlineData(6, 8, "", "Pop 12 blue blocks!", "Meter: 0/12", @"Meter: [1-9]/12", "Meter: Done!")]
-		[InlineData(7, 16, Bugs, "Catch 3 bugs!", "Meter: 0/3", "Meter: 1/3", "Meter: 2/3", "Meter: Done!")]
+		[InlineData(7, 16, Bugs, "Catch 3 bugs!", "Meter: 0/3", "Meter: 1/3", "Meter: 2/3", "Meter: (Done!|1500)")]
 		[InlineData(1, 8, Powers, "Collect 3 coins!", "Meter: 0/3", @"Coins: [1-9]", "Meter: Done!")]
 		[InlineData(3, 10, Powers, "Use character powers 2 times!", "Meter: 0/2", "Meter: 1/2", "Meter: Done!")]
 		[InlineData(4, 1, "tree Crypto Glass Layer", "Solve 2 cryptoglyphs!", "Meter: 0/2", "Glass Panel XY 1, 1")]

@@ -12,15 +12,19 @@ namespace Game.Tests
 	/// J3 team selection, J7 the characters' powers.
 	public class TeamTests
 	{
-		const string ToTeamSelection = "wait 8\ntap TitleCube\nwait 6\nclick World 0/1\nwait 3\n";
+		// level 14, the map's first level with team selection (the levels before it play with a forced team)
+		const string ToTeamSelection = "wait 8\ntap TitleCube\nwait 6\nclick World 0/14\nwait 3\n";
 		const string FaceTaps = "tap 62 826\ntap 320 826\ntap 578 826\ntap 62 568\ntap 320 568\ntap 578 568\ntap 62 310\ntap 320 310\ntap 578 310\n";
 		static readonly Dictionary<string, int> Colours = new Dictionary<string, int> {
 			{ "00_E_ORANGE", 6 }, { "02_E_RED", 0 }, { "01_PRIMER_BLUE", 2 }, { "04_PRIMER_RED", 0 }, { "03_OC_GREEN", 1 }, { "06_OC_RED", 0 } };
 
-		// A returning player past level 1 who has these characters unlocked (their saved level, which the roster reads).
+		// A returning player who has won every level before level 14 and opened the friend gate, with these characters
+		// unlocked (their saved level, which the roster reads).
 		static void Seed(HostRun run, int coins, params string[] unlocked)
 		{
-			string text = "int\tLives\t5\nint\tlives\t5\nint\tGo To Map\t1\nint\tlevelscore:1:points\t1000\nint\tQbucks\t75\nint\tCoins\t" + coins + "\n";
+			string text = "int\tLives\t5\nint\tlives\t5\nint\tGo To Map\t1\nint\tgatekey_1_3\t1\nint\tQbucks\t75\nint\tCoins\t" + coins + "\n";
+			foreach (string badge in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "gift:9", "unlock:02ERED", "11", "unlock:01PRIMERBLUE", "unlock:03OCGREEN" })
+				text += "int\tlevelscore:" + badge + ":points\t5000\n";
 			foreach (string key in unlocked) text += "int\tqooblevel_" + key + "\t1\n";
 			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], text);
 		}
@@ -86,10 +90,10 @@ namespace Game.Tests
 		public void ProWeaponTokensSuperchargeAndATappedBotPowerThroughTheHost()
 		{
 			var run = new HostRun();
-			Seed(run, 300, "00_E_ORANGE", "01_PRIMER_BLUE", "03_OC_GREEN");
+			Seed(run, 300, "02_E_RED", "01_PRIMER_BLUE", "03_OC_GREEN");
 			string o = run.Run(ToTeamSelection + "click PowerWeap alp\nwait 1\nclick Popup/OK Button\nwait 1\nscreen\n"
 				+ "click PowerWeap alp\nwait 1\nscreen\nclick PowerWeap alp\nwait 1\nscreen\n"
-				+ "click Play\nwait 8\nclick HireSlot_1/Supercharge\nwait 1\nscreen\nclick StartButton\nwait 6\ntap 320 100\nwait 25\nscreen\n"
+				+ "click Play\nwait 8\nclick HireSlot_1/Supercharge\nwait 1\nscreen\nclick StartButton\nwait 31\nscreen\n"
 				+ "tap Slot 3\nwait 1\nscreen\n" + FaceTaps + "wait 1\nscreen\nprefs");
 			string[] s = Screens(o);
 			// a pack of three for 15 netrinos; the tap that bought it spends one, a tap refunds it, another spends it
