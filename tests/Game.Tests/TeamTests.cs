@@ -117,6 +117,22 @@ namespace Game.Tests
 			Assert.Contains("[prefs] proweapontokens_alp = 2", o);
 		}
 
+		// A new player wins level 1 (its forced team) and comes back in a later run: level 2 plays with the forced team
+		// from the map data, though no character is saved as unlocked.
+		[Fact]
+		public void ReturningPlayerEntersLevel2WithATeam()
+		{
+			var run = new HostRun();
+			run.Run("wait 8\ntap TitleCube\nwait 6\ntap 320 100\nwait 4\ntap 320 568\nwait 70");
+			Assert.Contains("levelscore:1:points", run.Prefs());
+			string[] s = Screens(run.Run("wait 8\ntap TitleCube\nwait 6\nclick World 0/1\nwait 3\nclick Play\nwait 8\nclick StartButton\nwait 5\nscreen"));
+			Assert.Contains("scene: Game", s[0]);
+			string[] team = { "00_E_ORANGE", "01_PRIMER_BLUE", "03_OC_GREEN", "BOT_BLOCKPOP" };
+			for (int i = 0; i < 4; i++)
+				Assert.Equal(team[i], Portrait(s[0], "Podiums/Slot " + i));
+			Assert.DoesNotContain("qooblevel_", run.Prefs());
+		}
+
 		// ---- in-process: the rules the jobs rest on ----
 
 		static GameObject Off(string name)
