@@ -79,12 +79,13 @@ namespace Game.Tests
 			Post(run, "/server.example/playerrequest_lives", "userid", "203", "fbpost", "{\"request\":\"3\",\"to\":[\"100\"]}");
 			string output = run.Run("wait 8\ntap TitleCube\nwait 4\nclick Popup/OK Button\n"
 				+ "click 6 connect\nwait 1\nclick PopupBig/OK Button\nwait 3\nscreen\nclick Popup/OK Button\nwait 1\n"
-				+ "click PopupBig/OK Button\nwait 3\nscreen\n"
 				+ "click 3 inbox\nwait 3\nscreen\nclick CheckAll\nclick Accept\nwait 3\nscreen\n"
 				+ "click AskLives\nwait 3\nclick FriendInvite(Clone)#1\nclick Send\nwait 2\n"
 				+ "click 3 inbox\nwait 2\nclick SendLives\nwait 3\nclick ToggleAll\nclick Send\nwait 2\n"
 				+ "click World 0/5\nwait 2\nscreen\nclick Request\nwait 3\nclick Send\nwait 2\n"
 				+ "click BuyAll\nwait 1\nclick Popup/OK Button\nwait 1\nclick Popup/OK Button\nwait 2\nscreen");
+			// a later run signs in again: a returning member, not rewarded again
+			string again = run.Run("wait 8\ntap TitleCube\nwait 4\nclick Popup/OK Button\nclick 6 connect\nwait 1\nclick PopupBig/OK Button\nwait 3\nscreen");
 			string log = HostRun.StopServer(server);
 
 			// sign-in, the server's auth and the first-login reward, paid once
@@ -92,8 +93,8 @@ namespace Game.Tests
 			Assert.Contains("auth -> 200 new member 100", log);
 			Assert.Contains("auth -> 200 returning member 100", log);
 			Assert.Contains("Popup/Header: Connected!", output);
-			Assert.Single(Regex.Matches(output, "LOGGED IN FOR THE FIRST TIME"));
-			Assert.Contains("coins 5000,", output.Substring(output.LastIndexOf("[state]")));
+			Assert.Single(Regex.Matches(output + again, "LOGGED IN FOR THE FIRST TIME"));
+			Assert.Contains("coins 5000,", again.Substring(again.LastIndexOf("[state]")));
 			// a friend who reached level 5 shows there on the map: that face fetches the friend's picture before the inbox opens
 			int face = log.IndexOf("GET graph.facebook.com/201/picture");
 			Assert.InRange(face, 0, log.IndexOf("playergift_claim"));
