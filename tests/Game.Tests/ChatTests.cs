@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -45,19 +46,17 @@ namespace Game.Tests
 		public void LevelBackgroundAndPortraitsAreDownloadedOnceThenTakenFromTheCache()
 		{
 			var run = new HostRun();
-			string prefs = "int\tLives\t5\nint\tGo To Map\t1\n";
+			string prefs = "";
 			for (int i = 1; i <= 5; i++) prefs += "int\tlevelscore:" + i + ":points\t5000\n";
 			for (int k = 1; k <= 3; k++) prefs += "string\tgatekey_1_" + k + "\tpaid\n";
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], prefs);
+			run.Seed(prefs);
 			// Level 6 lies in the downloaded "techtown" world and plays with a forced team.
 			string play = "wait 8\ntap TitleCube\nwait 4\nclick Popup/OK Button\nclick World 0/6\nwait 2\nclick Play\nwait 3\n"
 				+ "click StartButton\nwait 4\nclick StartButton\nwait 10";
-			var server = run.StartServer();
-			string first = run.Run(play);
-			string firstLog = HostRun.StopServer(server);
-			server = run.StartServer();
-			string second = run.Run(play);
-			string secondLog = HostRun.StopServer(server);
+			string first = run.RunWithServer(play);
+			string firstLog = run.ServerLog;
+			string second = run.RunWithServer(play);
+			string secondLog = run.ServerLog;
 			Assert.Contains("[scene] Game", first);
 			Assert.Contains("[scene] Game", second);
 			string cache = run.Env["PERSISTENT_DATA_PATH"];

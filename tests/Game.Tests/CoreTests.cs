@@ -1,9 +1,9 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -12,16 +12,11 @@ namespace Game.Tests
 	{
 		const string ToCore = "wait 8\ntap TitleCube\nwait 6\nclick 1 core\nwait 2\n";
 
-		static string[] Screens(string output)
-		{
-			return output.Split("\n> ").Where(p => p.StartsWith("screen")).ToArray();
-		}
-
 		[Fact]
 		public void CoreTilesInfoPagesProPackAndResearchThatOutlivesARestart()
 		{
 			var run = new HostRun();
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], "int\tLives\t5\nint\tlives\t5\nint\tGo To Map\t1\nint\tCoins\t300\nint\tQbucks\t75\n");
+			run.Seed("int\tlives\t5\nint\tCoins\t300\nint\tQbucks\t75\n");
 			string o = run.Run(ToCore + "screen\nclick CoreButton(Clone)#3\nwait 2\nscreen\nclick Screen - Character Info/Close\nwait 1\n"
 				+ "click CoreButton(Clone)#8\nwait 2\nclick Screen - Character Info/button\nwait 1\nclick Popup/OK Button\nwait 1\nscreen\n"
 				+ "click Screen - Character Info/Close\nwait 1\nclick CoreButton(Clone)#1\nwait 2\nclick Upgrade bonuspoints/Button\nwait 5\nscreen\nprefs");
@@ -66,8 +61,7 @@ namespace Game.Tests
 		// A fresh prefs file with the player's coins and the upgrade's level; the managers research reports to.
 		static void Prefs(int level, int coins)
 		{
-			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "coretests-" + Guid.NewGuid().ToString("N") + ".txt"));
-			PlayerPrefs.DeleteAll();
+			FreshPrefs();
 			PlayerPrefs.SetInt("bonuspointsLevel", level);
 			PlayerPrefs.SetInt("Coins", coins);
 			GameObject off = new GameObject("off");

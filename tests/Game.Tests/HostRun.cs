@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -26,9 +29,60 @@ namespace Game.Tests
 			Env["RANDOM_SEED"] = "1";
 		}
 
+		// A returning player's saved state (prefs file lines: type, key, value): past the first run, five lives.
+		public const string ReturningPlayer = "int\tLives\t5\nint\tGo To Map\t1\n";
+
+		/// The prefs file of a returning player, with `extra` lines.
+		public void Seed(string extra)
+		{
+			File.WriteAllText(Env["PLAYERPREFS_FILE"], ReturningPlayer + extra);
+		}
+
 		public string Run(string commands, int timeoutSeconds = 240)
 		{
 			return Start("Host.dll", commands, timeoutSeconds);
+		}
+
+		/// Runs the commands with the server stand-in started for them and stopped after them (its log in ServerLog).
+		public string RunWithServer(string commands)
+		{
+			var server = StartServer();
+			try { return Run(commands); }
+			finally { ServerLog = StopServer(server); }
+		}
+
+		public string ServerLog;
+
+		// The output of each `screen` command, in order.
+		public static string[] Screens(string output)
+		{
+			return output.Split("\n> ").Where(p => p.StartsWith("screen")).ToArray();
+		}
+
+		public static int Number(string screen, string pattern)
+		{
+			Match m = Regex.Match(screen, pattern);
+			Assert.True(m.Success, "no '" + pattern + "' in:\n" + screen);
+			return int.Parse(m.Groups[1].Value);
+		}
+
+		// In-process tests: the game's statics are set directly, prefs go to a fresh file of the test's own.
+		public static void FreshPrefs()
+		{
+			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N") + ".txt"));
+			PlayerPrefs.DeleteAll();
+		}
+
+		// New objects along a path of names under parent; the last one.
+		public static GameObject Child(GameObject parent, string path)
+		{
+			foreach (string n in path.Split('/'))
+			{
+				GameObject c = new GameObject(n);
+				c.transform.parent = parent.transform;
+				parent = c;
+			}
+			return parent;
 		}
 
 		public string Prefs()

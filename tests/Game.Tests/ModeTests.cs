@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -16,10 +16,10 @@ namespace Game.Tests
 		static HostRun Progressed()
 		{
 			var run = new HostRun();
-			var prefs = new StringBuilder("int\tLives\t5\nint\tlives\t5\nint\tGo To Map\t1\nint\tgatekey_1_3\t1\nint\tqooblevel_02_E_RED\t0\n");
+			var prefs = new StringBuilder("int\tlives\t5\nint\tgatekey_1_3\t1\nint\tqooblevel_02_E_RED\t0\n");
 			foreach (string badge in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "gift:9", "unlock:02ERED", "11" })
 				prefs.Append("int\tlevelscore:" + badge + ":points\t5000\n");
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], prefs.ToString());
+			run.Seed(prefs.ToString());
 			return run;
 		}
 
@@ -55,7 +55,7 @@ namespace Game.Tests
 		public void WonCharacterLevelUnlocksItsCharacterOnceOnTheMap()
 		{
 			var run = new HostRun();
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], "int\tLives\t5\nint\tGo To Map\t1\nint\tlevelscore:unlock:02ERED:points\t5000\n");
+			run.Seed("int\tlevelscore:unlock:02ERED:points\t5000\n");
 			string first = run.Run("wait 8\ntap TitleCube\nwait 4\nscreen\nclick Close\nwait 2");
 			Assert.Contains("[screen] open Screen - Character unlocked", first);
 			Assert.Contains("Screen - Character unlocked/charPortrait: 02_E_RED", first);
@@ -116,12 +116,12 @@ namespace Game.Tests
 			GameObject go = new GameObject("hud");
 			go.SetActive(false);
 			HudCommander hud = go.AddComponent<HudCommander>();
-			hud.score = Child<UILabel>(go, "Score");
-			hud.coins = Child<UILabel>(go, "Coins");
-			hud.secondGoalMeter = Child<UILabel>(go, "Meter");
+			hud.score = Child(go, "Score").AddComponent<UILabel>();
+			hud.coins = Child(go, "Coins").AddComponent<UILabel>();
+			hud.secondGoalMeter = Child(go, "Meter").AddComponent<UILabel>();
 			hud.secondGoalField = new GameObject("SecondGoal");
-			Child<UITexture>(hud.secondGoalField, "GoalImage");
-			hud.stars = new[] { Child<UITexture>(go, "1"), Child<UITexture>(go, "2"), Child<UITexture>(go, "3") };
+			Child(hud.secondGoalField, "GoalImage").AddComponent<UITexture>();
+			hud.stars = new[] { Child(go, "1").AddComponent<UITexture>(), Child(go, "2").AddComponent<UITexture>(), Child(go, "3").AddComponent<UITexture>() };
 			hud.levelGoalIcons = new Texture[18];
 			GameTimer.mainTimer = go.AddComponent<GameTimer>();
 			Logic.mainLogic = go.AddComponent<Logic>();
@@ -184,7 +184,7 @@ namespace Game.Tests
 			glyph.AddComponent<UITexture>();
 			CryptoblockRenderer cells = glyph.AddComponent<CryptoblockRenderer>();
 			cells.blocks = new UITexture[9];
-			for (int i = 0; i < 9; i++) cells.blocks[i] = Child<UITexture>(glyph, "cell");
+			for (int i = 0; i < 9; i++) cells.blocks[i] = Child(glyph, "cell").AddComponent<UITexture>();
 			GameObject go = new GameObject("dock");
 			go.AddComponent<UIGrid>();
 			CryptoModeDock dock = go.AddComponent<CryptoModeDock>();
@@ -207,13 +207,6 @@ namespace Game.Tests
 
 			Assert.Equal(solved, Logic.targetPopped);
 			Assert.Equal(glyphColour, CryptoModeDock.currentBlock != current);
-		}
-
-		static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
 		}
 	}
 }

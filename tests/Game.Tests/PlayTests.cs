@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -15,19 +16,6 @@ namespace Game.Tests
 		const string Level1 = Title + "tap 320 100\n";
 		// level 2 from the map: the pre-level screen, team selection, its tutorial tap, then idle long enough for the hint
 		const string Level2 = Title + "click World 0/1\nwait 3\nclick Play\nwait 5\nclick StartButton\nwait 8\ntap 320 100\nwait 8\nscreen\n";
-
-		// The output of each `screen` command, in order.
-		static string[] Screens(string output)
-		{
-			return output.Split("\n> ").Where(p => p.StartsWith("screen")).ToArray();
-		}
-
-		static int Number(string screen, string pattern)
-		{
-			Match m = Regex.Match(screen, pattern);
-			Assert.True(m.Success, "no '" + pattern + "' in:\n" + screen);
-			return int.Parse(m.Groups[1].Value);
-		}
 
 		[Fact]
 		public void LevelCountsDownScoresTapsHintsPausesAndTurns()

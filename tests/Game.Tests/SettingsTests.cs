@@ -1,18 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
 	/// J12 (settings, language, sound), J14 (achievements), J19 (video recording), J20 (debug tools).
 	public class SettingsTests
 	{
-		const string ReturningPlayer = "int\tLives\t5\nint\tGo To Map\t1\n";
 
 		// The output from a command's echo (its first run) to the echo of the next command, or of the command named.
 		static string After(string output, string command, string until = null)
@@ -27,7 +26,7 @@ namespace Game.Tests
 		public void SettingsShowAndSaveTheSoundTogglesSwitchTheLanguageAndSignIn()
 		{
 			var run = new HostRun();
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], ReturningPlayer + "int\tMusicToggle\t1\nint\tSoundToggle\t0\n");
+			run.Seed("int\tMusicToggle\t1\nint\tSoundToggle\t0\n");
 			string output = run.Run("wait 8\ntap TitleCube\nwait 6\nclick 4 settings\nwait 1\n"
 				+ "click Sound/Box\nclick Music/Box\nwait 1\nclick Facecam/Box\nclick Done\nwait 2\n"
 				+ "click 4 settings\nwait 1\nscreen\ntype popupList German\nwait 1\nscreen\nclick OK Button\nwait 2\n"
@@ -56,14 +55,12 @@ namespace Game.Tests
 		public void ReachingAnAchievementsTriggerReportsItOnce()
 		{
 			var run = new HostRun();
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], ReturningPlayer + "int\tQbucks\t75\nint\tCoins\t2000\n");
-			var server = run.StartServer();
+			run.Seed("int\tQbucks\t75\nint\tCoins\t2000\n");
 			string buyAndOpenABox = "click Mysterybox_Coins\nwait 1\nclick OK Button\nwait 2\nclick MysteryBox_2\nwait 8\nclick OK Button\nwait 2\n";
-			string output = run.Run("wait 8\ntap TitleCube\nwait 6\nclick Cancel Button\nwait 1\n"
+			string output = run.RunWithServer("wait 8\ntap TitleCube\nwait 6\nclick Cancel Button\nwait 1\n"
 				+ "click 4 settings\nwait 1\nclick GameCenter\nwait 1\nclick Done\nwait 2\nclick 2 shop\nwait 2\n"
 				+ buyAndOpenABox + buyAndOpenABox);
-			string log = HostRun.StopServer(server);
-			Assert.Contains("achievements/testing -> 200", log);
+			Assert.Contains("achievements/testing -> 200", run.ServerLog);
 			Assert.Equal(2, Regex.Matches(output, "GA event: mysterybox:open").Count);
 			// the data's mysterybox trigger is 1: the first box reaches it, the second reports nothing
 			Assert.Single(Regex.Matches(output, "Social.ReportProgress ach_mysterybox 100"));
@@ -103,13 +100,6 @@ namespace Game.Tests
 			Assert.Contains("[sound] stop ccb_ingame_RotateCube_Loop", After(output, "tap 300 1126"));
 			Assert.Contains("AudioPlayer: Reset", After(output, "tap 500 1126"));
 			Assert.Contains("[sound] ccb_ingame_RotateCube_Loop", After(output, "key Alpha1"));
-		}
-
-		// In-process rules: statics set directly, prefs in a file of the test's own.
-		static void FreshPrefs()
-		{
-			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "settingstests-" + Guid.NewGuid().ToString("N") + ".txt"));
-			PlayerPrefs.DeleteAll();
 		}
 
 		[Theory]

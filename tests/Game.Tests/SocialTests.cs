@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Net.Http;
 using System.Text.RegularExpressions;
-using System.Threading;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -21,27 +18,9 @@ namespace Game.Tests
 			return run;
 		}
 
-		// What a friend's game would send to the server (a score played, a gift or a request sent).
-		static void Post(HostRun run, string path, params string[] fields)
-		{
-			var form = new Dictionary<string, string>();
-			for (int i = 0; i + 1 < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-			// the server may still be starting: a refused or reset first request is tried again
-			for (int attempt = 0; ; attempt++)
-			{
-				try
-				{
-					using (var http = new HttpClient())
-						http.PostAsync(run.Env["GAME_SERVER_URL"] + path, new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
-					return;
-				}
-				catch (AggregateException) when (attempt < 20) { Thread.Sleep(250); }
-			}
-		}
-
 		static string MapPrefs(string extra)
 		{
-			string prefs = "int\tLives\t5\nint\tGo To Map\t1\n";
+			string prefs = "";
 			for (int i = 1; i <= 5; i++) prefs += "int\tlevelscore:" + i + ":points\t5000\n";
 			return prefs + extra;
 		}
@@ -51,7 +30,7 @@ namespace Game.Tests
 		{
 			var run = Player();
 			var server = run.StartServer();
-			Post(run, "/server.example/pushscores", "userid", "201", "levelnode", "1", "score", "250");
+			run.Post("/server.example/pushscores", "userid", "201", "levelnode", "1", "score", "250");
 			string taps = "";
 			for (int i = 0; i < 5; i++)
 				taps += "tap 62 826\nwait 1\ntap 320 826\nwait 1\ntap 578 568\nwait 1\ntap 62 310\nwait 1\ntap 320 310\nwait 1\ntap 578 826\nwait 1\n";
@@ -70,13 +49,13 @@ namespace Game.Tests
 		public void ConnectingRewardsOnceAndTheInboxMassInviteAndFriendGateWorkThroughTheServer()
 		{
 			var run = Player();
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], MapPrefs("int\tfb_login_rewarded\t0\nint\tQbucks\t100\nint\tlives\t3\nstring\tlastPlayString\t"
+			run.Seed(MapPrefs("int\tfb_login_rewarded\t0\nint\tQbucks\t100\nint\tlives\t3\nstring\tlastPlayString\t"
 				+ DateTime.Now.ToString() + "\n"));
 			var server = run.StartServer();
-			Post(run, "/server.example/pushscores", "userid", "201", "levelnode", "5", "score", "900");
-			Post(run, "/server.example/playergift_lives", "userid", "201", "fbpost", "{\"request\":\"1\",\"to\":[\"100\"]}");
-			Post(run, "/server.example/playergift_key", "userid", "202", "fbpost", "{\"request\":\"2\",\"to\":[\"100\"]}");
-			Post(run, "/server.example/playerrequest_lives", "userid", "203", "fbpost", "{\"request\":\"3\",\"to\":[\"100\"]}");
+			run.Post("/server.example/pushscores", "userid", "201", "levelnode", "5", "score", "900");
+			run.Post("/server.example/playergift_lives", "userid", "201", "fbpost", "{\"request\":\"1\",\"to\":[\"100\"]}");
+			run.Post("/server.example/playergift_key", "userid", "202", "fbpost", "{\"request\":\"2\",\"to\":[\"100\"]}");
+			run.Post("/server.example/playerrequest_lives", "userid", "203", "fbpost", "{\"request\":\"3\",\"to\":[\"100\"]}");
 			string output = run.Run("wait 8\ntap TitleCube\nwait 4\nclick Popup/OK Button\n"
 				+ "click 6 connect\nwait 1\nclick PopupBig/OK Button\nwait 3\nscreen\nclick Popup/OK Button\nwait 1\n"
 				+ "click 3 inbox\nwait 3\nscreen\nclick CheckAll\nclick Accept\nwait 3\nscreen\n"
@@ -124,11 +103,10 @@ namespace Game.Tests
 		public void DailyRewardPopupOpensTheMysteryBoxesAndItsCoinDoublerFlagTurnsTheDoublerOn()
 		{
 			var run = Player();
-			// (J15 on the way: the wait at the friend gate, started days ago, has passed)
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], MapPrefs("string\tlastGateString\t" + DateTime.Now.AddDays(-5).ToString() + "\nint\tlastGateIndex\t1\n"));
+			run.Seed(MapPrefs(""));
 			var server = run.StartServer();
 			// the coin doubler was bought earlier on this device: the server holds it
-			Post(run, "/api.backend.example/device_save/1.2", "device", SystemInfo.deviceUniqueIdentifier, "coindoubler", "1");
+			run.Post("/api.backend.example/device_save/1.2", "device", SystemInfo.deviceUniqueIdentifier, "coindoubler", "1");
 			string output = run.Run("wait 8\ntap TitleCube\nwait 4\nscreen\nclick Popup/OK Button\nwait 1\nclick dailyRewardButton\nwait 2\nscreen");
 			string log = HostRun.StopServer(server);
 			Assert.Contains("Popup/Header: Daily reward", output);
@@ -138,8 +116,6 @@ namespace Game.Tests
 			Assert.Contains("dailyRewardLabel: 23:59:", output);
 			Assert.Contains("(reset), coin doubler", log);
 			Assert.Contains("int\tCoinDoubler\t1", run.Prefs());
-			Assert.Contains("World 0/5/State: gate open", output);
-			Assert.Contains("string\tgatekey_1_3\twaited", run.Prefs());
 		}
 
 		[Fact]
@@ -147,13 +123,11 @@ namespace Game.Tests
 		{
 			var run = Player();
 			// the wait at gate 1 (level 5) started 25 hours ago, saved as the game saves it
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], MapPrefs("string\tlastGateString\t" + DateTime.Now.AddHours(-25).ToString() + "\nint\tlastGateIndex\t1\n"));
-			var server = run.StartServer();
-			string output = run.Run("wait 8\ntap TitleCube\nwait 4\nscreen");
-			string log = HostRun.StopServer(server);
+			run.Seed(MapPrefs("string\tlastGateString\t" + DateTime.Now.AddHours(-25).ToString() + "\nint\tlastGateIndex\t1\n"));
+			string output = run.RunWithServer("wait 8\ntap TitleCube\nwait 4\nscreen");
 			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("World 0/5/State: gate open", output);
-			Assert.Contains("playergift_clearkeys -> 200 cleared", log);
+			Assert.Contains("playergift_clearkeys -> 200 cleared", run.ServerLog);
 			Assert.Contains("string\tgatekey_1_3\twaited", run.Prefs());
 			Assert.DoesNotContain("lastGateString", run.Prefs());
 		}
@@ -162,7 +136,7 @@ namespace Game.Tests
 		public void TheDailyPopupShowsOnceADay()
 		{
 			var run = Player();
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], MapPrefs(""));
+			run.Seed(MapPrefs(""));
 			var server = run.StartServer();
 			// the day's first run shows the popup and the reward is taken; a second run that day shows only the countdown
 			string first = run.Run("wait 8\ntap TitleCube\nwait 4\nscreen\nclick Popup/OK Button\nwait 1\nclick dailyRewardButton\nwait 2");
@@ -172,13 +146,6 @@ namespace Game.Tests
 			Assert.DoesNotContain("Daily reward", second);
 			Assert.Contains("dailyRewardLabel: 23:59:", second);
 			Assert.Matches(@"daily reward in \d+s for", log);
-		}
-
-		// In-process rules: the game's statics are set directly, prefs go to a file of the test's own.
-		static void FreshPrefs()
-		{
-			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "socialtests-" + Guid.NewGuid().ToString("N") + ".txt"));
-			PlayerPrefs.DeleteAll();
 		}
 
 		static MapNode Gate(int id)

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Game.Tests
@@ -16,9 +15,7 @@ namespace Game.Tests
 			Assert.Contains("[scene] Game", first);
 			Assert.Contains("[block] ", first);
 
-			var server = run.StartServer();
-			string second = run.Run("wait 8\ntap TitleCube\nwait 6\nscreen");
-			HostRun.StopServer(server);
+			string second = run.RunWithServer("wait 8\ntap TitleCube\nwait 6\nscreen");
 			Assert.DoesNotContain("[scene] Game", second);
 			Assert.Contains("[scene] WorldMap", second);
 			Assert.Contains("active: Screen - Map", second);
@@ -29,7 +26,7 @@ namespace Game.Tests
 		public void MapShowsProgressAndStarsAndAnOpenNodeLeadsThroughItsPreLevelScreenIntoTheLevel()
 		{
 			var run = new HostRun();
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], "int\tLives\t5\nint\tGo To Map\t1\nint\tlevelscore:1:points\t5000\n");
+			run.Seed("int\tlevelscore:1:points\t5000\n");
 			string output = run.Run("wait 8\ntap TitleCube\nwait 4\nscreen\nclick World 0/2\nwait 1\nscreen\n"
 				+ "click World 0/1\nwait 2\nclick Play\nwait 3\nclick StartButton\nwait 4\nclick StartButton\nwait 4");
 			Assert.Contains("World 0/0/State: stars 3/3", output);

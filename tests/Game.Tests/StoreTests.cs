@@ -1,8 +1,8 @@
 using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -14,9 +14,9 @@ namespace Game.Tests
 		// A returning player's saved state (PlayerPrefs file lines: type, key, value).
 		static void Seed(HostRun run, params string[] prefs)
 		{
-			string text = "int\tLives\t5\nint\tGo To Map\t1\n";
+			string text = "";
 			foreach (string p in prefs) text += string.Join("\t", p.Split(' ', 3)) + "\n";
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], text);
+			run.Seed(text);
 		}
 
 		static string State(string output, int index)
@@ -30,11 +30,7 @@ namespace Game.Tests
 		{
 			var run = new HostRun();
 			Seed(run, "int Qbucks 15", "int Coins 300", "int CoinDoubler 1");
-			var server = run.StartServer();
-			string o;
-			try
-			{
-				o = run.Run(Enter + @"click Popup/Cancel Button
+			string o = run.RunWithServer(Enter + @"click Popup/Cancel Button
 wait 1
 screen
 click 2 shop
@@ -78,8 +74,6 @@ wait 1
 click PopupBig/OK Button
 wait 2
 screen");
-			}
-			finally { HostRun.StopServer(server); }
 			// the header shows the saved balances; the store lists its data by tab
 			Assert.Contains("[label] NGUI/CurrencyPane/Chipcoins/Label: 300", o);
 			Assert.Contains("[label] NGUI/CurrencyPane/Neutrinos/Label: 15", o);
@@ -204,8 +198,7 @@ screen");
 
 		static void Game(string prefs)
 		{
-			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "storetests-" + Environment.ProcessId + ".txt"));
-			PlayerPrefs.DeleteAll();
+			FreshPrefs();
 			if (prefs != null) foreach (string kv in prefs.Split(','))
 				{
 					string[] p = kv.Split('=');

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -22,16 +22,11 @@ namespace Game.Tests
 		// unlocked (their saved level, which the roster reads).
 		static void Seed(HostRun run, int coins, params string[] unlocked)
 		{
-			string text = "int\tLives\t5\nint\tlives\t5\nint\tGo To Map\t1\nint\tgatekey_1_3\t1\nint\tQbucks\t75\nint\tCoins\t" + coins + "\n";
+			string text = "int\tlives\t5\nint\tgatekey_1_3\t1\nint\tQbucks\t75\nint\tCoins\t" + coins + "\n";
 			foreach (string badge in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "gift:9", "unlock:02ERED", "11", "unlock:01PRIMERBLUE", "unlock:03OCGREEN" })
 				text += "int\tlevelscore:" + badge + ":points\t5000\n";
 			foreach (string key in unlocked) text += "int\tqooblevel_" + key + "\t1\n";
-			File.WriteAllText(run.Env["PLAYERPREFS_FILE"], text);
-		}
-
-		static string[] Screens(string output)
-		{
-			return output.Split("\n> ").Where(p => p.StartsWith("screen")).ToArray();
+			run.Seed(text);
 		}
 
 		static string Portrait(string screen, string path)
@@ -39,13 +34,6 @@ namespace Game.Tests
 			Match m = Regex.Match(screen, Regex.Escape(path) + @"/Portrait: (\S+)");
 			Assert.True(m.Success, path + " shows no character in:\n" + screen);
 			return m.Groups[1].Value;
-		}
-
-		static int Number(string screen, string pattern)
-		{
-			Match m = Regex.Match(screen, pattern);
-			Assert.True(m.Success, "no '" + pattern + "' in:\n" + screen);
-			return int.Parse(m.Groups[1].Value);
 		}
 
 		static string Reel(int i) { return "Team Selection/SlotMachine/HireSlot_" + i; }
@@ -161,8 +149,7 @@ namespace Game.Tests
 		// the managers it reports to, the audio players it stops, a turn-based level.
 		static void InPlay(params Talbenia[] team)
 		{
-			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "teamtests-" + Guid.NewGuid().ToString("N") + ".txt"));
-			PlayerPrefs.DeleteAll();
+			FreshPrefs();
 			GameObject root = new GameObject("TeamTests");
 			NGUIManager.instance = root.AddComponent<NGUIManager>();
 			new GameObject("ScoreFlash").AddComponent<ScoreFlash>().transform.parent = root.transform;

@@ -1,8 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.HostRun;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
@@ -14,7 +14,7 @@ namespace Game.Tests
 
 		public TutorialTests()
 		{
-			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "tutorialtests-" + Environment.ProcessId + ".txt"));
+			FreshPrefs();
 		}
 
 		public void Dispose()
@@ -212,17 +212,6 @@ namespace Game.Tests
 		{
 			EngineHost.PressKey(KeyCode.Space);
 			Wait(0.2f);
-		}
-
-		static GameObject Child(GameObject parent, string path)
-		{
-			foreach (string n in path.Split('/'))
-			{
-				GameObject c = new GameObject(n);
-				c.transform.parent = parent.transform;
-				parent = c;
-			}
-			return parent;
 		}
 
 		GameObject Add(string name, params Type[] types)
