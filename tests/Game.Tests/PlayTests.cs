@@ -86,8 +86,10 @@ namespace Game.Tests
 			Assert.Contains("[prefs] levelscore_0 = 3", o);
 			Assert.Contains("[prefs] levelscore:1:points = " + score, o);
 
-			// played again from the map and quit when time runs out: the fail screen and one life fewer
-			o = run.Run(Title + "click World 0/0\nwait 6\ntap 320 100\nwait 70\nscreen\nclick Quit\nwait 1\nclick OK Button\nwait 3\nscreen\nprefs");
+			// played again from the map and quit when time runs out: the fail screen and one life fewer; the quit popup
+			// closed with its OK, so a second OK takes no second life
+			o = run.Run(Title + "click World 0/0\nwait 6\ntap 320 100\nwait 70\nscreen\nclick Quit\nwait 1\nclick OK Button\nwait 3\nscreen\n"
+				+ "click OK Button\nwait 1\nprefs");
 			s = Screens(o);
 			Assert.Contains("active: Screen - AboutToLoose", s[0]);
 			Assert.Contains("active: Screen - Map, Screen - Level fail", s[1]);
