@@ -36,11 +36,10 @@ public class IntroPopup : MonoBehaviour {
 		
 		if (popupShown)
 			return;
-		if (NGUImap.dailyInfoAction != null)
-			NGUImap.dailyInfoAction ();
-		// Whatever show says, dailyInfoAction has already run by this point.
 		if (vars["data"][0]["show"].Value != "1")
 			return;
+		if (NGUImap.dailyInfoAction != null)
+			NGUImap.dailyInfoAction ();
 		
 	}
 

@@ -6,13 +6,18 @@ public class LanguageButton : MonoBehaviour
 	public string language;
 	public GameObject checkmark;
 	/// <summary>
-	/// Static and never pruned; every button ever awakened stays listed.
+	/// Static; a button is listed from Awake until it is destroyed.
 	/// </summary>
 	public static List<LanguageButton> buttonList = new List<LanguageButton>();
 
 	private void Awake()
 	{
 		LanguageButton.buttonList.Add(this);
+	}
+
+	private void OnDestroy()
+	{
+		LanguageButton.buttonList.Remove(this);
 	}
 
 	public void OnEnable()

@@ -41,7 +41,7 @@ public class LivesManager : MonoBehaviour
 		if(PlayerPrefs.HasKey("lastPlayString"))
 		{
 			lastSaveTime = PlayerPrefs.GetString("lastPlayString");
-			lifeReleaseDate = System.DateTime.Parse(lastSaveTime);
+			lifeReleaseDate = System.DateTime.Parse(lastSaveTime, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		else
@@ -72,10 +72,13 @@ public class LivesManager : MonoBehaviour
 		
 		while(secondsLeft < 1)
 		{
-			// Each pass credits one life for a recharge period that has already elapsed. gainLife
-			// also resets lifeReleaseDate to now.
+			// Each pass credits one life for a recharge period that has already elapsed, and the
+			// next countdown starts where that period ended, not now.
+			System.DateTime nextReleaseDate = lifeReleaseDate.AddSeconds(rechargeTime);
 			secondsLeft += rechargeTime;
 			LivesManager.gainLife();
+			lifeReleaseDate = nextReleaseDate;
+			PlayerPrefs.SetString("lastPlayString",lifeReleaseDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 		
 		int minutes = secondsLeft / 60;
@@ -94,7 +97,7 @@ public class LivesManager : MonoBehaviour
 	{
 		lives = livesMax;
 		
-		PlayerPrefs.SetString("lastPlayString",System.DateTime.Now.ToString());
+		PlayerPrefs.SetString("lastPlayString",System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		PlayerPrefs.SetInt("lives", lives);
 		lifeReleaseDate = System.DateTime.Now;
 		
@@ -116,7 +119,7 @@ public class LivesManager : MonoBehaviour
 			lives = livesMax;
 		}
 		
-		PlayerPrefs.SetString("lastPlayString",System.DateTime.Now.ToString());
+		PlayerPrefs.SetString("lastPlayString",System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		PlayerPrefs.SetInt("lives", lives);			
 		lifeReleaseDate = System.DateTime.Now;
 
@@ -138,7 +141,7 @@ public class LivesManager : MonoBehaviour
 		
 		lives --;
 		
-		PlayerPrefs.SetString("lastPlayString",System.DateTime.Now.ToString());
+		PlayerPrefs.SetString("lastPlayString",lifeReleaseDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		PlayerPrefs.SetInt("lives", lives);
 		
 		// The delay is (livesMax - lives + 1) periods. Example: 3 lives left gives 3 * 1800 = 5400

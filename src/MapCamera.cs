@@ -14,12 +14,13 @@ public class MapCamera : MonoBehaviour
 
 	public void FocusOnTarget(Vector3 targerLocation, Action onComplete = null)
 	{
+		base.StopAllCoroutines();
 		base.StartCoroutine(this.Targeting(targerLocation, onComplete));
 	}
 
 	/// <summary>
 	/// Moves at targettingSpeed units per second; MoveTowards reaches the target exactly, so the
-	/// loop ends. Overlapping calls run concurrently.
+	/// loop ends. A new focus stops the one still running, which then runs no callback.
 	/// </summary>
 	private IEnumerator Targeting(Vector3 targerLocation, Action onComplete = null)
 	{

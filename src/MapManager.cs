@@ -243,10 +243,6 @@ public class MapManager : MonoBehaviour
                 newNode.completionScoreThreeStar = currentLevel["star3_goal"].AsInt;
                 newNode.timeLimit = currentLevel["level_timer"].AsInt;
                 newNode.opengraph = currentLevel["opengraph_link"].Value;
-                // setScore runs before levelMode, unlock and badge are set below, so nodeKey here
-                // sees only levelNumberBadge and unlocksOnCompletion; levels later marked FreeBox
-                // are keyed by badge at this point.
-                newNode.setScore(currentLevel["myscore"].AsInt);
                 // A zero or missing timer defaults to 45.
                 if (newNode.timeLimit == 0)
                 {
@@ -343,6 +339,9 @@ public class MapManager : MonoBehaviour
                 // Read for every mode, not only crypto, so non-crypto levels get whatever
                 // crypto_goal holds, usually 0.
                 newNode.secondGoalCryptoglyphs = currentLevel["crypto_goal"].AsInt;
+                // Stored once levelMode and unlocksOnCompletion are set, so nodeKey gives the key
+                // that later reads use.
+                newNode.setScore(currentLevel["myscore"].AsInt);
                 socialScores(newNode, currentLevel);
                 // Any team_forced entry also turns off character selection for the level.
                 if (currentLevel["team_forced"] != null)

@@ -8,6 +8,10 @@ public class NGUIScaleOnCenter : MonoBehaviour {
     private void Start()
     {
         onCenterChild = GetComponent<UICenterOnChild>();
+        onCenterChild.onCenter = delegate(GameObject centered)
+        {
+            StartCoroutine(ScalingUp(centered.transform));
+        };
     }
     
     /// <summary>

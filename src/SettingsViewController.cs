@@ -39,7 +39,8 @@ public class SettingsViewController : MonoBehaviour
 			yield return request;
 			
 			languageJson = APIManager.loadFromCachefile(request, "languages", false);
-			languageResponse = languageJson.ToString();
+			if (languageJson != null)
+				languageResponse = languageJson.ToString();
 		}
 		if (languageJson != null) {
 			languageKeys.Clear();

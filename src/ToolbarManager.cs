@@ -21,7 +21,8 @@ public class ToolbarManager : MonoBehaviour {
 
 		// The header bar is shown before the null check, so it appears even with no toolbar
 		// instance.
-		NGUIManager.instance.toggleHeaderBar(true, true);
+		if (NGUIManager.instance != null)
+			NGUIManager.instance.toggleHeaderBar(true, true);
 
 		if (sharedManager == null) return;
 		sharedManager.coinsCounter.text = "" + Statistics.globalStats.GetCoins();

@@ -173,6 +173,21 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void ALanguageButtonDestroyedWithItsScreenIsNoLongerRefreshedByATap()
+		{
+			GameObject go = new GameObject("SettingsTests");
+			go.SetActive(false);
+			LanguageButton button = go.AddComponent<LanguageButton>();
+			button.language = "german";
+			button.checkmark = Child(go, "Checkmark");
+			go.SetActive(true);
+			Assert.Contains(button, LanguageButton.buttonList);
+			UnityEngine.Object.Destroy(go);
+			EngineHost.Frame();
+			Assert.DoesNotContain(button, LanguageButton.buttonList);
+		}
+
 		static AudioSource Player(GameObject parent, string clip)
 		{
 			GameObject go = new GameObject(clip);

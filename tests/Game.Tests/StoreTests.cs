@@ -286,5 +286,46 @@ screen");
 			Assert.Matches("^(29|30):\\d\\d$", LivesManager.countDownText());
 			Assert.Equal(4, LivesManager.playerLives());
 		}
+
+		[Fact]
+		public void TheRechargeCountdownKeepsItsElapsedTimeWhenAskedAgainAndAfterALossAndARestart()
+		{
+			Game("lives=1");
+			PlayerPrefs.SetString("lastPlayString", DateTime.Now.AddMinutes(-65).ToString(System.Globalization.CultureInfo.InvariantCulture));
+			LivesManager.initiate();
+			LivesManager.countDownText();
+			// two periods are credited; the third has run 5 minutes
+			Assert.Matches("^(24|25):\\d\\d$", LivesManager.countDownText());
+			LivesManager.looseLife();
+			LivesManager.initiate();
+			Assert.Matches("^(24|25):\\d\\d$", LivesManager.countDownText());
+			Assert.Equal(2, LivesManager.playerLives());
+		}
+
+		[Fact]
+		public void TheToolbarShowsTheBalancesWithoutAnNGUIManager()
+		{
+			Game("Coins=120,Qbucks=7");
+			NGUIManager.instance = null;
+			GameObject bar = new GameObject("Toolbar");
+			ToolbarManager toolbar = bar.AddComponent<ToolbarManager>();
+			toolbar.CoinDisplay = Child(bar, "Coins");
+			toolbar.LifeDisplay = Child(bar, "Lives");
+			toolbar.HardCurrencyDisplay = Child(bar, "Netrinos");
+			toolbar.coinsCounter = toolbar.CoinDisplay.AddComponent<TextMesh>();
+			toolbar.hardcurrencyCounter = toolbar.HardCurrencyDisplay.AddComponent<TextMesh>();
+			try
+			{
+				ToolbarManager.Show();
+				Assert.Equal("120", toolbar.coinsCounter.text);
+				Assert.Equal("7", toolbar.hardcurrencyCounter.text);
+			}
+			finally
+			{
+				ToolbarManager.sharedManager = null;
+				UnityEngine.Object.Destroy(bar);
+				EngineHost.Frame();
+			}
+		}
 	}
 }

@@ -128,5 +128,10 @@ public class UIDragScrollView : MonoBehaviour
 	public UIScrollView scrollView;
 }
 
-// Centres the scroll view on a child in NGUI; the game only looks the component up.
-public class UICenterOnChild : MonoBehaviour { }
+// Centres the scroll view on a child in NGUI; here it keeps the callback the game sets for a centred child
+// (nothing centres by itself).
+public class UICenterOnChild : MonoBehaviour
+{
+	public delegate void OnCenterCallback(GameObject centeredObject);
+	public OnCenterCallback onCenter;
+}
