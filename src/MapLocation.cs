@@ -10,7 +10,7 @@ public class MapLocation : MonoBehaviour
 	public Material solidLine;
 	public Material dissolvedLine;
 	/// <summary>
-	/// Index 0 is required; index 1 is read only when pathTargets has more entries.
+	/// Index 1 is read only when both arrays have more than one entry.
 	/// </summary>
 	public LineRenderer[] pathLines = new LineRenderer[1];
 	public GameObject[] pathTargets = new GameObject[1];
@@ -36,14 +36,16 @@ public class MapLocation : MonoBehaviour
 	{
 		// Remembered so Update reruns this only when worldCompleted changes.
 		this.linedCompleted = this.worldCompleted;
-		if (!this.worldCompleted)
+		if (this.pathLines[0] != null)
 		{
-			// pathLines[0] is used here before its null check below.
-			this.pathLines[0].renderer.material = this.dissolvedLine;
-		}
-		else
-		{
-			this.pathLines[0].renderer.material = this.solidLine;
+			if (!this.worldCompleted)
+			{
+				this.pathLines[0].renderer.material = this.dissolvedLine;
+			}
+			else
+			{
+				this.pathLines[0].renderer.material = this.solidLine;
+			}
 		}
 		if (this.pathTargets[0] != null && this.pathLines[0] != null)
 		{
@@ -52,7 +54,7 @@ public class MapLocation : MonoBehaviour
 			this.pathLines[0].SetPosition(0, base.transform.position);
 			this.pathLines[0].SetPosition(1, this.pathTargets[0].transform.position);
 		}
-		if (this.pathTargets.Length == 1)
+		if (this.pathTargets.Length == 1 || this.pathLines.Length == 1)
 		{
 			return;
 		}

@@ -246,11 +246,11 @@ public class MenuManager : MonoBehaviour
 			revertFromStore = lastOpenedView;
 			revertFromStoreState = newState;
 		}
-        // menuState is set here, so the comparisons with newState below are always equal and their
-        // sounds never play.
+        // The state left is kept, since the sounds below compare it with newState.
+        int previousState = menuState;
         menuState = newState;
         
-		if(newState == (int)MenuManager.States.WorldMap && menuState != (int)MenuManager.States.WorldMap && menuState != (int)MenuManager.States.TitleScreen){
+		if(newState == (int)MenuManager.States.WorldMap && previousState != (int)MenuManager.States.WorldMap && previousState != (int)MenuManager.States.TitleScreen){
             AudioSystem.PlayByKey("ccb_ui_WindowClose", false, false);
 		}
 		
@@ -260,7 +260,7 @@ public class MenuManager : MonoBehaviour
 			StartCoroutine(EnableCurrancyPanel(0.00001f));
 		}
 		
-		if(newState != menuState)
+		if(newState != previousState)
 		{
             AudioSystem.PlayByKey("ccb_ui_GenericButtonPress", false, false);
 		}

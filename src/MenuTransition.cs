@@ -25,7 +25,7 @@ public class MenuTransition : MonoBehaviour
         scale2.to = Vector3.one;
         scale2.from = Vector3.one * 1.05f;
         scale2.delay = .08f;
-        scale1.method = UITweener.Method.EaseInOut;
+        scale2.method = UITweener.Method.EaseInOut;
 
         // Clears any disable callback left by a previous Close so the menu is not hidden after
         // reopening.

@@ -943,7 +943,7 @@ public class NGUIManager : MonoBehaviour
 
     public static bool showingScreen()
     {
-        if (instance == null)
+        if (instance == null || SceneBank == null)
         {
             return false;
         }

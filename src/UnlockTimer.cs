@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using Hashtable = System.Collections.Hashtable;
 
@@ -23,9 +24,9 @@ public class UnlockTimer : MonoBehaviour {
 		if (PlayerPrefs.HasKey("lastGateString") && PlayerPrefs.HasKey("lastGateIndex")) {
 			// Load timer
 			string dateString = PlayerPrefs.GetString ("lastGateString");
-			// Parsed with the current culture, matching the culture-dependent DateTime.ToString
-			// used when saving.
-			gateReleaseDate = DateTime.Parse (dateString);
+			// Parsed with the invariant culture used when saving, so a change of device culture
+			// between sessions reads the same moment.
+			gateReleaseDate = DateTime.Parse (dateString, CultureInfo.InvariantCulture);
 
 			// Load gate index
 			lastGateIndex = PlayerPrefs.GetInt("lastGateIndex");
@@ -56,7 +57,7 @@ public class UnlockTimer : MonoBehaviour {
 			// New gate
 
 			// Save time
-			PlayerPrefs.SetString("lastGateString", DateTime.Now.ToString());
+			PlayerPrefs.SetString("lastGateString", DateTime.Now.ToString(CultureInfo.InvariantCulture));
 			PlayerPrefs.SetInt("lastGateIndex", gateIndex);
 
 			gateReleaseDate = DateTime.Now;
