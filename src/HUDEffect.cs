@@ -47,7 +47,9 @@ public class HUDEffect : MonoBehaviour {
 				}
 				else
 				{
-					return;
+					Color tint = renderer.material.GetColor(tintColorName);
+					tint.a = opacity.Evaluate(time/duration);
+					renderer.material.SetColor(tintColorName, tint);
 				}
 				
 			}

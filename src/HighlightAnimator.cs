@@ -32,10 +32,10 @@ public class HighlightAnimator : MonoBehaviour {
 		}
 	}
 	void LateUpdate()  {
-		if (duration == 0 || uit == null) {
+		if (duration == 0) {
 			return;
 		}
-		if (uit.drawCall != null) {
+		if (uit != null && uit.drawCall != null) {
 			mat = uit.drawCall.dynamicMaterial;
 		}
 		if (mat == null) {

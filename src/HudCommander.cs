@@ -105,6 +105,7 @@ public class HudCommander : MonoBehaviour, ILocalizable {
     void FaceCamToggle() { Everyplay.StartRecording(); }
     void OnDisable()
     {
+        Everyplay.FaceCamSessionStarted-=FaceCamToggle;
         if (Everyplay.IsRecordingSupported () && SettingsViewController.everyplayOn) {
             Everyplay.FaceCamStopSession();
             Everyplay.StopRecording();
@@ -136,7 +137,7 @@ public class HudCommander : MonoBehaviour, ILocalizable {
 
             if(PlayerPrefs.GetInt("FacecamToggle")!=0) {
                 Everyplay.FaceCamStartSession();
-                // The handler is added on every enable and never removed in the shown code.
+                // The handler is added on every enable and removed on disable.
                 Everyplay.FaceCamSessionStarted+=FaceCamToggle;
             } else {
                 Everyplay.StartRecording();
@@ -193,8 +194,8 @@ public class HudCommander : MonoBehaviour, ILocalizable {
         currentLevelGoalImage = levelGoalIcons[3];
         // A zero score goal is replaced by 100 so the divisions below never divide by zero.
         if (LevelManager.activeLevel.completionScoreGoal == 0) LevelManager.activeLevel.completionScoreGoal = 100;
-        // Integer division: score 250 with goal 100 shows "2 %", not a true percentage.
-        secondGoalMeter.text = Mathf.FloorToInt(Logic.mainLogic.score / LevelManager.activeLevel.completionScoreGoal).ToString() + " %";
+        // Score 250 with goal 100 shows "250 %".
+        secondGoalMeter.text = Mathf.FloorToInt(Logic.mainLogic.score * 100f / LevelManager.activeLevel.completionScoreGoal).ToString() + " %";
 
         // Goal icon checks run in order and the last one that matches sets the icon; a cryptoglyph
         // goal overrides the pop, character and coin icons.

@@ -116,7 +116,7 @@ public class InGameTutorial : MonoBehaviour {
 		case "TUTORIAL_SPEECH_L6_ANIM":
 		speechBubble.gameObject.SetActive(false);
 		gameObject.SetActive(true);
-		anim.sprites = new Texture2D[8];
+		anim.sprites = new Texture2D[3];
 		anim.sprites[0] = (Texture2D)Resources.Load("TutorialArt/Over_clocker_gets_charged_01", typeof(Texture2D));
 		anim.sprites[1] = (Texture2D)Resources.Load("TutorialArt/Over_clocker_gets_charged_02", typeof(Texture2D));
 		anim.sprites[2] = (Texture2D)Resources.Load("TutorialArt/Over_clocker_gets_charged_03", typeof(Texture2D));
@@ -274,6 +274,8 @@ public class InGameTutorial : MonoBehaviour {
 		OKButton.simpleClick = delegate()
 		{
 			talbeniaUiPanel.depth = talbeniaDefaultDepth;
+			// OK can be pressed while the cycle's 5 charge is still granted, so the handler clears it.
+			TalbeniaHandler.talbeniaSlotHired[slotIndex].Discharge();
 			if(pointer != null)
 				Destroy(pointer);
 			if(arrowHint != null)

@@ -39,23 +39,26 @@ public class LevelProgressBar : MonoBehaviour {
 			score = Logic.mainLogic.score;
 
 		// Each star's goal is measured on the score left over after the earlier goals. For
-		// example, goals 100/50/50 with a score of 170 give star 2 with 20/50 of the third bar.
+		// example, goals 100/150/200 (steps 100/50/50) with a score of 170 give star 2 with 20/50
+		// of the third bar.
+		completionGoal = LevelManager.activeLevel.completionScoreGoal;
+		completionGoal_two = LevelManager.activeLevel.completionScoreTwoStar - completionGoal;
+		completionGoal_three = LevelManager.activeLevel.completionScoreThreeStar - LevelManager.activeLevel.completionScoreTwoStar;
 		percentage = (score/completionGoal);
 		percentage_two = 0;
 		percentage_three = 0;
-		// The score has to go strictly past a goal; landing exactly on it doesn't earn the star.
-		// starsReached is never lowered here.
-		if(percentage > 1) {
+		// A score at or over a goal earns the star. starsReached is never lowered here.
+		if(percentage >= 1) {
 			percentage = 1;
 			starsReached = 1;
 			percentage_two = (score-completionGoal)/completionGoal_two;
 		}
-		if(percentage_two > 1) {
+		if(percentage_two >= 1) {
 			percentage_two = 1;
 			starsReached = 2;
 			percentage_three = (score-completionGoal-completionGoal_two)/completionGoal_three;
 		}
-		if(percentage_three > 1) {
+		if(percentage_three >= 1) {
 			percentage_three = 1;
 			starsReached = 3;
 		}

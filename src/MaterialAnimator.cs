@@ -6,9 +6,9 @@ public class MaterialAnimator : MonoBehaviour {
 	public int frameRate = 5;
 	
 	public void  Update (){
-		// Picks the material by frame count, e.g. frameRate 5 with 4 materials cycles indices
-		// 0,1,2,3 every frame; an empty array divides by zero.
-		int index = frameRate*Time.frameCount % materials.Length;
+		// Shows frameRate materials a second, e.g. frameRate 5 with 4 materials cycles indices
+		// 0,1,2,3 every 0.8 s; an empty array divides by zero.
+		int index = (int)(Time.time * frameRate) % materials.Length;
 		renderer.sharedMaterial = materials[index];
 	}
 }

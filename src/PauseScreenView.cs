@@ -28,8 +28,8 @@ public class PauseScreenView : MonoBehaviour, ILocalizable
             secondGoalCheckMark.mainTexture = checkMarks[1]; 
         }
 
-		// The score check needs a score strictly above the goal; equal to it shows checkMarks[1].
-		if(Logic.mainLogic.score > LevelManager.activeLevel.completionScoreGoal){ 
+		// The score check needs a score at or over the goal.
+		if(Logic.mainLogic.score >= LevelManager.activeLevel.completionScoreGoal){ 
 			scoreCheckMark.mainTexture = checkMarks[0]; 
 		}else{
 			scoreCheckMark.mainTexture = checkMarks[1]; 
@@ -43,6 +43,7 @@ public class PauseScreenView : MonoBehaviour, ILocalizable
 	}
 	
 	private void OnDisable(){
+		if(Logic.mainLogic == null){ return; }
 		// Blocker release is delayed 0.5s and run on Logic's coroutine because this object is
 		// being disabled.
 		Logic.mainLogic.StartCoroutine(ActionBlocker.DisableBlockerDelay(0.5f, true));

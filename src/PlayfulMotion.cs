@@ -68,6 +68,9 @@ public class PlayfulMotion : MonoBehaviour
     
     public void StartMotion()
     {
+        // A motion stopped midway (e.g. by disabling the object) is cleared and its pose reset.
+        if(isPlaying)
+            ResetObject();
         //Fire event
         if(onMotionStart!=null)
             onMotionStart();
@@ -137,7 +140,7 @@ public class PlayfulMotion : MonoBehaviour
             // other.
             float sign = (i % 2 == 0)? 1f : -1f;
             Vector3 nextPos = new Vector3(sign*randomCircle.x,0,sign*randomCircle.y);
-            motionStates.Add(new MotionState(originState.position + nextPos,Quaternion.Euler(0,-yRot*sign,-tilting*sign),originState.scale));
+            motionStates.Add(new MotionState(originState.position + nextPos,Quaternion.Euler(0,-yRot*sign,-tilting*sign) * originState.rotation,originState.scale));
         }
     }
     
@@ -191,8 +194,8 @@ public class PlayfulMotion : MonoBehaviour
         // Height comes from the curve instead of the interpolation, so the object hops even on
         // flat legs.
         transform.localPosition = new Vector3(transform.localPosition.x,originState.position.y+ heightCurve.Evaluate(t) * jumpHeight,transform.localPosition.z);
-        // State rotations are offsets applied on top of the rest rotation.
-        transform.localRotation = Quaternion.Slerp(motionStates[currentStateInd].rotation,motionStates[currentStateInd+1].rotation,t) * originState.rotation;
+        // State rotations already hold the rest rotation: deviations are cached as offsets on it.
+        transform.localRotation = Quaternion.Slerp(motionStates[currentStateInd].rotation,motionStates[currentStateInd+1].rotation,t);
         transform.localScale = Vector3.Slerp(motionStates[currentStateInd].scale,motionStates[currentStateInd+1].scale,t);
     }
 }

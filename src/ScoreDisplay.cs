@@ -98,7 +98,7 @@ public class ScoreDisplay : MonoBehaviour, ILocalizable {
 		
 		chipCoinContainer.transform.FindChild("Scoreline").GetComponent<UILabel>().text = ""+Logic.mainLogic.lastLevelChipCoinsCollected;
 			
-		if ( ScoreDisplay.lastScore > LevelManager.activeLevel.completionScoreGoal ) {
+		if ( ScoreDisplay.lastScore >= LevelManager.activeLevel.completionScoreGoal ) {
 			scoreContainer.transform.FindChild("checkbox").GetComponent<UITexture>().mainTexture = checkBoxIcons[0];
 		} else {
 			scoreContainer.transform.FindChild("checkbox").GetComponent<UITexture>().mainTexture = checkBoxIcons[1];

@@ -116,8 +116,8 @@ public class SuccessLevelScreenView : MonoBehaviour, ILocalizable
 		this.starfill = (AudioPlayerFactorPitch)AudioSystem.PlayByKey("ccb_ui_StarFillingUp", false, false);
 		this.scoreContainer.transform.FindChild("Scoreline").GetComponent<UILabel>().text = string.Empty + Logic.mainLogic.score;
 		this.chipCoinContainer.transform.FindChild("Scoreline").GetComponent<UILabel>().text = string.Empty + Logic.mainLogic.lastLevelChipCoinsCollected;
-		// Strictly greater: a score equal to the goal gets the second checkbox icon.
-		if (Logic.mainLogic.score > LevelManager.activeLevel.completionScoreGoal)
+		// At or over the goal: the first checkbox icon.
+		if (Logic.mainLogic.score >= LevelManager.activeLevel.completionScoreGoal)
 		{
 			this.scoreContainer.transform.FindChild("checkbox").GetComponent<UITexture>().mainTexture = this.checkBoxIcons[0];
 		}

@@ -34,6 +34,7 @@ public class Textbox : MonoBehaviour {
 	}
 	
 	public void Rebuild(){
+		Destroy(textBox);
 		textBox = new Mesh();
 		GetComponent<MeshFilter>().mesh = textBox;
 		BoxCollider coll = GetComponent<BoxCollider>();

@@ -155,7 +155,7 @@ public class TutorialManager : MonoBehaviour {
 			foreach (SimpleJSON.JSONNode node in TutorialJSon["data"].AsArray) {
 				if(node["Level"].Value == lastLevelKey) {
 					tutorialFound = true;
-					if(node["TriggerKey"].Value.Contains("notused:")) {
+					if(node["TriggerKey"].Value == state) {
 						if(node["TriggerKey"].Value == "notused:twist") {
 							if(!HudCommander.twistButton.activeInHierarchy) {
 								continue;
@@ -243,7 +243,7 @@ public class TutorialManager : MonoBehaviour {
 		runningTutorial = true;
 
 		foreach (SimpleJSON.JSONNode TutNode in TutorialJSon["data"].AsArray) {
-			if(TutNode["Level"].Value == LevelManager.activeLevel.levelNumberBadge && TutNode["TriggerKey"].Value == state) {
+			if(TutNode["Level"].Value == lastLevelKey && TutNode["TriggerKey"].Value == state) {
 
 				if(state.Contains("notused:")) {
 					if(GameModeManager.turnsLeft != TutNode["EventVarY"].AsInt) {

@@ -57,8 +57,9 @@ public class TutorialSpotlight : MonoBehaviour {
 		if (!Instance.enabled) {
 			return;
 		}
-		// Rects wider than 1000 pixels are left as they are and not redrawn or pulsed each frame.
-		if (_highlightRect.width > 1000 /*HACK*/) {
+		// Rects wider than 1000 pixels are left as they are and not redrawn or pulsed each frame,
+		// and so is an empty rect: no HighlightRect yet, or HighlightPoint's setup since.
+		if (_highlightRect.width > 1000 /*HACK*/ || _highlightRect.width == 0 || _highlightRect.height == 0) {
 			return;
 		}
 		if (pulsate) {
@@ -153,6 +154,7 @@ public class TutorialSpotlight : MonoBehaviour {
 	/// </summary>
 	/// <param name="relativePos"></param>
 	public static void HighlightPoint(Vector2 relativePos) {
+		Instance._highlightRect = new Rect();
 		Instance.renderer.material.mainTextureScale = new Vector2(Instance.transform.localScale.x/2, Instance.transform.localScale.y/2);
 		Instance.renderer.material.mainTextureOffset =
 			new Vector2(Mathf.Lerp(-0.5f, Instance.transform.localScale.x / 2 - 0.5f, relativePos.x),

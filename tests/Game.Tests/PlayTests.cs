@@ -170,5 +170,22 @@ namespace Game.Tests
 			GameStateManager.Unpause();
 			Assert.Equal(back, GameStateManager.state);
 		}
+
+		// The HUD's progress bar counts each of the level's star goals the score has reached.
+		[Theory]
+		[InlineData(0, 0)]
+		[InlineData(120, 1)]
+		[InlineData(160, 2)]
+		[InlineData(250, 3)]
+		public void ProgressBarCountsTheStarGoalsTheScoreReached(int score, int stars)
+		{
+			Scoring();
+			Logic.mainLogic.score = score;
+			MenuManager.mainMenuManager = Logic.mainLogic.gameObject.AddComponent<MenuManager>();
+			LevelManager.activeLevel = new MapNode { completionScoreGoal = 100, completionScoreTwoStar = 150, completionScoreThreeStar = 200 };
+			LevelProgressBar bar = new GameObject("bar").AddComponent<LevelProgressBar>();
+			bar.calcStars();
+			Assert.Equal(stars, bar.starsReached);
+		}
 	}
 }

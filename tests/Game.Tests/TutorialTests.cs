@@ -195,6 +195,154 @@ namespace Game.Tests
 			NGUIManager.instance = null;
 		}
 
+		// The overclocker's charge page loads three frames; OK pressed while the cycle's charge is granted takes it back.
+		[Fact]
+		public void OverclockerPageHasItsFramesAndOkTakesBackTheTutorialCharge()
+		{
+			Add("HUD_Camera", typeof(Camera));
+			Add("UI Camera", typeof(Camera), typeof(UICamera));
+			EngineHost.RegisterPrefab("Effects/ChargeBolt2D", () => new GameObject("ChargeBolt2D"));
+			EngineHost.RegisterPrefab("Tutorial/Tutorial_1_2_tapping", () =>
+			{
+				GameObject g = new GameObject("Tutorial_1_2_tapping", typeof(UITexture));
+				g.AddComponent<UITextureAnimator>().sprites = new Texture2D[1];
+				return g;
+			});
+			NewManager();
+			NGUIManager.instance = Add("NGUI").AddComponent<NGUIManager>();
+			GameObject off = Child(root, "off");
+			off.SetActive(false);
+			MenuManager.mainMenuManager = off.AddComponent<MenuManager>();
+			MenuManager.mainMenuManager.menuState = (int)MenuManager.States.Game;
+			TalbeniaHandler.mainHandler = off.AddComponent<TalbeniaHandler>();
+			TalbeniaHandler.mainHandler.hireSlots = new GameObject[4];
+			TalbeniaHandler.mainHandler.hireSlots[2] = Add("Slot 2", typeof(UIPanel));
+			ParticleEffectManager._instance = Add("Effects").AddComponent<ParticleEffectManager>();
+			ParticleEffectManager._instance.gainChargeParticleSystems = new ParticleSystem[4];
+			Talbenia oc = new Talbenia { CharacterKey = "oc", talbeniaClass = "clock", loveColor = 2, chargeCap_base = 60, chargePerBlock = 1,
+				hireSlotIndex = 2, abilityDuration = 2, artContainer = new TalbeniaStatesContainer() };
+			TalbeniaHandler.talbeniaSlotHired = new Talbenia[] { null, null, oc, null };
+			TalbeniaManager.TalbeniaCollection = new System.Collections.Generic.Dictionary<string, Talbenia> { ["oc"] = oc };
+			ChargeCharacter.chargeActivation["clock"] = false;
+			AudioSystem.playSFX = false;
+			GameObject bubble = Add("SpeechBubble", typeof(UIPanel));
+			Child(bubble, "Yeller");
+			UIButton ok = Child(bubble, "Button").AddComponent<UIButton>();
+			GameObject panel = Child(bubble, "InGameTutorial");
+			panel.AddComponent<UITexture>();
+			UITextureAnimator frames = panel.AddComponent<UITextureAnimator>();
+			Child(panel, "SideYeller/BG - Box/Body").AddComponent<UILabel>();
+			InGameTutorial t = panel.AddComponent<InGameTutorial>();
+			t.OKButton = ok;
+
+			t.DisplayTutorial("TUTORIAL_SPEECH_L6_ANIM");
+			Assert.All(frames.sprites, Assert.NotNull);
+			Wait(3f); // granted at 1.5 s, OK shown at 2.5 s, taken back at 3.5 s
+			Assert.Equal(5, oc.charge);
+			UICamera.Click(ok.gameObject);
+			oc.PassiveUpdate(); // as the handler runs it each frame in play
+			Assert.Equal(0, oc.charge);
+			NGUIManager.instance = null;
+		}
+
+		// A flow asked for with no level active follows the last level's key, and a turn trigger of another key stops no flow.
+		[Fact]
+		public void FlowRunsForTheRememberedLevelAndOnlyItsOwnTurnTriggerStopsIt()
+		{
+			TutorialManager m = NewManager();
+			string[][] nodes = { new[] { "map", "spotlight:on", "wait:1000", "0" }, new[] { "map", "combohints:enable", "", "0" },
+				new[] { "notused:a", "spotlight:on", "", "5" }, new[] { "notused:b", "spotlight:on", "", "3" } };
+			string bank = "{\"data\":[" + string.Join(",", nodes.Select(n => "{\"Level\":\"T\",\"TriggerKey\":\"" + n[0] + "\",\"EventType\":\""
+				+ n[1] + "\",\"TextID\":\"\",\"EventVarX\":\"\",\"EventVarY\":" + n[3] + ",\"Delay_(ms)\":0,\"ActionReqd\":\"" + n[2] + "\"}")) + "]}";
+			typeof(TutorialManager).GetField("TutorialJSon", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.SetValue(m, SimpleJSON.JSON.Parse(bank));
+			TutorialManager.forceHighlighting = false;
+			LevelManager.activeLevel = new MapNode { levelNumberBadge = "T" };
+			m.CheckForTutorials("map"); // no tutorial found yet: only the level is remembered
+			LevelManager.activeLevel = null;
+			m.tutorialFound = true;
+			GameModeManager.turnsLeft = 5;
+
+			m.CheckForTutorials("map");
+			Wait(0.3f);
+			m.CheckForTutorials("notused:b");
+			Wait(1.2f);
+			Assert.True(TutorialManager.forceHighlighting);
+		}
+
+		// The spotlight keeps a point it was set to and, with no rect yet, draws no rect.
+		[Fact]
+		public void SpotlightKeepsItsPointAndDrawsNoRectBeforeOneIsGiven()
+		{
+			Add("HUD_Camera", typeof(Camera));
+			EngineHost.RegisterPrefab("TutorialSpotlight", () => new GameObject("TutorialSpotlight", typeof(MeshRenderer), typeof(TutorialSpotlight)));
+			TutorialSpotlight.Apply();
+			Material mat = TutorialSpotlight.Instance.renderer.material;
+			Wait(0.1f);
+			Assert.True(float.IsFinite(mat.mainTextureScale.x) && float.IsFinite(mat.mainTextureOffset.x));
+			TutorialSpotlight.HighlightRect(new Rect(100, 100, 200, 200));
+			Wait(0.1f);
+			TutorialSpotlight.HighlightPoint(new Vector2(0.5f, 0.5f));
+			Vector2 scale = mat.mainTextureScale, offset = mat.mainTextureOffset;
+			Wait(0.1f);
+			Assert.Equal(scale, mat.mainTextureScale);
+			Assert.Equal(offset, mat.mainTextureOffset);
+		}
+
+		// The swing starts from the rest rotation; disabled midway and enabled again, it starts over and ends at rest.
+		[Fact]
+		public void PlayfulMotionSwingsFromItsRestPoseAndEndsThereAfterARestart()
+		{
+			GameObject g = Child(root, "toy");
+			g.SetActive(false);
+			Quaternion rest = Quaternion.Euler(0, 90, 0);
+			g.transform.localRotation = rest;
+			float Turned() => Vector3.Angle(rest * Vector3.forward, g.transform.localRotation * Vector3.forward)
+				+ Vector3.Angle(rest * Vector3.up, g.transform.localRotation * Vector3.up);
+			PlayfulMotion p = g.AddComponent<PlayfulMotion>();
+			p.heightCurve = new AnimationCurve();
+			p.loop = false;
+			p.timeForOneCycle = 1;
+			g.SetActive(true);
+			EngineHost.Frame();
+			Assert.InRange(Turned(), 0f, 20f);
+			Wait(0.3f);
+			g.SetActive(false);
+			g.SetActive(true);
+			Wait(2f);
+			Assert.False(p.IsAnimated);
+			Assert.InRange(g.transform.localPosition.magnitude, 0f, 0.001f);
+			Assert.InRange(Turned(), 0f, 0.1f);
+		}
+
+		// Five materials at five a second: each shown in turn over a second.
+		[Fact]
+		public void MaterialAnimatorShowsItsMaterialsAtItsFrameRate()
+		{
+			MaterialAnimator a = Add("frames", typeof(MeshRenderer)).AddComponent<MaterialAnimator>();
+			a.materials = Enumerable.Range(0, 5).Select(i => new Material(Shader.Find("Default"))).ToArray();
+			var shown = new System.Collections.Generic.List<Material>();
+			for (float s = 0; s < 1f; s += EngineHost.FrameTime)
+			{
+				EngineHost.Frame();
+				if (shown.LastOrDefault() != a.renderer.sharedMaterial) shown.Add(a.renderer.sharedMaterial);
+			}
+			Assert.Equal(5, shown.Distinct().Count());
+			Assert.InRange(shown.Count, 5, 6);
+		}
+
+		// A HUD effect with opacity and rotation curves applies both.
+		[Fact]
+		public void HudEffectFadesAndTurnsAlongItsCurves()
+		{
+			HUDEffect e = Add("effect", typeof(MeshRenderer)).AddComponent<HUDEffect>();
+			e.opacity = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0));
+			e.rotation = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 90));
+			Wait(0.5f);
+			Assert.InRange(e.renderer.material.GetColor("_HueShift").a, 0.4f, 0.6f);
+			Assert.InRange(e.transform.eulerAngles.z, 40f, 50f);
+		}
+
 		static void Wait(float seconds)
 		{
 			for (float s = 0; s < seconds; s += EngineHost.FrameTime) EngineHost.Frame();
