@@ -7,12 +7,13 @@ public class FriendScorePanel : MonoBehaviour {
 	
     /// <summary>
     /// Rebuilds the rows from the active level's friend scores each time the panel is shown.
-    /// Destroy is deferred, so old rows still exist when Reposition runs.
+    /// Destroy is deferred, so old rows are switched off first and the grid lays out only the new ones.
     /// </summary>
     void OnEnable()
     {
         foreach(Transform entry in transform)
         {
+            entry.gameObject.SetActive(false);
             GameObject.Destroy(entry.gameObject);
         }
 
@@ -21,6 +22,7 @@ public class FriendScorePanel : MonoBehaviour {
             GameObject entryLabel = (GameObject)GameObject.Instantiate(friendEntryPrefab);
             entryLabel.transform.parent = transform;
             entryLabel.transform.localScale = new Vector3(1, 1, 1);
+            entryLabel.GetComponentInChildren<UILabel>().text = entry.friendname + " " + entry.score;
 
         }
         GetComponent<UIGrid>().Reposition();

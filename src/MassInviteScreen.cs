@@ -75,7 +75,10 @@ public class MassInviteScreen : MonoBehaviour, ILocalizable {
     }
 
     private void AuthCallback(FBResult result) {
-		FB.API("v2.0/me/invitable_friends", Facebook.HttpMethod.GET,friendsLoaded);
+		// Only a granted login repeats the request, and only once: a second failure does not
+		// reopen the login.
+		if (string.IsNullOrEmpty(result.Error))
+			FB.API("v2.0/me/invitable_friends", Facebook.HttpMethod.GET, delegate(FBResult retry) { if (string.IsNullOrEmpty(retry.Error)) friendsLoaded(retry); });
     }
     
     void Update()
@@ -208,7 +211,7 @@ public class MassInviteScreen : MonoBehaviour, ILocalizable {
         else 
         {
 			// Any error on the friends call asks for the user_friends permission, and AuthCallback
-			// then repeats the same request.
+			// then repeats the same request once if the login succeeds.
 			FB.Login("user_friends", AuthCallback);
 		} 
     }

@@ -165,13 +165,14 @@ public class SocialManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Stores the id, runs the server auth and reloads the map before the error is checked, so
-    /// these run even when login failed.
+    /// Stores the id when logged in, and runs the server auth and reloads the map before the error
+    /// is checked, so these run even when login failed.
     /// </summary>
     void AuthCallback(FBResult result)
     {
         NGUIManager.instance.toggleLoadingScreen(false);
-        PlayerPrefs.SetString("fbid", FB.UserId);
+        if (FB.IsLoggedIn)
+            PlayerPrefs.SetString("fbid", FB.UserId);
         StartCoroutine(authFromAPI());
         MapManager.globalMapManager.reloadMapNewUser();
         if (!String.IsNullOrEmpty(result.Error))
@@ -237,12 +238,15 @@ public class SocialManager : MonoBehaviour
         }
         urlFetch.Dispose();
 
-        // With nothing cached and a failed request, result is empty and N may be null.
+        // With nothing cached and a failed request, result is empty and N is null.
         var N = SimpleJSON.JSON.Parse(result);
         NGUImap.togglePath(true);
-        playerFBid = N["user"].Value;
-        if (playerFBid == null)
+        if (N == null || N["user"].Value == string.Empty)
+        {
+            PreloadManager.markDone();
             yield break;
+        }
+        playerFBid = N["user"].Value;
 
         NGUImap.instance.playerPin.GetComponentInChildren<FBPlayerFace>().forceID(playerFBid);
 
@@ -313,7 +317,9 @@ public class SocialManager : MonoBehaviour
             Debug.Log("Im feeling logged in");
         }
 
-        PlayerPrefs.SetString("fbid", FB.UserId);
+        // Logged out, the id from an earlier login is kept for the offline fallback.
+        if (FB.IsLoggedIn)
+            PlayerPrefs.SetString("fbid", FB.UserId);
         StartCoroutine(authFromAPI());
         checkLikes();
     }
@@ -519,13 +525,13 @@ public class SocialManager : MonoBehaviour
         }
         // Groups friend ids by map progress, e.g. two friends at progress 12 give
         // playerProgress[12] = [id1, id2].
-        playerProgress = new Dictionary<int, List<int>>();
+        playerProgress = new Dictionary<int, List<string>>();
         for (int i = 0; i < socialBoxData["mapfriends"].AsArray.Count; i++)
         {
-            int id = socialBoxData["mapfriends"][i]["fb_id"].AsInt;
+            string id = socialBoxData["mapfriends"][i]["fb_id"].Value;
             int progress = socialBoxData["mapfriends"][i]["mapprogress"].AsInt;
             if (!playerProgress.ContainsKey(progress))
-                playerProgress[progress] = new List<int>();
+                playerProgress[progress] = new List<string>();
             playerProgress[progress].Add(id);
 
         }
@@ -571,7 +577,7 @@ public class SocialManager : MonoBehaviour
 
     public static List<SocialOffer> socialOffers = new List<SocialOffer>();
     public static JSONNode socialBoxData;
-    public static Dictionary<int, List<int>> playerProgress;
+    public static Dictionary<int, List<string>> playerProgress;
 
 
     public void SendLivesToFriends(string response)

@@ -1,4 +1,8 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -240,6 +244,119 @@ namespace Game.Tests
 			Assert.True(UnlockTimer.IsNewFriendGate(904));
 			Economy.friendGateUnlockDelay = delay;
 			UnlockTimer.timerEnabled = false;
+		}
+
+		[Fact]
+		public void AnOfflineStartKeepsTheEarlierLoginAndAFailedAuthWithNothingCachedEndsCleanly()
+		{
+			var run = Player();
+			run.Seed(MapPrefs("string\tfbid\t100\n"));
+			// no server: the start is logged out, and the auth after signing in fails with no reply cached
+			string output = run.Run("wait 8\ntap TitleCube\nwait 4\nprefs\nclick 6 connect\nwait 1\nclick PopupBig/OK Button\nwait 3\nscreen");
+			Assert.Contains("[prefs] fbid = 100", output.Substring(0, output.IndexOf("> click 6 connect")));
+			Assert.Contains("FB.Login: signed in as 100", output);
+			Assert.DoesNotContain("Exception", output);
+		}
+
+		// The stand-in's sign-in state, as after a sign-out (it has no call for one).
+		static void SignedOut()
+		{
+			typeof(FB).GetProperty("IsLoggedIn").SetValue(null, false);
+			typeof(FB).GetProperty("UserId").SetValue(null, string.Empty);
+		}
+
+		[Fact]
+		public void ACancelledFriendsPermissionLoginIsNotAskedAgain()
+		{
+			FreshPrefs();
+			string user = Environment.GetEnvironmentVariable("FB_USER_ID");
+			Environment.SetEnvironmentVariable("FB_USER_ID", null);   // the login answers with an error
+			SignedOut();
+			GameObject go = new GameObject("invite");
+			go.SetActive(false);
+			MassInviteScreen screen = go.AddComponent<MassInviteScreen>();
+			TextWriter console = System.Console.Out;
+			var log = new StringWriter();
+			System.Console.SetOut(log);
+			try
+			{
+				typeof(MassInviteScreen).GetMethod("friendsLoaded", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { new FBResult(string.Empty, "network error") });
+				for (int i = 0; i < 10; i++) EngineHost.Frame();
+			}
+			finally { System.Console.SetOut(console); }
+			Environment.SetEnvironmentVariable("FB_USER_ID", user);
+			Assert.Single(Regex.Matches(log.ToString(), @"FB\.Login \("));
+			Assert.DoesNotContain("invitable_friends", log.ToString());
+			UnityEngine.Object.Destroy(go);
+			EngineHost.Frame();
+		}
+
+		[Fact]
+		public void MapFriendsKeepTheirFullIds()
+		{
+			FreshPrefs();
+			var run = new HostRun();
+			run.Env["FB_FRIENDS"] = "10000000201:Anna,10000000202:Ben";
+			var server = run.StartServer();
+			run.Post("/server.example/pushscores", "userid", "10000000201", "levelnode", "3", "score", "100");
+			run.Post("/server.example/pushscores", "userid", "10000000202", "levelnode", "3", "score", "200");
+			string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", run.Env["GAME_SERVER_URL"]);
+			MenuManager previousMenu = MenuManager.mainMenuManager;
+			MailManager previousMail = MailManager.mainMailManager;
+			GameObject off = new GameObject("menu");
+			off.SetActive(false);
+			MenuManager.mainMenuManager = off.AddComponent<MenuManager>();
+			GameObject go = new GameObject("social");
+			MailManager mail = go.AddComponent<MailManager>();
+			SocialManager social = off.AddComponent<SocialManager>();
+			SocialManager.playerProgress = null;
+			try
+			{
+				mail.StartCoroutine(social.getFriendsAndActions());
+				for (int i = 0; i < 20 && SocialManager.playerProgress == null; i++) EngineHost.Frame();
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+				HostRun.StopServer(server);
+				MenuManager.mainMenuManager = previousMenu;
+				MailManager.mainMailManager = previousMail;
+				SocialManager.socialBoxData = null;
+			}
+			Assert.Equal("10000000201,10000000202", string.Join(",", SocialManager.playerProgress[3]));
+			UnityEngine.Object.Destroy(go);
+			UnityEngine.Object.Destroy(off);
+			EngineHost.Frame();
+		}
+
+		[Fact]
+		public void TheFriendScorePanelShowsEachFriendAndLaysOutOnlyTheNewRowsWhenShownAgain()
+		{
+			MapNode previous = LevelManager.activeLevel;
+			LevelManager.activeLevel = new MapNode { friendScores = new List<FriendScoreEntry> {
+				new FriendScoreEntry { friendname = "Anna", score = 250 }, new FriendScoreEntry { friendname = "Ben", score = 120 } } };
+			GameObject panel = new GameObject("FriendScorePanel");
+			panel.SetActive(false);
+			UIGrid grid = panel.AddComponent<UIGrid>();
+			GameObject templates = new GameObject("templates");
+			templates.SetActive(false);
+			GameObject prefab = Child(templates, "FriendEntry");
+			prefab.AddComponent<UILabel>();
+			panel.AddComponent<FriendScorePanel>().friendEntryPrefab = prefab;
+			for (int shown = 0; shown < 2; shown++)
+			{
+				panel.SetActive(true);
+				EngineHost.Frame();
+				var rows = Enumerable.Range(0, panel.transform.childCount).Select(i => panel.transform.GetChild(i)).ToList();
+				Assert.Equal(new[] { "Anna 250", "Ben 120" }, rows.Select(r => r.GetComponent<UILabel>().text));
+				Assert.Equal(new[] { 0f, grid.cellWidth }, rows.Select(r => r.localPosition.x));
+				panel.SetActive(false);
+			}
+			LevelManager.activeLevel = previous;
+			UnityEngine.Object.Destroy(panel);
+			UnityEngine.Object.Destroy(templates);
+			EngineHost.Frame();
 		}
 	}
 }
