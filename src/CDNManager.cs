@@ -48,12 +48,17 @@ public class CDNManager : MonoBehaviour {
         {
             Texture2D tex2d = new Texture2D(512, 512, TextureFormat.ARGB32, false);
             tex2d.wrapMode = TextureWrapMode.Clamp;
-            tex2d.LoadImage(fileData);
+            bool loaded = tex2d.LoadImage(fileData);
             fileData = null;
             
-            if (tex2d != null)
+            // A file that does not decode is downloaded again.
+            if (loaded)
             {
                 mat.spritesFrames[materialIndex] = tex2d;
+            }
+            else
+            {
+                StartCoroutine(loadCharacterOnMaterial(mat, fileName, materialIndex, directory));
             }
         }
        
@@ -69,18 +74,23 @@ public class CDNManager : MonoBehaviour {
 		WWW www = new WWW("http://media.example/cdn_media/" + directory +"/"+ fileName);
 		yield return www;
 		if (www.error != null) {
+			www.Dispose ();
 			yield break;
 		}
         // A 503 body can come back with no error set, so it is caught here to keep it from being
         // cached as an image.
         if(www.text.Contains("503 Service"))
         {
+            www.Dispose ();
             yield break;
         }
         if (www.isDone){
 			// Checked again because another load may have filled the frame during the wait.
 			if(mat.spritesFrames[materialIndex]!=null)
+			{
+				www.Dispose ();
 				yield break;
+			}
 			Texture2D tex = www.texture as Texture2D;
 			if(tex!=null){
 
@@ -103,9 +113,9 @@ public class CDNManager : MonoBehaviour {
             byte[] fileData;
             fileData = File.ReadAllBytes(path);
             Texture2D tex2d = new Texture2D(256, 256, TextureFormat.ARGB32, false);
-            tex2d.LoadImage(fileData);
 
-            if (tex2d != null)
+            // A file that does not decode is downloaded again below.
+            if (tex2d.LoadImage(fileData))
             {
                 mat.SetTexture(materialName, tex2d);
                 return;
@@ -119,7 +129,7 @@ public class CDNManager : MonoBehaviour {
 		WWW www = new WWW("http://www.media.example/cdn_media/"+ directory + "/" + fileName);
 		yield return www;
 		if (www.error != null) {
-		
+			www.Dispose ();
 			yield break;
 		}
 		if (www.isDone){
@@ -135,7 +145,7 @@ public class CDNManager : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Only loads from the cache; if the file is missing the texture stays unchanged.
+    /// Only loads from the cache; if the file is missing or does not decode the texture stays unchanged.
     /// </summary>
     public static void installTexture(UITexture uiTexture, string fileName, string directory)
     {
@@ -145,9 +155,8 @@ public class CDNManager : MonoBehaviour {
             byte[] fileData;
             fileData = File.ReadAllBytes(path);
             Texture2D tex2d = new Texture2D(256, 256, TextureFormat.ARGB32, false);
-            tex2d.LoadImage(fileData);
 
-            if (tex2d != null)
+            if (tex2d.LoadImage(fileData))
             {
                 uiTexture.mainTexture = tex2d;
                 uiTexture.width = tex2d.width;
@@ -169,7 +178,7 @@ public class CDNManager : MonoBehaviour {
         yield return www;
         if (www.error != null)
         {
-
+            www.Dispose();
             yield break;
         }
         if (www.isDone)

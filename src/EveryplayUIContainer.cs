@@ -37,8 +37,8 @@ public class EveryplayUIContainer : MonoBehaviour {
 
 	void OnDestroy ()
 	{
-		// Unsubscribes every handler added in Start; removing a handler that was never added is
-		// harmless for C# events.
+		// Unsubscribes every handler added in Start and OnEnable; removing a handler that was never
+		// added is harmless for C# events.
 		Everyplay.RecordingStarted -= RecordingStarted;
 		Everyplay.RecordingStopped -= RecordingStopped;
 		Everyplay.ThumbnailReadyAtFilePath -= ThumbnailReadyAtFilePath;
@@ -46,6 +46,7 @@ public class EveryplayUIContainer : MonoBehaviour {
 		Everyplay.ReadyForRecording -= ReadyForRecording;
 		
 	 	Everyplay.FaceCamRecordingPermission -= FaceCamRecordingPermission;
+		Everyplay.FaceCamSessionStopped -= StopRecording;
 	}
 	
 	void StartRecording () 
@@ -188,6 +189,8 @@ public class EveryplayUIContainer : MonoBehaviour {
 			playIconUI.mainTexture = playIcons [1];
 			isRecording = true;
 
+			// Removed first, so enabling again while recording adds no second handler.
+			Everyplay.FaceCamSessionStopped -= StopRecording;
 			Everyplay.FaceCamSessionStopped += StopRecording;
 			Everyplay.FaceCamStopSession ();
 		}	else {

@@ -22,7 +22,7 @@ public class Network : MonoBehaviour {
     private static int PACKET_STACK_SIZE = 64 * 1024;
     private Packet[] receivedPacketStack;
     private int handledPointer;
-    private int unhandledPointer;
+    private volatile int unhandledPointer;
 
     private Dictionary<uint, User> userCache;
     private Dictionary<uint, Message> messageCache;
@@ -191,13 +191,16 @@ public class Network : MonoBehaviour {
 
     /// <summary>
     /// Called from the reader thread. The pointers are shared with Update without locking, so the
-    /// two sides need the one-writer, one-reader split.
+    /// two sides need the one-writer, one-reader split: the slot is written before the pointer
+    /// moves past it, and the pointer moves in one store.
     /// </summary>
     void AddPacketToStack(Packet packet) {
-        receivedPacketStack[unhandledPointer++] = packet;
-        if (unhandledPointer == PACKET_STACK_SIZE) {
-            unhandledPointer = 0;
+        int nextPointer = unhandledPointer + 1;
+        if (nextPointer == PACKET_STACK_SIZE) {
+            nextPointer = 0;
         }
+        receivedPacketStack[unhandledPointer] = packet;
+        unhandledPointer = nextPointer;
     }
 
     /// <summary>
@@ -243,6 +246,10 @@ public class Network : MonoBehaviour {
                 if (clientStream.CanRead) {
                     byte[] buffer = new byte[clientSocket.ReceiveBufferSize];
                     int bytesRead = clientStream.Read(buffer, 0, clientSocket.ReceiveBufferSize);
+                    // Zero bytes means the server closed the connection.
+                    if (bytesRead == 0) {
+                        break;
+                    }
                     // Only the bytes actually read are appended, so the reused buffer size does
                     // not add padding.
                     receiveStream = ExtensionMethods.Concat(receiveStream, ExtensionMethods.SubArray(buffer, 0, bytesRead));

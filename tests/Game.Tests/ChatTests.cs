@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -108,6 +109,100 @@ namespace Game.Tests
 			// a thread created (by anyone) gets the client's message posted to it
 			s.Write(Frame("TS", "00000000" + "0000" + "00000009"));
 			Assert.Equal("MS 00000009d431" + Hex("Varpisti homppeli!!!1").ToLowerInvariant(), Next(peer));
+		}
+
+		[Fact]
+		public void TheReaderThreadEndsWhenTheServerClosesTheConnection()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Network.serverHost = "127.0.0.1";
+			Network.serverPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+			Network network = new GameObject("Network").AddComponent<Network>();
+			EngineHost.Frame();
+			TcpClient peer = listener.AcceptTcpClient();
+			listener.Stop();
+			Assert.StartsWith("PI ", Next(peer));
+			peer.Client.Shutdown(SocketShutdown.Send);
+			Thread reader = (Thread)typeof(Network).GetField("newThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(network);
+			Assert.True(reader.Join(5000));
+			peer.Close();
+			UnityEngine.Object.Destroy(network.gameObject);
+			EngineHost.Frame();
+		}
+
+		[Fact]
+		public void ACachedFileThatDoesNotDecodeIsFetchedAgainOrLeftOut()
+		{
+			var run = new HostRun();
+			var server = run.StartServer();
+			string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL"), data = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", run.Env["GAME_SERVER_URL"]);
+			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", run.Env["PERSISTENT_DATA_PATH"]);
+			CDNManager previous = CDNManager.instance;
+			GameObject go = new GameObject("CDN");
+			CDNManager.instance = go.AddComponent<CDNManager>();
+			Material mat = new Material((Shader)null);
+			var portrait = new TalbeniaRendererState { spritesFrames = new Texture2D[1] };
+			UITexture launch = go.AddComponent<UITexture>();
+			try
+			{
+				// an empty file, as an interrupted write leaves it
+				foreach (string file in new[] { "bg.jpg", "hero_idle.png", "hero_launch.png" })
+					File.WriteAllBytes(Path.Combine(Application.persistentDataPath, file), new byte[0]);
+				CDNManager.installTextureOnMaterial(mat, "bg.jpg", "_Background1", "backgrounds");
+				CDNManager.installTextureOnCharacter(portrait, "hero_idle.png");
+				CDNManager.installTexture(launch, "hero_launch.png", "launch");
+				Pump(7f);   // the portrait's download waits up to 6 seconds first
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+				Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data);
+				HostRun.StopServer(server);
+				CDNManager.instance = previous;
+			}
+			// the downloaded blank image is 1x1; the cache holds it now
+			Assert.Equal(1, mat.GetTexture("_Background1").width);
+			Assert.Equal(1, portrait.spritesFrames[0].width);
+			Assert.True(new FileInfo(Path.Combine(run.Env["PERSISTENT_DATA_PATH"], "bg.jpg")).Length > 0);
+			Assert.Null(launch.mainTexture);
+			UnityEngine.Object.Destroy(go);
+			EngineHost.Frame();
+		}
+
+		// J19: the video controls subscribe to the face camera's stop while a recording runs.
+		[Fact]
+		public void AVideoControlShownTwiceAndDestroyedStopsNoLaterRecording()
+		{
+			GameObject go = new GameObject("Video");
+			go.SetActive(false);
+			EveryplayUIContainer video = go.AddComponent<EveryplayUIContainer>();
+			video.playIcons = new Texture[2];
+			video.playIconUI = go.AddComponent<UITexture>();
+			video.previousThumbnail = video.playIconUI;
+			video.labelController = go.AddComponent<LocalizedUILabel>();
+			for (int shown = 0; shown < 2; shown++)
+			{
+				Everyplay.StartRecording();
+				Everyplay.FaceCamStartSession();
+				EngineHost.Frame();
+				go.SetActive(true);   // shown while recording: the recording stops once the face camera has
+				EngineHost.Frame();
+				Assert.False(Everyplay.IsRecording());
+				go.SetActive(false);
+			}
+			UnityEngine.Object.Destroy(go);
+			EngineHost.Frame();
+			// a later recording, and the face camera stopped elsewhere
+			Everyplay.StartRecording();
+			Everyplay.FaceCamStartSession();
+			EngineHost.Frame();
+			Everyplay.FaceCamStopSession();
+			EngineHost.Frame();
+			Assert.True(Everyplay.IsRecording());
+			Everyplay.StopRecording();
+			EngineHost.Frame();
 		}
 
 		// The client's reader thread blocks on its socket for the rest of the test run: the far end stays open.
