@@ -421,9 +421,8 @@ public class CoreItem : MonoBehaviour, ILocalizable
         }
 
         // The object is active exactly when the item is unlocked. SetActive is called only when
-        // the hierarchy state differs, and because activeInHierarchy also reflects the parents, an
-        // inactive parent can trigger a redundant SetActive(true).
-        if (disableIfLocked.activeInHierarchy != !locked)
+        // its own active flag differs, whatever the state of its parents.
+        if (disableIfLocked.activeSelf != !locked)
             disableIfLocked.SetActive(!locked);
 
         // Always cleared, so no level text survives from an earlier setup of this tile.

@@ -37,10 +37,11 @@ public class CoreUpgrades : MonoBehaviour {
 		powerdurationLevel = PlayerPrefs.GetInt("powerdurationLevel");
 		deploybonusLevel = PlayerPrefs.GetInt("deploybonusLevel");
 
-		secondsLeft["bonuspoints"] = PlayerPrefs.GetInt("research_bonuspointsLevel");
-		secondsLeft["charge"] = PlayerPrefs.GetInt("research_chargeLevel");
-		secondsLeft["powerduration"] = PlayerPrefs.GetInt("research_powerdurationLevel");
-		secondsLeft["deploybonus"] = PlayerPrefs.GetInt("research_deploybonusLevel");
+		// The keys hold the research end time; what is left of it is the stored end less now.
+		secondsLeft["bonuspoints"] = PlayerPrefs.GetInt("research_bonuspointsLevel") - UnixTimeNow();
+		secondsLeft["charge"] = PlayerPrefs.GetInt("research_chargeLevel") - UnixTimeNow();
+		secondsLeft["powerduration"] = PlayerPrefs.GetInt("research_powerdurationLevel") - UnixTimeNow();
+		secondsLeft["deploybonus"] = PlayerPrefs.GetInt("research_deploybonusLevel") - UnixTimeNow();
 
 		// Guarantees every type used by a dot has an entry, so later indexing of secondsLeft does
 		// not throw.
@@ -129,7 +130,11 @@ public class CoreUpgrades : MonoBehaviour {
 			float seconds = researchDone[upgradeType] - UnixTimeNow();
 
 			secondsLeft[upgradeType] = seconds;
-			
+			// Running research fills against its own level's time, once the upgrade data is loaded.
+			string uKey = upgradeType+"_upgrade_"+currentUpgradeLevel;
+			if(seconds > 0 && UpgradesManager.upgradeTime.ContainsKey(uKey)){
+				researchTime[upgradeType] = UpgradesManager.upgradeTime[uKey];
+			}
 		}
 		
 		updateDots();
@@ -260,8 +265,8 @@ public class CoreUpgrades : MonoBehaviour {
 			if(secondsLeft[upgradeType] > 0){
 				secondsLeft[upgradeType] -= UnityEngine.Time.deltaTime;
 			}
-			// researchTime is only set after a purchase or on Awake with time left, so without it
-			// there is no total to fill against.
+			// researchTime is only set after a purchase or on Awake or enable with time left, so
+			// without it there is no total to fill against.
 			if(!researchTime.ContainsKey(upgradeType)){
 				return;
 			}

@@ -140,5 +140,46 @@ namespace Game.Tests
 		{
 			Assert.Equal(text, CoreCountdownButton.GetStringForTimer(seconds));
 		}
+
+		// Dots awake one after another as the scene loads: a later dot keeps the running research's time left, and
+		// opening the screen fills the current dot against its own level's research time (not the next level's).
+		[Fact]
+		public void LaterDotsKeepTheRunningResearchAndTheFillUsesItsLevelTime()
+		{
+			Prefs(1, 0);
+			UpgradesManager.upgradeTime["bonuspoints_upgrade_1"] = 120;
+			UpgradesManager.upgradeTime["bonuspoints_upgrade_2"] = 240;
+			PlayerPrefs.SetInt("research_bonuspointsLevel", (int)(Now() + 90));
+
+			CoreUpgrades current = Dot(1);
+			Dot(2);
+			Assert.InRange(CoreUpgrades.secondsLeft["bonuspoints"], 88, 90);
+
+			current.gameObject.SetActive(false);
+			current.gameObject.SetActive(true);
+			Assert.Equal(120f, CoreUpgrades.researchTime["bonuspoints"]);
+		}
+
+		// A locked tile set up while its store tab is hidden stays hidden when the tab shows.
+		[Fact]
+		public void ALockedTileSetUpUnderAHiddenTabStaysHidden()
+		{
+			GameObject tab = new GameObject("tab");
+			GameObject tile = Child(tab, "tile");
+			Child(tile, "Portrait").AddComponent<PortraitRenderer>();
+			CoreItem item = tile.AddComponent<CoreItem>();
+			item.itemNameLabel = Child(tile, "name").AddComponent<UILabel>();
+			item.colorBarRoot = Child(tile, "bar");
+			item.pedestal = Child(tile, "pedestal").AddComponent<UITexture>();
+			item.disableIfLocked = Child(tile, "unlocked");
+			item.levelIndicator = Child(tile, "level").AddComponent<UILabel>();
+			tab.SetActive(false);
+
+			item.SetCoreItem("tile", Color.white, true, null);
+
+			tab.SetActive(true);
+			Assert.False(item.disableIfLocked.activeInHierarchy);
+			tab.SetActive(false);
+		}
 	}
 }
