@@ -215,9 +215,8 @@ public class TalbeniaSlotSpin : MonoBehaviour {
                 spinning = false;
 
                 float rnd = UnityEngine.Random.value;
-                // The fate character can replace the landed one even if it was already removed
-                // from talbeniaKeys.
-                if (fateCharacter != null && rnd <= (fateForce/100))
+                // The fate character can replace the landed one only while the reel still holds it.
+                if (fateCharacter != null && rnd <= (fateForce/100) && talbeniaKeys.Contains(fateCharacter.CharacterKey))
                 {
                     shownCharName = fateCharacter.CharacterKey;
                 }

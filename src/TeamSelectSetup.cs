@@ -56,7 +56,10 @@ public class TeamSelectSetup : MonoBehaviour, ILocalizable
 		
     void Start()
     {
-		loadFromServer();
+		// OnEnable loads the first showing and marks the result kept; load here only if it did not.
+		if(!keepCurrentResult){
+			loadFromServer();
+		}
     }
 
     void OnEnable()

@@ -318,5 +318,39 @@ namespace Game.Tests
 			Assert.Equal(!cancellable, PowerWeapCharacter.chargeActivation["alp"]);
 			Assert.Equal(cancellable ? 3 : 0, PlayerPrefs.GetInt("proweapontokens_alp"));
 		}
+
+		// The first showing of team selection asks for the team data once (without the server stand-in, each such
+		// request fails once), not again from Start.
+		[Fact]
+		public void FirstShowingOfTeamSelectionLoadsItsDataOnce()
+		{
+			var run = new HostRun();
+			Seed(run, 40, Colours.Keys.ToArray());
+			string o = run.Run(ToTeamSelection + "click Play\nwait 1");
+			Assert.Single(Regex.Matches(o.Substring(o.IndexOf("[screen] open Screen - Team Selection")), "WWW error"));
+		}
+
+		// A respun reel whose fate character has already landed (and left the reel) lands on a character it still
+		// holds, and that one leaves the reel.
+		[Fact]
+		public void ARespunReelLandsOnlyOnCharactersItStillHolds()
+		{
+			GameObject off = Off("reel");
+			TeamSelectSetup.Instance = off.AddComponent<TeamSelectSetup>();
+			TeamSelectSetup.Instance.spinLabel = Child(off, "Start/Label").AddComponent<UILabel>();
+			TalbeniaSlotMachine.instance = off.AddComponent<TalbeniaSlotMachine>();
+			TalbeniaManager.TalbeniaCollection = new Dictionary<string, Talbenia>();
+			TalbeniaSlotSpin reel = off.AddComponent<TalbeniaSlotSpin>();
+			reel.talbeniaKeys = new List<string> { "B", "C" };
+			reel.fateCharacter = Character("A", "alp", 2, "scoremulti", 2, 8, 500);
+			reel.fateForce = 100;
+			reel.shownCharName = "B";
+			reel.spinning = true;
+
+			typeof(TalbeniaSlotSpin).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(reel, null);
+
+			Assert.Equal("B", reel.shownCharName);
+			Assert.Equal(new[] { "C" }, reel.talbeniaKeys);
+		}
 	}
 }
