@@ -192,6 +192,8 @@ public class MysteryBoxesScreen : MonoBehaviour, ILocalizable
 		yield return new WaitForSeconds(1.6f);
 		AudioSystem.PlayByKey("ccb_ui_MysteryBoxOpen");
 		yield return new WaitForSeconds(0.85f);
+		// The prize is drawn from the pool, which the server load may still be filling.
+		while(mysteryBoxesPool.Count == 0){ yield return null; }
 		OpenBoxAction(chest);
 		ToggleChestColliders(true);
 	}
@@ -360,8 +362,8 @@ public class MysteryBoxesScreen : MonoBehaviour, ILocalizable
 	
 	MysteryBoxContainer GetRewardIndexFromPool()
     {
-		// Range(0, 100) gives 0 to 99; with weights 60 and 40, a roll of 0 to 60 gives the first
-		// and 61 to 99 the second. Because of the <= test, the first entry gets one extra value.
+		// Range(0, 100) gives 0 to 99; with weights 60 and 40, a roll of 0 to 59 gives the first
+		// and 60 to 99 the second.
 		int randomValue = UnityEngine.Random.Range(0, 100);
 		int currentIndex = 0;
 		
@@ -370,7 +372,7 @@ public class MysteryBoxesScreen : MonoBehaviour, ILocalizable
 			// 100.
 			if(mysteryPool != container.randompool){ continue; }
 			currentIndex += container.rarity_weight;			
-            if (randomValue <= currentIndex){ return container; }			
+            if (randomValue < currentIndex){ return container; }			
 		}
 		
         //return disaster Zerd box in the case of something going wrong

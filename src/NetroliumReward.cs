@@ -77,9 +77,10 @@ public class NetroliumReward : MonoBehaviour {
     public static void PlayNetroliumEffect(int numberOfCoins, Vector2 position)
     {
         _instance.effectsPlaying++;
-        // Records whether the currency pane was already showing before it is forced visible for
-        // the flight.
-        _instance.setCurrencyPane = _instance.transform.parent.parent.gameObject.activeSelf;
+        // Records whether the currency pane was already showing before the first effect forces it
+        // visible for the flight.
+        if (_instance.effectsPlaying == 1)
+            _instance.setCurrencyPane = _instance.transform.parent.parent.gameObject.activeSelf;
         _instance.transform.parent.parent.gameObject.SetActive(true);
         _instance.StartCoroutine(_instance.SpawnNetrolium(numberOfCoins, position));
     }
@@ -105,6 +106,9 @@ public class NetroliumReward : MonoBehaviour {
         // Keeps this effect counted for three seconds after the last coin is launched.
         yield return new WaitForSeconds(3);
         effectsPlaying--;
+        // The last effect to end puts the pane back as it was.
+        if (effectsPlaying == 0)
+            transform.parent.parent.gameObject.SetActive(setCurrencyPane);
     }
 
     GameObject GetInactiveNetrolium()

@@ -286,5 +286,25 @@ screen");
 			Assert.Matches("^(29|30):\\d\\d$", LivesManager.countDownText());
 			Assert.Equal(4, LivesManager.playerLives());
 		}
+
+		// The netrino effect shows a hidden currency pane for its flight and hides it again once it has ended.
+		[Fact]
+		public void NetrinoEffectPutsAHiddenCurrencyPaneBack()
+		{
+			Game(null);
+			GameObject pane = new GameObject("CurrencyPane");
+			GameObject icon = Child(pane, "Neutrinos/Icon");
+			icon.AddComponent<UITexture>();
+			NetroliumReward reward = icon.AddComponent<NetroliumReward>();
+			reward.movement = reward.offset = reward.size = reward.rotation = new AnimationCurve();
+			EngineHost.Frame();
+			pane.SetActive(false);
+
+			NetroliumReward.PlayNetroliumEffect(1, Vector2.zero);
+			Assert.True(pane.activeSelf);
+			for (int i = 0; i < 150; i++) EngineHost.Frame();
+
+			Assert.False(pane.activeSelf);
+		}
 	}
 }
