@@ -325,6 +325,7 @@ public class CharacterInfoScreen : MonoBehaviour
 					this.background.mainTexture = this.bgTextures[3];
 					this.background.width = 831;
 					this.background.height = 831;
+					this.buttonUITexture.mainTexture = this.buttonTextures[0];
 					// Returns to the core upgrades menu.
 					this.button.simpleClick = () => MenuManager.mainMenuManager.ChangeState(15, "Screen - Core Upgrades");
 					this.netrinoIcon.SetActive(false);

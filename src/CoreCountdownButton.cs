@@ -14,10 +14,9 @@ public class CoreCountdownButton : MonoBehaviour {
 	void OnEnable(){
 		countdownLabel = this.gameObject.GetComponentInChildren<UILabel>();
 		backgroundBadge = this.gameObject.GetComponent<UITexture>();
-		if(this.transform.parent.GetComponentInChildren<UIButton>() != null){
-			// Assumes the sibling UIButton has at least one onClick entry; an empty list throws
-			// here.
-			upgradeTarget = this.transform.parent.GetComponentInChildren<UIButton>().onClick[0].target.GetComponent<CoreUpgrades>();
+		UIButton sibling = this.transform.parent.GetComponentInChildren<UIButton>();
+		if(sibling != null && sibling.onClick.Count > 0 && sibling.onClick[0].target != null){
+			upgradeTarget = sibling.onClick[0].target.GetComponent<CoreUpgrades>();
 		}
 		countdownLabel.text = string.Empty;
 	}

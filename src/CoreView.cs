@@ -75,10 +75,10 @@ public class CoreView : MonoBehaviour, ILocalizable {
 
 		// The list is static, so it is built once per run; reopening only refreshes colour bars.
 		if(shownCharacterTypes == null){
-			BuildCharacterList();
-
 			// sort
 			characters = characters.OrderBy(c => c.loveColor).ToList();
+
+			BuildCharacterList();
 
 			gridView.transform.parent.GetComponent<UIScrollView>().ResetPosition();
 			// Scroll(100f) after the reset nudges the view from its start position.
