@@ -44,8 +44,7 @@ public class CombinationSecurity : MonoBehaviour
             }
 
 
-			// count is always 0 because scanForCombinationsWithDepth returns 0, so this branch
-			// runs on every rotation check.
+			// Only with no match on any face are matches spawned on random faces other than the front.
 			if(count == 0)
 			{
 				for(int i = 0; i < 3; i++)
@@ -224,8 +223,7 @@ public class CombinationSecurity : MonoBehaviour
 			comboInView = count > 0;
 		}
 
-		// Returns 0 regardless of count; only comboInView reports matches.
-		return 0;
+		return count;
 	}
 
 	/// <summary>

@@ -21,7 +21,7 @@ public class ComboTypes
 	/// </summary>
 	public void Define ()
 	{
-		types = new bool[48][][];
+		types = new bool[47][][];
 		types[0] =  new bool[3][];
 		types[0][0] = new bool[]{true,true,true};
 		types[0][1] = new bool[]{true,true,true};

@@ -535,13 +535,13 @@ public class Cube {
 
         cubeObject.collider.enabled = false;
 
-        if( timeToRespawn > 0.0f && toSpawnCube == this){
+        if( timeToRespawn > 0.0f && toSpawnCube == this && respawnBuffer <= 0){
             // This is taken before the decrement, so the fall lags one frame and the lerp never
             // quite reaches the end position.
             float percent = (1.0f-timeToRespawn);
-            timeToRespawn -= delta;
-            // No landing happens in the first second after load, so the timer stays at or below
-            // zero until then.
+            // No landing happens in the first second after load, so the timer holds above zero
+            // until then.
+            if( timeToRespawn > delta || Time.timeSinceLevelLoad > 1.0f ) timeToRespawn -= delta;
             if( timeToRespawn <= 0.0f && Time.timeSinceLevelLoad > 1.0f ){
                 toSpawnCube = null;
                 cubeObject.collider.enabled = true;

@@ -65,7 +65,7 @@ public class CubeManager : MonoBehaviour {
 		if (z<0 || z>=CubeSize)
 			return null;
 		
-		return currentCubes[Mathf.FloorToInt(x + y * CubeSize + z * (CubeSize * CubeSize) )];
+		return currentCubes[Mathf.FloorToInt(x) + Mathf.FloorToInt(y) * CubeSize + Mathf.FloorToInt(z) * (CubeSize * CubeSize)];
 	}
 	
 	public static Cube GetCubes(int x, int y, int z){

@@ -9,6 +9,10 @@ using System.Collections.Generic;
 public class CubeSpawnAnimator : MonoBehaviour
 {
 	public static CubeSpawnAnimator instance;
+	// The rotator's snap time, kept while a fly-in has it slowed, so a restarted fly-in does not take
+	// the slowed one for it.
+	float oldSnapTime = .25f;
+	bool snapSlowed;
 	
 	void Awake()
 	{
@@ -30,20 +34,19 @@ public class CubeSpawnAnimator : MonoBehaviour
 		yield return true;
 		
 		//Get old snaptime from rotator
-		float oldSnapTime = .25f;
-		if(Rotator.mainRotator!= null)
+		if(Rotator.mainRotator!= null && !snapSlowed)
 		   oldSnapTime = Rotator.mainRotator.timeToSnap;
 		
 		//Create lists
 		List<GameObject> cbList = new List<GameObject>();
 		List<Vector3> posList = new List<Vector3>();
 		List<CubeFXRenderer> renderList = new List<CubeFXRenderer>();
-		// Resting positions are captured before scale is zeroed so the final pass can restore them
-		// exactly.
+		// Resting positions are the lattice spots, not where a stopped fly-in left the cubes, so the
+		// final pass can restore them exactly.
 		foreach(Cube cb in CubeManager.currentCubes)
 		{
 			cbList.Add(cb.cubeObject);
-			posList.Add(cb.cubeObject.transform.localPosition);
+			posList.Add(new Vector3(-1.0f+cb.cubePos.x, -1.0f+cb.cubePos.y, -1.0f+cb.cubePos.z));
 			cb.cubeObject.transform.localScale = Vector3.zero;
 			renderList.Add(cb.innerCubeRenderer);
 		}
@@ -96,6 +99,7 @@ public class CubeSpawnAnimator : MonoBehaviour
 			// Snapping uses a slower half-second here; the wait below matches it before the old
 			// snap time is restored.
 			Rotator.mainRotator.timeToSnap = .5f;
+			snapSlowed = true;
 			Rotator.mainRotator.StartSnapping();
 		}
 		
@@ -104,6 +108,7 @@ public class CubeSpawnAnimator : MonoBehaviour
 		//Reset snap time
 		if(Rotator.mainRotator != null)
 			Rotator.mainRotator.timeToSnap = oldSnapTime;
+		snapSlowed = false;
 		
 		//Check for combinations
 		CombinationSecurity.checkForCombinations();

@@ -49,6 +49,11 @@ namespace Game.Tests
 		const string Powers = "tap Slot 0|tap Slot 1|tap Slot 2|tap Slot 3";
 		// a tap on a bug of the bug minigame (a popped bug block lets one out), and again: a caught bug counts once; a look
 		const string Bugs = "click BugMinigame(Clone)|wait 0.3|click BugMinigame(Clone)|screen";
+		// a look, then shorter, slower swipes, each followed by a tap on each block and a look: a quarter turn sideways and one
+		// upwards, so every face comes to the front (the turns above are half turns)
+		const string FaceTaps = "tap 62 310|tap 320 310|tap 578 310|tap 62 568|tap 320 568|tap 578 568|tap 62 826|tap 320 826|tap 578 826|";
+		const string Quarters = "screen|swipe 250 568 390 568 0.5|wait 0.8|" + FaceTaps + "screen|swipe 320 500 320 640 0.5|wait 0.8|"
+			+ FaceTaps + "screen";
 
 		// A won character level hands its character over once, back on the map: the unlock screen shows it and it is saved.
 		[Fact]
@@ -68,7 +73,7 @@ namespace Game.Tests
 		// (the goal meter counting what the mode counts up to done, or the moves counting down). A second goal done
 		// before the score goal shows the score goal still due (1500).
 		[Theory]
-		[InlineData(6, 8, "", "Pop 12 blue blocks!", "Meter: 0/12", @"Meter: [1-9]/12", "Meter: Done!")]
+		[InlineData(6, 8, Quarters, "Pop 12 blue blocks!", "Meter: 0/12", @"Meter: [1-9]/12", "Meter: Done!")]
 		[InlineData(7, 16, Bugs, "Catch 3 bugs!", "Meter: 0/3", "Meter: 1/3", "Meter: 2/3", "Meter: (Done!|1500)")]
 		[InlineData(1, 8, Powers, "Collect 3 coins!", "Meter: 0/3", @"Coins: [1-9]", "Meter: Done!")]
 		[InlineData(3, 10, Powers, "Use character powers 2 times!", "Meter: 0/2", "Meter: 1/2", "Meter: Done!")]

@@ -170,5 +170,95 @@ namespace Game.Tests
 			GameStateManager.Unpause();
 			Assert.Equal(back, GameStateManager.state);
 		}
+
+		// ---- the board: 27 blocks coloured by colour(x, y, z), all in place, a rotator turning it with face 0 in front ----
+		const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+
+		static Cube[] Board(Func<int, int, int, int> colour)
+		{
+			GameObject block = new GameObject("block", typeof(MeshRenderer), typeof(BoxCollider));
+			block.SetActive(false);
+			block.AddComponent<CubeFXRenderer>();
+			CubeManager.buildCube(block, 3);
+			foreach (Cube c in CubeManager.currentCubes)
+			{
+				c.active = true;
+				c.SetSideColor(0, colour((int)c.cubePos.x, (int)c.cubePos.y, (int)c.cubePos.z));
+			}
+			GameObject off = new GameObject("rotator");
+			off.SetActive(false);
+			Rotator r = off.AddComponent<Rotator>();
+			r.rotating = true;
+			typeof(Rotator).GetField("sRotator", Any).SetValue(null, r);
+			typeof(Rotator).GetField("cam", Any).SetValue(r, Child(off, "cam").AddComponent<Camera>());
+			typeof(Rotator).GetField("profiler", Any).SetValue(r, off.AddComponent<Profiler>());
+			TutorialManager.mainManager = off.AddComponent<TutorialManager>();
+			TalbeniaHandler.mainHandler = off.AddComponent<TalbeniaHandler>();
+			TalbeniaHandler.talbeniaSlotHired = new Talbenia[4];
+			LevelManager.activeLevel = new MapNode { levelNumberBadge = "2" };
+			Cube.resetStaticVariables();
+			return CubeManager.currentCubes;
+		}
+
+		static void Frames(float seconds)
+		{
+			for (float t = 0; t < seconds; t += EngineHost.FrameTime) EngineHost.Frame();
+		}
+
+		// A check while turning spawns matches on other faces only when no face has one: a line on the front face
+		// leaves the board as it is. A point inside a block finds that block.
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void TurningSpawnsMatchesOnlyWhenNoFaceHasOne(bool frontLine)
+		{
+			// alternating colours make no line; the front face's centre block in its row's colour makes one
+			Cube[] board = Board((x, y, z) => frontLine && x == 1 && y == 1 && z == 0 ? 1 : (x + y + z) % 2);
+			int[] before = board.Select(c => c.front).ToArray();
+
+			CombinationSecurity.checkForCombinations();
+
+			Assert.Equal(frontLine, before.SequenceEqual(board.Select(c => c.front)));
+			Assert.Same(CubeManager.GetCubes(0, 1, 2), CubeManager.GetCubes(0.5f, 1.5f, 2.5f));
+		}
+
+		// A block popped as the level loads lands once the level's first second is over, and is back in play.
+		[Fact]
+		public void BlockPoppedAsTheLevelLoadsLandsAfterItsFirstSecond()
+		{
+			Cube cube = Board((x, y, z) => 0)[0];
+			cube.active = false;
+			typeof(Cube).GetField("timeToRespawn", Any).SetValue(cube, 1f);
+			EngineHost.RegisterScene("PlayTests", () => { });
+			Application.LoadLevelAdditive("PlayTests");
+			EngineHost.Frame();
+
+			cube.CubeUpdate(0.6f);
+			cube.CubeUpdate(0.6f);
+			Frames(1.1f);
+			cube.CubeUpdate(0.6f);
+
+			Assert.True(cube.active);
+		}
+
+		// A fly-in started again midway, and again while its snap settles, leaves every block on its lattice spot and
+		// the rotator with its own snap time.
+		[Fact]
+		public void RestartedFlyInEndsOnTheLatticeWithTheRotatorsSnapTime()
+		{
+			Cube[] board = Board((x, y, z) => (x + y + z) % 2);
+			GameObject go = new GameObject("fly-in");
+			CubeSpawnAnimator fly = go.AddComponent<CubeSpawnAnimator>();
+			foreach (float seconds in new[] { 0.5f, 2.2f, 3f })
+			{
+				fly.StartAnimation();
+				Frames(seconds);
+			}
+			go.SetActive(false);
+
+			foreach (Cube c in board)
+				Assert.Equal(c.cubePos - Vector3.one, c.cubeObject.transform.localPosition);
+			Assert.Equal(0.45f, Rotator.mainRotator.timeToSnap);
+		}
 	}
 }
