@@ -216,15 +216,16 @@ public class GameTimer : MonoBehaviour
 
             if (TalbeniaHandler.talbeniaSlotHired[i].prog > 0)
             {
-                // The discharge callback reads the loop variable i; it runs after the loop may
-                // have moved on, so it can see a later slot index.
+                // The discharge callback runs after the loop may have moved on, so it reads its
+                // own copy of the slot index.
+                int slot = i;
                 TalbeniaHandler.talbeniaSlotHired[i].Discharge(1, () =>
                 {
                     Camera hudCamera       = FindObjectOfType<UICamera>().camera;
-                    Vector3 textScreenPos  = hudCamera.WorldToScreenPoint(TalbeniaHandler.talbeniaSlotHired[i].talbeniaPortrait.transform.position);
-                    int sparechargePoints        = (int)(TalbeniaHandler.talbeniaSlotHired[i].bonusChargeLeft * TalbeniaHandler.talbeniaSlotHired[i].pointsPerSparecharge);
+                    Vector3 textScreenPos  = hudCamera.WorldToScreenPoint(TalbeniaHandler.talbeniaSlotHired[slot].talbeniaPortrait.transform.position);
+                    int sparechargePoints        = (int)(TalbeniaHandler.talbeniaSlotHired[slot].bonusChargeLeft * TalbeniaHandler.talbeniaSlotHired[slot].pointsPerSparecharge);
 
-                    string talbeniaClassKey = TalbeniaHandler.talbeniaSlotHired[i].talbeniaClass;
+                    string talbeniaClassKey = TalbeniaHandler.talbeniaSlotHired[slot].talbeniaClass;
                     if(ChargeCharacter.chargeActivation.ContainsKey(talbeniaClassKey) && ChargeCharacter.chargeActivation[talbeniaClassKey])
                     {
                         int superchargePoints = Mathf.FloorToInt(sparechargePoints * CoreUpgrades.percentageMultiplier("bonuspoints"));
@@ -232,8 +233,8 @@ public class GameTimer : MonoBehaviour
                     }
 
                     ScoreFlash.Instance.PushScreen(new Vector2(textScreenPos.x, textScreenPos.y + 100), sparechargePoints);
-                    Logic.mainLogic.AddScore(0, TalbeniaHandler.talbeniaSlotHired[i].loveColor, sparechargePoints);
-                    TalbeniaHandler.talbeniaSlotHired[i].powerActivationOver();
+                    Logic.mainLogic.AddScore(0, TalbeniaHandler.talbeniaSlotHired[slot].loveColor, sparechargePoints);
+                    TalbeniaHandler.talbeniaSlotHired[slot].powerActivationOver();
                 });
 
                 TalbeniaHandler.talbeniaSlotHired[i].powerActive = false;

@@ -36,6 +36,8 @@ public class KaiBonusModeHandler : MonoBehaviour {
 			TweenAlpha tween = hudBonusObject.GetComponent<TweenAlpha>();
 			if (tween != null){
 				if (isOn){
+					// A fade-out still waiting to hide the object must not hide it now.
+					instance.StopAllCoroutines();
 					hudBonusObject.SetActive(isOn);
 					tween.PlayForward();
 				} else {
@@ -81,6 +83,7 @@ public class KaiBonusModeHandler : MonoBehaviour {
 
 			if (tween != null){
 				if (isOn){
+					instance.StopAllCoroutines();
 					hudBonusObject.SetActive(true);
 					tween.PlayForward();
 				} else {

@@ -66,9 +66,13 @@ public class Portal : MonoBehaviour {
 
     void Drain() {
         if (!GameStateManager.IsPaused && draining) {
-            // A drainTime of 0 empties the charge at once.
+            // A drainTime of 0 empties the charge at once; otherwise a full charge drains over
+            // drainTime seconds.
             if (drainTime == 0) {
                 charge = 0;
+            }
+            else {
+                charge -= Time.deltaTime / drainTime;
             }
 
             // Draining ends only when charge reaches 0.

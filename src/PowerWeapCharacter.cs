@@ -7,8 +7,8 @@ using UnityEngine;
 /// across instances, and token counts persist under "proweapontokens_&lt;key&gt;".
 /// </summary>
 public class PowerWeapCharacter : MonoBehaviour {
-	//Dictionary to store active charge up states
-	public static Dictionary<string,bool> chargeActivation = new Dictionary<string, bool>();
+	//Dictionary to store active charge up states, one entry for each of the three characters
+	public static Dictionary<string,bool> chargeActivation = new Dictionary<string, bool>{ {"alp", false}, {"clock", false}, {"prim", false} };
 	
 	//Dictionary to store tokens gained
 	public static Dictionary<string,int> chargeTokens = new Dictionary<string, int>();

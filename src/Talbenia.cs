@@ -893,6 +893,8 @@ public class Talbenia
         // PassiveUpdate.
         this.cachedAbilityDuration = this.abilityDuration;
         this.abilityDuration = duration;
+        // The meter drains over this discharge's own duration, not a stale total.
+        this.abilityDurationTotal = duration;
         // Discharge time is scaled by how full the meter is now. Example: a half-full meter with a
         // 2 second duration discharges over 1 second.
         this.activationTimeLeft = this.abilityDuration * (this.prog / 360);

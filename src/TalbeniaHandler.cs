@@ -188,15 +188,15 @@ public class TalbeniaHandler : MonoBehaviour
             return talbeniaSlotHired[2].loveColor;
         }
 
-        // Reads slot 0 and slot 2 without null checks, so it relies on the earlier branches having
-        // returned when those slots are empty.
+        // Reads slot 0 without a null check, so it relies on the earlier branch having returned
+        // when that slot is empty; an empty slot 2 counts as no colour 5.
         if (talbeniaSlotHired[1] != null && index == 1)
         {
             if (talbeniaSlotHired[1].loveColor != talbeniaSlotHired[0].loveColor)
             {
                 return talbeniaSlotHired[1].loveColor;
             }
-            else if (talbeniaSlotHired[1].loveColor == 2 && talbeniaSlotHired[2].loveColor != 5)
+            else if (talbeniaSlotHired[1].loveColor == 2 && (talbeniaSlotHired[2] == null || talbeniaSlotHired[2].loveColor != 5))
             {
                 return 4;
             }
@@ -216,7 +216,7 @@ public class TalbeniaHandler : MonoBehaviour
             }
         }
 
-        if (talbeniaSlotHired[2] != null && index == 2 && talbeniaSlotHired[2].loveColor != talbeniaSlotHired[0].loveColor && talbeniaSlotHired[2].loveColor != talbeniaSlotHired[1].loveColor)
+        if (talbeniaSlotHired[2] != null && index == 2 && talbeniaSlotHired[2].loveColor != talbeniaSlotHired[0].loveColor && (talbeniaSlotHired[1] == null || talbeniaSlotHired[2].loveColor != talbeniaSlotHired[1].loveColor))
         {
             return talbeniaSlotHired[2].loveColor;
         }

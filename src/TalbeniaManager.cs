@@ -274,7 +274,7 @@ public class TalbeniaManager : MonoBehaviour
             }
 
             // Without a matching art pack, falls back to the class pack and shows its locked
-            // state; other classes leave artContainer null and throw.
+            // state; other classes keep no art pack, which a hire refuses.
             if (newTalbenia.artContainer == null)
             {
                 switch (noobChar["talbenia.characterClass"].Value)
@@ -285,7 +285,7 @@ public class TalbeniaManager : MonoBehaviour
                     case "bin": newTalbenia.artContainer = talbeniaTextures[4]; break;
                 }
 
-                newTalbenia.currentRenderState = TalbeniaManager.TalbeniaCollection[newTalbenia.CharacterKey].artContainer.locked;
+                if (newTalbenia.artContainer != null) newTalbenia.currentRenderState = TalbeniaManager.TalbeniaCollection[newTalbenia.CharacterKey].artContainer.locked;
             }
             
             newTalbenia.loveColor = CubeManager.stringToColor(noobChar["talbenia.primcol"].Value.ToLower());

@@ -318,5 +318,124 @@ namespace Game.Tests
 			Assert.Equal(!cancellable, PowerWeapCharacter.chargeActivation["alp"]);
 			Assert.Equal(cancellable ? 3 : 0, PlayerPrefs.GetInt("proweapontokens_alp"));
 		}
+
+		// ---- the level's end, the portal, board colours, the roster and the bonus HUD ----
+
+		// At the level's end each character's leftover charge is paid to that character once its meter has drained,
+		// after the payout loop has gone on to the others.
+		[Fact]
+		public void LeftoverChargeIsPaidToItsOwnCharacterAfterTheLoop()
+		{
+			Talbenia a = Character("a", "alp", 2, "none", 2, 5, 500), p = Character("p", "prim", 0, "none", 2, 5, 500);
+			InPlay(a, p);
+			a.prog = 180;
+			p.prog = 90;
+			a.pointsPerSparecharge = 10;
+			p.pointsPerSparecharge = 40;
+			a.talbeniaPortrait = p.talbeniaPortrait = new GameObject("portrait");
+			GameObject cam = new GameObject("UI Camera", typeof(Camera), typeof(UICamera));
+			ParticleEffectManager._instance = null;
+			HudCommander.instance = Off("hud").AddComponent<HudCommander>();
+			System.Collections.IEnumerator drain = Off("timer").AddComponent<GameTimer>().DrainLeftCharge();
+			while (drain.MoveNext()) { }
+
+			int[] scores = new[] { a, p }.Select(t =>
+			{
+				typeof(Logic).GetField("scoreTimer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Logic.mainLogic, 10f);
+				((Action)typeof(Talbenia).GetField("onDischargeComplete", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(t))();
+				return Logic.mainLogic.score;
+			}).ToArray();
+			cam.SetActive(false);
+
+			Assert.Equal(new[] { 500, 1500 }, scores);
+			Assert.Equal(0f, a.prog + p.prog);
+		}
+
+		// A used portal drains over its drain time and can be used again.
+		[Fact]
+		public void UsedPortalDrainsAndCanBeUsedAgain()
+		{
+			EngineHost.RegisterPrefab("PortalActivationRing", () => new GameObject("PortalActivationRing", typeof(MeshRenderer)));
+			GameObject go = Off("Portal");
+			Child(go, "Atom").AddComponent<Revolve>();
+			Portal portal = go.AddComponent<Portal>();
+			portal.smoke = Child(go, "Smoke");
+			portal.stand = Child(go, "Stand");
+			portal.electricity = Child(go, "Electricity");
+			go.SetActive(true);
+			GameStateManager.state = GameState.PLAY;
+			portal.charge = 1;
+
+			portal.Activate();
+			for (float t = 0; t < 1.1f; t += EngineHost.FrameTime) EngineHost.Frame();
+			bool drained = !portal.draining;
+			portal.charge = 1;
+			portal.Activate();
+			go.SetActive(false);
+
+			Assert.True(drained);
+			Assert.True(portal.draining);
+		}
+
+		// The board's colours come from the team, also with the primer's or the clock's slot empty.
+		[Theory]
+		[InlineData(2, 2, -1, 1, 4)]
+		[InlineData(2, -1, 1, 2, 1)]
+		public void BoardColoursFollowTheTeamWithASlotEmpty(int alp, int prim, int clock, int side, int colour)
+		{
+			var team = new List<Talbenia> { Character("a", "alp", alp, "none", 2, 5, 500) };
+			if (prim >= 0) team.Add(Character("p", "prim", prim, "none", 2, 5, 500));
+			if (clock >= 0) team.Add(Character("c", "clock", clock, "clockfreeze", 2, 5, 500));
+			InPlay(team.ToArray());
+			LevelManager.numberOfColors = 0;
+			TalbeniaHandler.resetGameCaches();
+
+			Assert.Equal(colour, TalbeniaHandler.mainHandler.colorForSide(side));
+		}
+
+		// A character of a class with no art of its own, and no art pack of its name, still loads, and the roster is ready.
+		[Fact]
+		public void CharacterWithoutArtLoadsAndTheRosterIsReady()
+		{
+			FreshPrefs();
+			TalbeniaManager.TalbeniaCollection = new Dictionary<string, Talbenia>();
+			TalbeniaManager.readyToPlay = false;
+			TalbeniaHandler.mainHandler = null;
+			MenuManager.mainMenuManager = null;
+			Set(typeof(TalbeniaManager), "charactersJSON", SimpleJSON.JSON.Parse("{\"data\":[{\"talbenia.key\":\"x\",\"talbenia.name\":\"Guest\","
+				+ "\"talbenia.artpack\":\"none\",\"talbenia.characterClass\":\"guest\",\"talbenia.primcol\":\"red\"}]}"));
+			TalbeniaManager roster = Off("roster").AddComponent<TalbeniaManager>();
+			roster.talbeniaTextures = new TalbeniaStatesContainer[0];
+
+			System.Collections.IEnumerator load = roster.reloadCharacters();
+			while (load.MoveNext()) { }
+
+			Assert.True(TalbeniaManager.readyToPlay);
+			Assert.Equal("Guest", TalbeniaManager.TalbeniaCollection["x"].Name);
+		}
+
+		// Bonus mode switched off and on again before its fade-out has ended keeps its HUD shown.
+		[Fact]
+		public void BonusModeBackOnBeforeItsFadeOutKeepsItsHud()
+		{
+			GameObject go = Off("Bonus");
+			GameObject hud = Child(go, "BonusHud");
+			hud.AddComponent<UITexture>();
+			hud.AddComponent<TweenAlpha>().duration = 0.5f;
+			KaiBonusModeHandler kai = go.AddComponent<KaiBonusModeHandler>();
+			kai.hudBonusObjects = new List<GameObject> { hud };
+			kai.cryptoBonusObjects = new List<GameObject>();
+			KaiBonusModeHandler.isOn = false;
+			go.SetActive(true);
+
+			KaiBonusModeHandler.ToggleKaiBonusMode();
+			KaiBonusModeHandler.ToggleKaiBonusMode();
+			for (float t = 0; t < 1f; t += EngineHost.FrameTime) EngineHost.Frame();
+			bool shown = hud.activeSelf;
+			go.SetActive(false);
+
+			Assert.True(KaiBonusModeHandler.isOn);
+			Assert.True(shown);
+		}
 	}
 }
