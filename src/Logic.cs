@@ -170,7 +170,7 @@ public class Logic : MonoBehaviour
         AboutToLooseView.levelFailCount = -1;
 		
 		//Log game start
-        GA.API.Design.NewEvent("level" + node.levelNumberBadge + ":begin");
+        if (node != null) GA.API.Design.NewEvent("level" + node.levelNumberBadge + ":begin");
 		
 		lastLevelChipCoinsCollected = 0;
         PowerWeapCharacter.tokensCanBeCancelled = false;
@@ -208,7 +208,7 @@ public class Logic : MonoBehaviour
 		if (NGUIManager.instance != null)	NGUIManager.instance.toggleGameHUD(true);
 		
 		//Reset stars
-		PlayerPrefs.SetInt(MapManager.focusNode.nodeName, 0);
+		if (node != null) PlayerPrefs.SetInt(MapManager.focusNode.nodeName, 0);
 		
 		// runningScoreFloat is the animated score shown on screen; it counts up toward score in
 		// UpdateGameLogic.

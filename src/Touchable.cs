@@ -190,7 +190,7 @@ public class Touchable : MonoBehaviour
 	/// </summary>
 	public TouchTrigger onRotateEnded;
 	/// <summary>
-	/// On rotate on.floats between 0 to 360 degrees. Positive is counterclockwise. Negative clockwise.
+	/// On rotate on.floats between 0 to 360 degrees. Positive is clockwise. Negative counterclockwise.
 	/// </summary>
 	public TouchChangedFloat onRotateOn;
 	#endregion
@@ -508,8 +508,8 @@ public class Touchable : MonoBehaviour
 				return;
 			}
 			
-			//if it is touch
-			if (singleFingerTapCount == 1) {
+			//if it is touch (a quick second tap counts 2, and so on)
+			if (singleFingerTapCount > 0) {
 				//call tap events
 				if (onTap != null) {
 					onTap ();
