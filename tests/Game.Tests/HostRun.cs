@@ -73,6 +73,12 @@ namespace Game.Tests
 			PlayerPrefs.DeleteAll();
 		}
 
+		// In-process: frames for that much game time.
+		public static void Wait(float seconds)
+		{
+			for (float s = 0; s < seconds; s += EngineHost.FrameTime) EngineHost.Frame();
+		}
+
 		// New objects along a path of names under parent; the last one.
 		public static GameObject Child(GameObject parent, string path)
 		{

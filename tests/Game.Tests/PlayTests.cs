@@ -217,11 +217,6 @@ namespace Game.Tests
 			return CubeManager.currentCubes;
 		}
 
-		static void Frames(float seconds)
-		{
-			for (float t = 0; t < seconds; t += EngineHost.FrameTime) EngineHost.Frame();
-		}
-
 		// A check while turning spawns matches on other faces only when no face has one: a line on the front face
 		// leaves the board as it is. A point inside a block finds that block.
 		[Theory]
@@ -252,7 +247,7 @@ namespace Game.Tests
 
 			cube.CubeUpdate(0.6f);
 			cube.CubeUpdate(0.6f);
-			Frames(1.1f);
+			Wait(1.1f);
 			cube.CubeUpdate(0.6f);
 
 			Assert.True(cube.active);
@@ -269,7 +264,7 @@ namespace Game.Tests
 			foreach (float seconds in new[] { 0.5f, 2.2f, 3f })
 			{
 				fly.StartAnimation();
-				Frames(seconds);
+				Wait(seconds);
 			}
 			go.SetActive(false);
 

@@ -401,7 +401,7 @@ namespace Game.Tests
 			portal.charge = 1;
 
 			portal.Activate();
-			for (float t = 0; t < 1.1f; t += EngineHost.FrameTime) EngineHost.Frame();
+			Wait(1.1f);
 			bool drained = !portal.draining;
 			portal.charge = 1;
 			portal.Activate();
@@ -464,7 +464,7 @@ namespace Game.Tests
 
 			KaiBonusModeHandler.ToggleKaiBonusMode();
 			KaiBonusModeHandler.ToggleKaiBonusMode();
-			for (float t = 0; t < 1f; t += EngineHost.FrameTime) EngineHost.Frame();
+			Wait(1f);
 			bool shown = hud.activeSelf;
 			go.SetActive(false);
 

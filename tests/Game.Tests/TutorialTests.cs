@@ -343,11 +343,6 @@ namespace Game.Tests
 			Assert.InRange(e.transform.eulerAngles.z, 40f, 50f);
 		}
 
-		static void Wait(float seconds)
-		{
-			for (float s = 0; s < seconds; s += EngineHost.FrameTime) EngineHost.Frame();
-		}
-
 		static void Tap()
 		{
 			EngineHost.TouchDown(0, new Vector2(10, 10));
