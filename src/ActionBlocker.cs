@@ -7,7 +7,7 @@ public class ActionBlocker : MonoBehaviour
 	public static ActionBlocker instance;	// singleton instance
 
 	public GameObject blockerPrefab;        // reference to the blocker prefab
-	private static GameObject blocker2; 			// the current blocker
+	private static GameObject blocker; 			// the current blocker
 
 	private void Awake ()
 	{
@@ -19,21 +19,21 @@ public class ActionBlocker : MonoBehaviour
 	public static void EnableBlocker ()
 	{
 		// instantiate the blocker
-		if (blocker2 == null) {
+		if (blocker == null) {
 			// Created once and reused. Needs an ActionBlocker's Awake to have set instance first.
-			blocker2 = (GameObject)GameObject.Instantiate (instance.blockerPrefab);
+			blocker = (GameObject)GameObject.Instantiate (instance.blockerPrefab);
 		}
 
 		// put the blocker just after the camera
-		blocker2.transform.parent = Camera.main.transform;
+		blocker.transform.parent = Camera.main.transform;
 		// One unit ahead of the main camera, so it sits in front of the scene.
-		blocker2.transform.localPosition = new Vector3 (0, 0, 1);
-		blocker2.gameObject.SetActive (true);
+		blocker.transform.localPosition = new Vector3 (0, 0, 1);
+		blocker.gameObject.SetActive (true);
 	}
 	
 	public static void DisableBlocker () {
-		if (blocker2 != null) {
-			blocker2.gameObject.SetActive (false);
+		if (blocker != null) {
+			blocker.gameObject.SetActive (false);
 		}
 	}
 

@@ -131,13 +131,13 @@ public class CryptoModeDock : MonoBehaviour {
 
         // The glow child is registered with the bonus handler and starts hidden, so the handler
         // can switch it on later.
-        Transform editorHint = block.transform.FindChild("CryptoGlow");
-        if (editorHint != null)
+        Transform glow = block.transform.FindChild("CryptoGlow");
+        if (glow != null)
         {
             if (KaiBonusModeHandler.instance != null)
             {
-                KaiBonusModeHandler.instance.cryptoBonusObjects.Add(editorHint.gameObject);
-                editorHint.gameObject.SetActive(false);
+                KaiBonusModeHandler.instance.cryptoBonusObjects.Add(glow.gameObject);
+                glow.gameObject.SetActive(false);
             }
         }
         nodeIndex++;

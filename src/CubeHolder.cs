@@ -355,10 +355,10 @@ public class CubeHolder {
 		// The effect is placed at the cube point only to read its world position. It is then moved
 		// to the gun and aimed at that point.
 		bubbleEffect.transform.localPosition = cubePosWorld;
-		Vector3 calylr = bubbleEffect.transform.position;
+		Vector3 cubeWorldPoint = bubbleEffect.transform.position;
 		
 		bubbleEffect.transform.localPosition = gunPosWorld;
-		bubbleEffect.transform.LookAt(calylr);
+		bubbleEffect.transform.LookAt(cubeWorldPoint);
 		// Unparented so the shot does not follow later camera moves.
 		bubbleEffect.transform.parent = null;
 		}		

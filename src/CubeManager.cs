@@ -112,13 +112,13 @@ public class CubeManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// nullCount counts the non-null cells. The centre cube (1,1,1) is added only when the grid has
+	/// cellCount counts the non-null cells. The centre cube (1,1,1) is added only when the grid has
 	/// no cells at all.
 	/// </summary>
 	public static ArrayList getCubefaces(int side, bool allowFloor = false){
 		Cube[,] cubegrid = CubeManager.GetCubegrid(side, allowFloor);
 		ArrayList faces = new ArrayList();
-		int nullCount = 0;
+		int cellCount = 0;
 		
 		if (cubegrid == null) return null;
 		foreach(Cube aCube in cubegrid){
@@ -129,11 +129,11 @@ public class CubeManager : MonoBehaviour {
 				else if (allowFloor){
 					faces.Add(aCube);
 				}
-				nullCount ++;
+				cellCount ++;
 			}
 		}
 		
-		if (faces.Count == 0 && nullCount == 0)
+		if (faces.Count == 0 && cellCount == 0)
 			faces.Add(CubeManager.GetCubes(1,1,1));
 		
 		return faces;

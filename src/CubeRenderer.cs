@@ -27,11 +27,11 @@ public class CubeRenderer : MonoBehaviour {
 			
 		spawnPortal = GameObject.Find("Portal Point");
 		// Only the "Game" scene builds a cube, always of size 3.
-		int currentCubeList = 3;
+		int cubeSize = 3;
 		
 		if (cube == null) return;
 		
-		CubeManager.buildCube(cube,currentCubeList);
+		CubeManager.buildCube(cube,cubeSize);
 		
 		foreach (Cube aCube in CubeManager.currentCubes){
 			aCube.active = true;

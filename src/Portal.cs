@@ -88,8 +88,8 @@ public class Portal : MonoBehaviour {
         // ring.
         if (!draining && charge >= 1) {
             draining = true;
-            GameObject gob = (GameObject)Instantiate(Resources.Load("PortalActivationRing"),smoke.transform.position,smoke.transform.rotation);
-            gob.renderer.material.SetFloat("_HueShift", HUEShift);
+            GameObject ring = (GameObject)Instantiate(Resources.Load("PortalActivationRing"),smoke.transform.position,smoke.transform.rotation);
+            ring.renderer.material.SetFloat("_HueShift", HUEShift);
         }
     }
 

@@ -973,9 +973,9 @@ public class Talbenia
 
     IEnumerator PlayDischargeEffect(float duration)
     {
-        float tempTime = Time.time;
+        float startTime = Time.time;
         // Plays one burst every half second until the discharge time has run out.
-        while (tempTime + duration > Time.time)
+        while (startTime + duration > Time.time)
         {
             ParticleEffectManager._instance.PlayGainChargeParticleEffect(hireSlotIndex);
             yield return new WaitForSeconds(0.5f);

@@ -115,9 +115,9 @@ public class TalbeniaHandler : MonoBehaviour
             return 0;
         }
 
-        foreach (Talbenia liq in talbeniaSlotHired)
+        foreach (Talbenia talbenia in talbeniaSlotHired)
         {
-            if (liq != null && liq.loveColor == color)
+            if (talbenia != null && talbenia.loveColor == color)
             {
                 ammount += 1;
             }
@@ -285,9 +285,9 @@ public class TalbeniaHandler : MonoBehaviour
 
         this.qoobsMarket = new ArrayList();
 
-        foreach (Talbenia popQB in TalbeniaManager.TalbeniaCollection.Values)
+        foreach (Talbenia talbenia in TalbeniaManager.TalbeniaCollection.Values)
         {
-            this.qoobsMarket.Add(popQB);
+            this.qoobsMarket.Add(talbenia);
         }
 
         this.qoobsMarket.Sort(new TalbeniaComparer());

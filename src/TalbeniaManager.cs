@@ -94,14 +94,14 @@ public class TalbeniaManager : MonoBehaviour
         }
 
         // Finish time minus now, so 1160 at 1000 gives 160, clamped at 0.
-        int gt = (int)Mathf.FloorToInt(-1 * (TalbeniaManager.nowTime() - doneTime));
+        int secondsLeft = (int)Mathf.FloorToInt(-1 * (TalbeniaManager.nowTime() - doneTime));
 
-        if (gt < 0)
+        if (secondsLeft < 0)
         {
-            gt = 0;
+            secondsLeft = 0;
         }
 
-        return gt;
+        return secondsLeft;
     }
 
     public string researchTimeLeft(string talbeniaKey)
@@ -113,14 +113,14 @@ public class TalbeniaManager : MonoBehaviour
             return "ok";
         }
 
-        int gleft = this.secondLeft("research", talbeniaKey);
-        if (gleft <= 0)
+        int secondsLeft = this.secondLeft("research", talbeniaKey);
+        if (secondsLeft <= 0)
         {
             this.rushResearch(talbeniaKey);
             return "ok";
         }
 
-        return gleft + " secs left";
+        return secondsLeft + " secs left";
     }
 
     /// <summary>
@@ -337,9 +337,9 @@ public class TalbeniaManager : MonoBehaviour
             TalbeniaManager.TalbeniaCollection[characterKey] = newTalbenia;
         }
 
-        foreach (Talbenia freshman in TalbeniaManager.TalbeniaCollection.Values)
+        foreach (Talbenia talbenia in TalbeniaManager.TalbeniaCollection.Values)
         {
-            freshman.upgradable = this.Upgradables.Contains(freshman.CharacterKey);            
+            talbenia.upgradable = this.Upgradables.Contains(talbenia.CharacterKey);            
         }
 
         readyToPlay = true;

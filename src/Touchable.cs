@@ -298,9 +298,9 @@ public class Touchable : MonoBehaviour
 	/// The last rotation components at which a tick sound played. A tick plays each time a
 	/// component moves more than 0.15 from this value.
 	/// </summary>
-	float lastXPos;
-	float lastYPos;
-	float lastZPos;
+	float lastXRotation;
+	float lastYRotation;
+	float lastZRotation;
 
 
 	/// <summary>
@@ -328,22 +328,22 @@ public class Touchable : MonoBehaviour
 	protected void Update() 
 	{
 		// These are quaternion components, not angles, so the 0.15 step is in quaternion units.
-		if (Mathf.Abs(transform.localRotation.x - lastXPos) > 0.15) {
+		if (Mathf.Abs(transform.localRotation.x - lastXRotation) > 0.15) {
 			AudioSystem.PlayByKey("ccb_ingame_RotateCube_Tick");
-			lastXPos = transform.localRotation.x;
+			lastXRotation = transform.localRotation.x;
 		}
 
-		if (Mathf.Abs(transform.localRotation.y - lastYPos) > 0.15) {
+		if (Mathf.Abs(transform.localRotation.y - lastYRotation) > 0.15) {
 			AudioSystem.PlayByKey("ccb_ingame_RotateCube_Tick");
-			lastYPos = transform.localRotation.y;
+			lastYRotation = transform.localRotation.y;
 		}
 
-		if (Mathf.Abs(transform.localRotation.z - lastZPos) > 0.15) {
+		if (Mathf.Abs(transform.localRotation.z - lastZRotation) > 0.15) {
 			AudioSystem.PlayByKey("ccb_ingame_RotateCube_Tick");
-			lastZPos = transform.localRotation.z;
+			lastZRotation = transform.localRotation.z;
 		}
 
-		Vector3 normalizedMagnitude = Vector3.zero;
+		Vector3 touchDelta = Vector3.zero;
 		
 		// Cleared each frame so a tap counts only on the frame its finger lifts.
 		singleFingerTapCount = 0;
@@ -355,7 +355,7 @@ public class Touchable : MonoBehaviour
 			touchPosition = Input.GetTouch (0).position;
 			
 			//get delta position
-			normalizedMagnitude = Input.GetTouch (0).deltaPosition;
+			touchDelta = Input.GetTouch (0).deltaPosition;
 			
 			//gets phase
 			singleFingerPhase = Input.GetTouch (0).phase;
@@ -446,7 +446,7 @@ public class Touchable : MonoBehaviour
 					isInertion = true;
 					
 					//record direction
-					inertionDirection = normalizedMagnitude;
+					inertionDirection = touchDelta;
 					
 					//reset the values
 					isTouchDown = false;
@@ -500,7 +500,7 @@ public class Touchable : MonoBehaviour
 					onSwipe ();
 				}	
 				if (onSwipeOn != null) {
-					onSwipeOn (normalizedMagnitude * swipeSensetivity);
+					onSwipeOn (touchDelta * swipeSensetivity);
 				}
 				if (onSwipeAt != null) {
 					onSwipeAt (touchPosition);
@@ -566,13 +566,13 @@ public class Touchable : MonoBehaviour
 					
 					// DeltaAngle wraps the change into -180..180, so going from 359 to 1 degrees
 					// gives -2, which the minus sign turns into 2.
-					float angleShoftLeft = -Mathf.DeltaAngle (oldAngle, newAngle);
+					float angleChange = -Mathf.DeltaAngle (oldAngle, newAngle);
 					if (onRotate != null) {
 						onRotate ();
 					}
 					
 					if (onRotateOn != null) {
-						onRotateOn (angleShoftLeft * rotateSensetivity);
+						onRotateOn (angleChange * rotateSensetivity);
 					}
 				}
 
