@@ -90,10 +90,8 @@ public class CryptoCubeOverlay : MonoBehaviour
 			}
 		}
 
-        GameObject go0 = glassPanels[0];
-        GameObject go1 = glassPanels[1];
-        UITexture uit0 = go0.GetComponent<UITexture>();
-        UITexture uit1 = go1.GetComponent<UITexture>();
+        UITexture uit0 = glassPanels[0].GetComponent<UITexture>();
+        UITexture uit1 = glassPanels[1].GetComponent<UITexture>();
 
         // Panel size is the screen gap between the first two panels plus 8%, so neighbours overlap
         // slightly.

@@ -435,9 +435,7 @@ public class Cube {
         Vector3 pointA = new Vector3(fromX,fromY,0);
         Vector3 pointB = new Vector3( toX,toY, 0);
 
-        Vector3 pointAWorld = pointA;
-        Vector3 pointBWorld = pointB;
-        CreateChargeEffect(pointAWorld, pointBWorld,rotationMultiplier,scaleMultiplier);
+        CreateChargeEffect(pointA, pointB,rotationMultiplier,scaleMultiplier);
     }
 
     static void CreateChargeEffect(Vector3 fromPos, Vector3 toPos, float rotationMultiplier,float scaleMultiplier){
@@ -528,8 +526,7 @@ public class Cube {
         }
 
         if( respawnBuffer > 0 && toSpawnCube == this){
-            float useDelta = delta;
-            respawnBuffer -= useDelta;
+            respawnBuffer -= delta;
             active = false;
         }
 
@@ -551,10 +548,9 @@ public class Cube {
             }
             if( portalObject != null){
                 Vector3 curPos = portalObject.transform.position;
-                int stickyDown = Rotator.mainRotator.StickyUp;
                 // With StickyUp set, the fall starts from a fixed x offset in this lane instead of
                 // the portal.
-                if( stickyDown == 1){ // only fall in this lane cube falling direction
+                if( Rotator.mainRotator.StickyUp == 1){ // only fall in this lane cube falling direction
                    curPos = new Vector3(-8f+cubePos.x, -1.0f+cubePos.y,-1.0f+cubePos.z);
                 }
                 cubeObject.transform.position = Vector3.Lerp( curPos,localPos,percent);

@@ -260,8 +260,7 @@ public class CubeHolder {
 		matchCount = 0;
 		foreach(Cube aCube in cubegrid){
 			if (aCube != null){
-				ArrayList liste = aCube.adjacentColors(side, cubegrid);
-				matchCount += liste.Count;
+				matchCount += aCube.adjacentColors(side, cubegrid).Count;
 			}
 		}
         return matchCount;

@@ -228,8 +228,7 @@ public class GameTimer : MonoBehaviour
                     string talbeniaClassKey = TalbeniaHandler.talbeniaSlotHired[slot].talbeniaClass;
                     if(ChargeCharacter.chargeActivation.ContainsKey(talbeniaClassKey) && ChargeCharacter.chargeActivation[talbeniaClassKey])
                     {
-                        int superchargePoints = Mathf.FloorToInt(sparechargePoints * CoreUpgrades.percentageMultiplier("bonuspoints"));
-                        sparechargePoints = superchargePoints;
+                        sparechargePoints = Mathf.FloorToInt(sparechargePoints * CoreUpgrades.percentageMultiplier("bonuspoints"));
                     }
 
                     ScoreFlash.Instance.PushScreen(new Vector2(textScreenPos.x, textScreenPos.y + 100), sparechargePoints);
