@@ -375,7 +375,7 @@ public class Logic : MonoBehaviour
 	public bool AddScore(int match, int color, int rawscore, int coins = 0, bool pushToBattleText = true)
 	{
 		float matchBonusScore = 0f;
-		float matchValue = (float)rawscore;
+		float matchValue = rawscore;
         int extraScore = 0;
         string bonus = string.Empty;
 

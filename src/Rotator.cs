@@ -355,7 +355,7 @@ public class Rotator : Touchable {
 	}
 
 	public void PlayShuffle(){
-		int select = (int)UnityEngine.Random.Range(0, 4);
+		int select = UnityEngine.Random.Range(0, 4);
 		
 		
 				if(select == 0){

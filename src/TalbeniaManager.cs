@@ -94,7 +94,7 @@ public class TalbeniaManager : MonoBehaviour
         }
 
         // Finish time minus now, so 1160 at 1000 gives 160, clamped at 0.
-        int secondsLeft = (int)Mathf.FloorToInt(-1 * (TalbeniaManager.nowTime() - doneTime));
+        int secondsLeft = Mathf.FloorToInt(-1 * (TalbeniaManager.nowTime() - doneTime));
 
         if (secondsLeft < 0)
         {
