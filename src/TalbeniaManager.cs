@@ -72,7 +72,7 @@ public class TalbeniaManager : MonoBehaviour
         // Saves the finish time in seconds, for example now 1000 plus 160 gives 1160.
         PlayerPrefs.SetInt("researchdone_" + character.CharacterKey, TalbeniaManager.nowTime() + character.evolutionSeconds);
 
-        MenuManager.mainMenuManager.ChangeState(14, "Screen - Core");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.TalbeniaCore, "Screen - Core");
     }
 
     /// <summary>
@@ -353,9 +353,9 @@ public class TalbeniaManager : MonoBehaviour
 
         if (MenuManager.mainMenuManager != null)
         {
-            if (MenuManager.mainMenuManager.menuState == 14 || MenuManager.mainMenuManager.menuState == 16)
+            if (MenuManager.mainMenuManager.menuState == (int)MenuManager.States.TalbeniaCore || MenuManager.mainMenuManager.menuState == (int)MenuManager.States.CharacterInspection)
             {
-                MenuManager.mainMenuManager.ChangeState(14, "Screen - Core");
+                MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.TalbeniaCore, "Screen - Core");
             }
         }
 
