@@ -79,13 +79,13 @@ public class CubeFXRenderer : MonoBehaviour {
         }
     }
 
-    private Material positionGems(int color, bool highlighted, int animstep,int connections,bool bonus, int side,bool extraGlow=false){
+    private Material gemMaterial(int color, bool highlighted, int animstep,int connections,bool bonus, int side,bool extraGlow=false){
 
         bool bugMode = cubeToBelongTo.cellBonus == Cube.specialCell.Bug;
 
         // Cache key for the shared textureBank; any input that changes the material must appear
         // here, or the wrong cached material comes back.
-        string labelCacheString =     color +
+        string cacheKey =     color +
                                     (highlighted? "_h" + connections+"_":"_" )
                                      +animstep  +
                                     "_"+(bonus?"_bonus":string.Empty) +
@@ -94,13 +94,13 @@ public class CubeFXRenderer : MonoBehaviour {
                                     (bugMode?"_isBug":"_")
                                     ;
             
-        if( textureBank.ContainsKey( labelCacheString )){
-            return textureBank[labelCacheString];
+        if( textureBank.ContainsKey( cacheKey )){
+            return textureBank[cacheKey];
         }
 
         Material result = new Material( Shader.Find("Custom/GemmedCube"));
 
-        textureBank.Add( labelCacheString, result);
+        textureBank.Add( cacheKey, result);
 
         string shape = bonus ==true || /*rainbow cube*/  color == 777? "Hexagon": "Cube";
         // Rainbow 777 uses the hexagon shape but gets no coin sticker.
@@ -293,8 +293,8 @@ public class CubeFXRenderer : MonoBehaviour {
                 sideColor = Random.Range( 0,7);
             }
             for( int q = 0; q < 8; q++ ){
-                materialSprites[i,q] = positionGems(sideColor, hlState, q,sidecount,isBonusBlock,i,false);
-                materialActiveSprites[i,q] = positionGems(sideColor, hlState, q,sidecount, isBonusBlock,i,true);
+                materialSprites[i,q] = gemMaterial(sideColor, hlState, q,sidecount,isBonusBlock,i,false);
+                materialActiveSprites[i,q] = gemMaterial(sideColor, hlState, q,sidecount, isBonusBlock,i,true);
             }
             if( mainMode ){
                 break;

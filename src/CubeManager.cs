@@ -185,8 +185,8 @@ public class CubeManager : MonoBehaviour {
 		if (Physics.Raycast(ray, out hit, 40.0f)){
 			foreach (Cube aCube in currentCubes){
 				
-				Vector3 greenZone = Camera.main.WorldToViewportPoint(aCube.cubeObject.transform.position);
-				Debug.Log(greenZone.x + " // " + greenZone.y);
+				Vector3 viewportPos = Camera.main.WorldToViewportPoint(aCube.cubeObject.transform.position);
+				Debug.Log(viewportPos.x + " // " + viewportPos.y);
 				
 				if (!aCube.active) continue;
 				if (aCube.cubeObject == null) continue;
@@ -219,17 +219,17 @@ public class CubeManager : MonoBehaviour {
 			// has to be on screen
 			if (!aCube.cubeObject.renderer.isVisible) continue;
 			
-			Vector3 greenZone = Camera.main.WorldToViewportPoint(aCube.cubeObject.transform.position);
+			Vector3 viewportPos = Camera.main.WorldToViewportPoint(aCube.cubeObject.transform.position);
 			int x=0;
 			int y=0;
 			
 			x = 1;
-			if (greenZone.x<0.4) x=0;
-			if (greenZone.x>0.6) x=2;
+			if (viewportPos.x<0.4) x=0;
+			if (viewportPos.x>0.6) x=2;
 			
 			y = 1;
-			if (greenZone.y<0.4) y = 2;
-			if (greenZone.y>0.6) y = 0;
+			if (viewportPos.y<0.4) y = 2;
+			if (viewportPos.y>0.6) y = 0;
 			
 			aCube.boardPos = new Vector2(x,y);
 			cubegrid[x,y] = aCube;

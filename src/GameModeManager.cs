@@ -164,14 +164,14 @@ public class GameModeManager {
                 // Maps a cell to a 3-wide panel index with y flipped, e.g. (1,0) gives 1*3+2 = 5.
                 int panelIndex = Mathf.FloorToInt(pos.x) * 3 + (2 - Mathf.FloorToInt(pos.y));
 
-                GameObject glassPanelEpic = CFX_SpawnSystem.GetNextObject(ParticleEffectManager.cryptoGlassPanelEffectStatic, true);
+                GameObject glassEffect = CFX_SpawnSystem.GetNextObject(ParticleEffectManager.cryptoGlassPanelEffectStatic, true);
                 // If the index falls outside the panels, the effect still plays at its previous
                 // position.
                 if (panelIndex >= 0 && panelIndex < CryptoCubeOverlay._instance.glassPanels.Count && CryptoCubeOverlay._instance.glassPanels[panelIndex] != null)
                 {
-                    glassPanelEpic.transform.position = CryptoCubeOverlay._instance.glassPanels[panelIndex].transform.position;
+                    glassEffect.transform.position = CryptoCubeOverlay._instance.glassPanels[panelIndex].transform.position;
                 }
-                glassPanelEpic.particleSystem.Play();
+                glassEffect.particleSystem.Play();
 
             }
 
