@@ -42,8 +42,7 @@ public class CubeManager : MonoBehaviour {
 		for (int i = 0; i < CubeSize; i++){
 			for (int j = 0; j < CubeSize; j++){
 				for (int k = 0; k < CubeSize; k++){
-					int il = i + j * CubeSize + k * (CubeSize * CubeSize);
-					Cube currentCube = currentCubes[il];
+					Cube currentCube = currentCubes[i + j * CubeSize + k * (CubeSize * CubeSize)];
 					currentCube.gridIndex = i + j * CubeSize + k * (CubeSize * CubeSize);
 					
 					currentCube.cubeObject.transform.position = new Vector3(-1 + i, -1 + j, -1 + k);
