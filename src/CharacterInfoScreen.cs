@@ -327,7 +327,7 @@ public class CharacterInfoScreen : MonoBehaviour
 					this.background.height = 831;
 					this.buttonUITexture.mainTexture = this.buttonTextures[0];
 					// Returns to the core upgrades menu.
-					this.button.simpleClick = () => MenuManager.mainMenuManager.ChangeState(15, "Screen - Core Upgrades");
+					this.button.simpleClick = () => MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CoreUpgrades, "Screen - Core Upgrades");
 					this.netrinoIcon.SetActive(false);
 					this.x3Label.SetActive(false);
 					Vector3 localPosition1 = this.textLabel2.transform.localPosition;
@@ -430,7 +430,7 @@ public class CharacterInfoScreen : MonoBehaviour
 			}
 			else
 			{
-				this.button.simpleClick = () => MenuManager.mainMenuManager.ChangeState(15, "Screen - Core Upgrades");
+				this.button.simpleClick = () => MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CoreUpgrades, "Screen - Core Upgrades");
 				this.netrinoIcon.SetActive(false);
 				this.x3Label.SetActive(false);
 				this.background.mainTexture = this.bgTextures[0];

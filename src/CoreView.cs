@@ -89,8 +89,8 @@ public class CoreView : MonoBehaviour, ILocalizable {
 			}
 		}
 		
-		// Tells the info screen to return to state 14 and this object by name.
-		CharacterInfoScreen.returnPage = 14;
+		// Tells the info screen to return to the TalbeniaCore state and this object by name.
+		CharacterInfoScreen.returnPage = (int)MenuManager.States.TalbeniaCore;
 		CharacterInfoScreen.returnPageString = this.name;
 
 		MenuTransition.Open(gameObject);
@@ -192,7 +192,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 					thisButton.GetComponent<UIButton>().simpleClick = () => {
 						CharacterInfoScreen.informationPage = qScoped.talbeniaClass;
 						CharacterInfoScreen.talbenia = qScoped;
-						MenuManager.mainMenuManager.ChangeState(16, "Screen - Character Info");
+						MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CharacterInspection, "Screen - Character Info");
 					};
 				}
 			}
@@ -253,7 +253,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 						// Captures itemHeadline, which is declared inside the loop, so each button
 						// keeps its own ability key.
 						CharacterInfoScreen.informationPage = itemHeadline;
-						MenuManager.mainMenuManager.ChangeState(16, "Screen - Character Info");
+						MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CharacterInspection, "Screen - Character Info");
 					};
 				}
 			}
@@ -313,7 +313,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 					thisButton.GetComponent<UIButton>().simpleClick = () => {
 						CharacterInfoScreen.informationPage = qScoped.talbeniaClass+"_pro_weapon";
 						CharacterInfoScreen.talbeniaClass = qScoped.talbeniaClass;
-						MenuManager.mainMenuManager.ChangeState(16, "Screen - Character Info");
+						MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CharacterInspection, "Screen - Character Info");
 					};
 				}
 			}
@@ -335,7 +335,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 		
 		newButton.GetComponent<UIButton>().simpleClick = () => {
 			CharacterInfoScreen.informationPage = "super_charge";
-			MenuManager.mainMenuManager.ChangeState(16, "Screen - Character Info");
+			MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CharacterInspection, "Screen - Character Info");
 		};
 
 		coreItems.Add(script);

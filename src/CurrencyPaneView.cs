@@ -52,7 +52,7 @@ public class CurrencyPaneView : MonoBehaviour {
 			case "Chipcoins": 	StoreView.currentTab = 0; break;
 		}
 
-		MenuManager.mainMenuManager.ChangeState (10, "Screen - Shop");
+		MenuManager.mainMenuManager.ChangeState ((int)MenuManager.States.Store, "Screen - Shop");
 	}
 
 	/// <summary>

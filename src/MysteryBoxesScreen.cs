@@ -406,9 +406,9 @@ public class MysteryBoxesScreen : MonoBehaviour, ILocalizable
         {
             this.reopenShop = false;
             NGUIManager.instance.closeScreen();
-            // The shop is restored through both page and menu state with screen id 10.
-            NGUIManager.returnToPage(10, "Screen - Shop");
-            MenuManager.mainMenuManager.ChangeState(10, "Screen - Shop");
+            // The shop is restored through both page and menu state.
+            NGUIManager.returnToPage((int)MenuManager.States.Store, "Screen - Shop");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Store, "Screen - Shop");
         } else {            
             NGUIManager.instance.closeScreen();
         }

@@ -23,7 +23,7 @@ public class UpgradesManager : MonoBehaviour {
 	    if (MenuManager.mainMenuManager == null) {
 		    return;
 	    }
-        if (MenuManager.mainMenuManager.menuState != 15)
+        if (MenuManager.mainMenuManager.menuState != (int)MenuManager.States.CoreUpgrades)
         {
             secondsTrainingGained += Time.deltaTime;
         }
