@@ -197,7 +197,7 @@ public class CharacterInfoScreen : MonoBehaviour
 					this.portrait.mainTexture = this.gunTextures[0];
 					// The rebus image is optional; the length check avoids an index error when
 					// fewer rebus textures are assigned.
-					if (((int)this.rebusTextures.Length) > 0 && this.rebusTextures[0] != null)
+					if (this.rebusTextures.Length > 0 && this.rebusTextures[0] != null)
 					{
 						this.gunRebus.mainTexture = this.rebusTextures[0];
 					}
@@ -210,7 +210,7 @@ public class CharacterInfoScreen : MonoBehaviour
 				case "wildcard":
 				{
 					this.portrait.mainTexture = this.gunTextures[1];
-					if (((int)this.rebusTextures.Length) > 1 && this.rebusTextures[1] != null)
+					if (this.rebusTextures.Length > 1 && this.rebusTextures[1] != null)
 					{
 						this.gunRebus.mainTexture = this.rebusTextures[1];
 					}
@@ -221,7 +221,7 @@ public class CharacterInfoScreen : MonoBehaviour
 				case "chromabomb":
 				{
 					this.portrait.mainTexture = this.gunTextures[2];
-					if (((int)this.rebusTextures.Length) > 2 && this.rebusTextures[2] != null)
+					if (this.rebusTextures.Length > 2 && this.rebusTextures[2] != null)
 					{
 						this.gunRebus.mainTexture = this.rebusTextures[2];
 					}
@@ -297,7 +297,7 @@ public class CharacterInfoScreen : MonoBehaviour
 			this.textLabel4.text = fromKey2;
 		}
 		// Title colour is reset each time because the super-charge layout switches it to white.
-		this.textLabel0.color = (Color)new Color32(2, 59, 59, 255);
+		this.textLabel0.color = new Color32(2, 59, 59, 255);
 		if (!flag1)
 		{
 			this.gunRebus.gameObject.SetActive(false);
@@ -315,7 +315,7 @@ public class CharacterInfoScreen : MonoBehaviour
 			{
 				if (!flag2)
 				{
-					this.textLabel0.color = (Color)new Color32(255, 255, 255, 255);
+					this.textLabel0.color = new Color32(255, 255, 255, 255);
 					this.portrait.mainTexture = this.superChargeTexture;
 					this.portrait.width = 400;
 					this.portrait.height = 400;

@@ -115,8 +115,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 		string headline = "Upgrades";
 		
 		UITexture characterPortrait = newButton.transform.FindChild("CharacterPortrait").GetComponent<UITexture>();
-		Texture pic = (Texture)Resources.Load("coreicons/Core_Upgrades");
-		characterPortrait.mainTexture = pic as Texture;
+		characterPortrait.mainTexture = (Texture)Resources.Load("coreicons/Core_Upgrades");
 		characterPortrait.width = 300;
 		characterPortrait.height = 300;
 		characterPortrait.transform.localPosition = new Vector3(0,55,0);
