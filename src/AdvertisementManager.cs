@@ -14,8 +14,7 @@ public class AdvertisementManager : MonoBehaviour
 	{ 
 		if(PlayerPrefs.HasKey("ad_type"))
 		{
-			int adt = PlayerPrefs.GetInt("ad_type");
-			adType = adt;
+			adType = PlayerPrefs.GetInt("ad_type");
 		}
 
 		if (PlayerPrefs.HasKey ("fbid")) {

@@ -120,18 +120,17 @@ public class CharacterInfoScreen : MonoBehaviour
 	/// </summary>
 	public Texture GetProWeaponTextureFromClass(string character = "")
 	{
-		string str = character;
-		if (str != null)
+		if (character != null)
 		{
-			if (str == "alp")
+			if (character == "alp")
 			{
 				return this.superWeaponTextures[0];
 			}
-			else if (str == "prim")
+			else if (character == "prim")
 			{
 				return this.superWeaponTextures[1];
 			}
-			else if (str == "clock")
+			else if (character == "clock")
 			{
 				return this.superWeaponTextures[2];
 			}

@@ -97,8 +97,7 @@ public class PickWeapons : MonoBehaviour, ILocalizable {
 		
 		TeamSelectSetup.armRespin = true;
 		
-		var ttip = LocalizationManager.GetFromKey("PROWEAPONS_HEADER");
-		headline.text = string.Format(ttip, LevelManager.activeLevel.levelNumberBadge);
+		headline.text = string.Format(LocalizationManager.GetFromKey("PROWEAPONS_HEADER"), LevelManager.activeLevel.levelNumberBadge);
 		
 		MenuTransition.Open(gameObject);
 		RefreshStars(LevelManager.activeLevel.playerScores(), LevelManager.activeLevel.completionScoreGoal, LevelManager.activeLevel.completionScoreTwoStar, LevelManager.activeLevel.completionScoreThreeStar);
@@ -180,9 +179,7 @@ public class PickWeapons : MonoBehaviour, ILocalizable {
 		}
 		
 		if ( LevelManager.activeLevel.levelMode == LevelModes.UseChar ) {
-			var activatedit = LevelManager.activeLevel.secondGoalActivation;
-			
-			switch (activatedit) {
+			switch (LevelManager.activeLevel.secondGoalActivation) {
 				case "00_E_ORANGE": icon = HudCommander.instance.levelGoalIcons[4]; break;
 				case "01_PRIMER_BLUE": icon = HudCommander.instance.levelGoalIcons[6]; break;
 				case "03_OC_GREEN": icon = HudCommander.instance.levelGoalIcons[5]; break;

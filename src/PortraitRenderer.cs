@@ -253,7 +253,6 @@ public class PortraitRenderer : MonoBehaviour {
 			}
 				
 			int height = currentRenderState.spritesFrames[0].height;
-			Vector3 diff = transform.localPosition;
 			
 			// Tall art is raised: 1024-pixel frames sit 100 units above the position saved in
 			// Awake, 512-pixel frames at it. Other heights leave the position unchanged.
