@@ -152,12 +152,12 @@ public class CharacterInfoScreen : MonoBehaviour
 		this.portrait.GetComponent<PortraitRenderer>().UnAssignTalbenia();
 		// Localization keys are built as CORE_INFO_<NAME>_CORE_0 to _4; for "wildcard" the first
 		// is CORE_INFO_WILDCARD_CORE_0.
-		string str = "CORE_INFO_";
-		// flag marks a character page, flag1 a weapon page, flag2 a power weapon page; none set
+		string keyPrefix = "CORE_INFO_";
+		// At most one of these is set; none set
 		// means the super-charge layout.
-		bool flag = false;
-		bool flag1 = false;
-		bool flag2 = false;
+		bool isCharacterPage = false;
+		bool isWeaponPage = false;
+		bool isPowerWeaponPage = false;
 		// empty holds the short character name and str1 the purchase message key, both used only
 		// by power weapon pages.
 		string empty = string.Empty;
@@ -171,24 +171,24 @@ public class CharacterInfoScreen : MonoBehaviour
 				{
 					this.portrait.GetComponent<PortraitRenderer>().AssignToTalbenia(CharacterInfoScreen.talbenia, true);
 					this.portrait.transform.localScale = Vector3.one * 1.4f;
-					str = string.Concat(str, "ALPHA");
-					flag = true;
+					keyPrefix = string.Concat(keyPrefix, "ALPHA");
+					isCharacterPage = true;
 					break;
 				}
 				case "clock":
 				{
 					this.portrait.GetComponent<PortraitRenderer>().AssignToTalbenia(CharacterInfoScreen.talbenia, true);
 					this.portrait.transform.localScale = Vector3.one * 1.4f;
-					str = string.Concat(str, "OVERCLOCKER");
-					flag = true;
+					keyPrefix = string.Concat(keyPrefix, "OVERCLOCKER");
+					isCharacterPage = true;
 					break;
 				}
 				case "prim":
 				{
 					this.portrait.GetComponent<PortraitRenderer>().AssignToTalbenia(CharacterInfoScreen.talbenia, true);
 					this.portrait.transform.localScale = Vector3.one * 1.4f;
-					str = string.Concat(str, "PRIMER");
-					flag = true;
+					keyPrefix = string.Concat(keyPrefix, "PRIMER");
+					isCharacterPage = true;
 					break;
 				}
 				case "blockpop":
@@ -202,8 +202,8 @@ public class CharacterInfoScreen : MonoBehaviour
 					}
 					// The key spelling must match the localization table exactly, including its
 					// mixed case.
-					str = string.Concat(str, "BlOCKPOP");
-					flag1 = true;
+					keyPrefix = string.Concat(keyPrefix, "BlOCKPOP");
+					isWeaponPage = true;
 					break;
 				}
 				case "wildcard":
@@ -213,8 +213,8 @@ public class CharacterInfoScreen : MonoBehaviour
 					{
 						this.gunRebus.mainTexture = this.rebusTextures[1];
 					}
-					str = string.Concat(str, "WILDCARD");
-					flag1 = true;
+					keyPrefix = string.Concat(keyPrefix, "WILDCARD");
+					isWeaponPage = true;
 					break;
 				}
 				case "chromabomb":
@@ -224,15 +224,15 @@ public class CharacterInfoScreen : MonoBehaviour
 					{
 						this.gunRebus.mainTexture = this.rebusTextures[2];
 					}
-					str = string.Concat(str, "CHROMABOMB");
-					flag1 = true;
+					keyPrefix = string.Concat(keyPrefix, "CHROMABOMB");
+					isWeaponPage = true;
 					break;
 				}
 				case "alp_pro_weapon":
 				{
 					this.portrait.mainTexture = this.superWeaponTextures[0];
-					str = string.Concat(str, "PROHAMMER");
-					flag2 = true;
+					keyPrefix = string.Concat(keyPrefix, "PROHAMMER");
+					isPowerWeaponPage = true;
 					empty = "alp";
 					str1 = "PURCHASE_SUCCESS";
 					break;
@@ -240,8 +240,8 @@ public class CharacterInfoScreen : MonoBehaviour
 				case "prim_pro_weapon":
 				{
 					this.portrait.mainTexture = this.superWeaponTextures[1];
-					str = string.Concat(str, "PROATOMS");
-					flag2 = true;
+					keyPrefix = string.Concat(keyPrefix, "PROATOMS");
+					isPowerWeaponPage = true;
 					empty = "prim";
 					str1 = "PURCHASE_SUCCESS";
 					break;
@@ -249,15 +249,15 @@ public class CharacterInfoScreen : MonoBehaviour
 				case "clock_pro_weapon":
 				{
 					this.portrait.mainTexture = this.superWeaponTextures[2];
-					str = string.Concat(str, "PROTIMEBOMB");
-					flag2 = true;
+					keyPrefix = string.Concat(keyPrefix, "PROTIMEBOMB");
+					isPowerWeaponPage = true;
 					empty = "clock";
 					str1 = "PURCHASE_SUCCESS";
 					break;
 				}
 				case "super_charge":
 				{
-					str = string.Concat(str, "SUPER_CHARGE");
+					keyPrefix = string.Concat(keyPrefix, "SUPER_CHARGE");
 					break;
 				}
 				// An unknown page falls through to the super-charge layout but with keys
@@ -268,36 +268,36 @@ public class CharacterInfoScreen : MonoBehaviour
 				}
 			}
 		}
-		str = string.Concat(str, "_CORE_");
-		string fromKey = LocalizationManager.GetFromKey(string.Concat(str, "0"));
-		string str2 = LocalizationManager.GetFromKey(string.Concat(str, "1"));
-		string fromKey1 = LocalizationManager.GetFromKey(string.Concat(str, "2"));
-		string str3 = LocalizationManager.GetFromKey(string.Concat(str, "3"));
-		string fromKey2 = LocalizationManager.GetFromKey(string.Concat(str, "4"));
+		keyPrefix = string.Concat(keyPrefix, "_CORE_");
+		string text0 = LocalizationManager.GetFromKey(string.Concat(keyPrefix, "0"));
+		string text1 = LocalizationManager.GetFromKey(string.Concat(keyPrefix, "1"));
+		string text2 = LocalizationManager.GetFromKey(string.Concat(keyPrefix, "2"));
+		string text3 = LocalizationManager.GetFromKey(string.Concat(keyPrefix, "3"));
+		string text4 = LocalizationManager.GetFromKey(string.Concat(keyPrefix, "4"));
 		// A null lookup keeps whatever text the label already had from a previous page.
-		if (fromKey != null)
+		if (text0 != null)
 		{
-			this.textLabel0.text = fromKey;
+			this.textLabel0.text = text0;
 		}
-		if (str2 != null)
+		if (text1 != null)
 		{
-			this.textLabel1.text = str2;
+			this.textLabel1.text = text1;
 		}
-		if (fromKey1 != null)
+		if (text2 != null)
 		{
-			this.textLabel2.text = fromKey1;
+			this.textLabel2.text = text2;
 		}
-		if (str3 != null)
+		if (text3 != null)
 		{
-			this.textLabel3.text = str3;
+			this.textLabel3.text = text3;
 		}
-		if (fromKey2 != null)
+		if (text4 != null)
 		{
-			this.textLabel4.text = fromKey2;
+			this.textLabel4.text = text4;
 		}
 		// Title colour is reset each time because the super-charge layout switches it to white.
 		this.textLabel0.color = new Color32(2, 59, 59, 255);
-		if (!flag1)
+		if (!isWeaponPage)
 		{
 			this.gunRebus.gameObject.SetActive(false);
 			this.exampleLabel.SetActive(false);
@@ -310,17 +310,17 @@ public class CharacterInfoScreen : MonoBehaviour
 			localPosition.x = 154f;
 			this.textLabel2.transform.localPosition = localPosition;
 			this.textLabel2.height = 214;
-			if (!flag)
+			if (!isCharacterPage)
 			{
-				if (!flag2)
+				if (!isPowerWeaponPage)
 				{
 					this.textLabel0.color = new Color32(255, 255, 255, 255);
 					this.portrait.mainTexture = this.superChargeTexture;
 					this.portrait.width = 400;
 					this.portrait.height = 400;
-					Vector3 vector31 = this.portrait.transform.localPosition;
-					vector31.y = 10f;
-					this.portrait.transform.localPosition = vector31;
+					Vector3 portraitPosition = this.portrait.transform.localPosition;
+					portraitPosition.y = 10f;
+					this.portrait.transform.localPosition = portraitPosition;
 					this.background.mainTexture = this.bgTextures[3];
 					this.background.width = 831;
 					this.background.height = 831;
@@ -329,10 +329,10 @@ public class CharacterInfoScreen : MonoBehaviour
 					this.button.simpleClick = () => MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CoreUpgrades, "Screen - Core Upgrades");
 					this.netrinoIcon.SetActive(false);
 					this.x3Label.SetActive(false);
-					Vector3 localPosition1 = this.textLabel2.transform.localPosition;
-					localPosition1.y = 0f;
-					localPosition1.x = 185f;
-					this.textLabel2.transform.localPosition = localPosition1;
+					Vector3 labelPosition = this.textLabel2.transform.localPosition;
+					labelPosition.y = 0f;
+					labelPosition.x = 185f;
+					this.textLabel2.transform.localPosition = labelPosition;
 					this.textLabel2.height = 300;
 					this.textLabel1.gameObject.SetActive(false);
 					this.textLabel3.gameObject.SetActive(false);
@@ -435,9 +435,9 @@ public class CharacterInfoScreen : MonoBehaviour
 				this.background.mainTexture = this.bgTextures[0];
 				this.portrait.width = 700;
 				this.portrait.height = 700;
-				Vector3 vector32 = this.portrait.transform.localPosition;
-				vector32.y = 79f;
-				this.portrait.transform.localPosition = vector32;
+				Vector3 portraitPosition = this.portrait.transform.localPosition;
+				portraitPosition.y = 79f;
+				this.portrait.transform.localPosition = portraitPosition;
 				this.buttonUITexture.mainTexture = this.buttonTextures[0];
 				this.background.height = 654;
 				this.background.width = 750;
@@ -454,14 +454,14 @@ public class CharacterInfoScreen : MonoBehaviour
 			this.background.mainTexture = this.bgTextures[1];
 			this.portrait.width = 326;
 			this.portrait.height = 326;
-			Vector3 vector3 = this.portrait.transform.localPosition;
-			vector3.y = 30f;
-			this.portrait.transform.localPosition = vector3;
+			Vector3 portraitPosition = this.portrait.transform.localPosition;
+			portraitPosition.y = 30f;
+			this.portrait.transform.localPosition = portraitPosition;
 			this.buttonUITexture.mainTexture = this.buttonTextures[0];
-			Vector3 localPosition3 = this.textLabel2.transform.localPosition;
-			localPosition3.y = 30f;
-			localPosition3.x = 154f;
-			this.textLabel2.transform.localPosition = localPosition3;
+			Vector3 labelPosition = this.textLabel2.transform.localPosition;
+			labelPosition.y = 30f;
+			labelPosition.x = 154f;
+			this.textLabel2.transform.localPosition = labelPosition;
 			this.textLabel2.height = 154;
 			this.background.height = 533;
 			this.background.width = 750;
