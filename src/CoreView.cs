@@ -69,8 +69,8 @@ public class CoreView : MonoBehaviour, ILocalizable {
 		
 		characters = new List<Talbenia>();
 		
-		foreach(KeyValuePair<string, Talbenia> qooP in TalbeniaManager.TalbeniaCollection){
-			characters.Add(qooP.Value);
+		foreach(KeyValuePair<string, Talbenia> entry in TalbeniaManager.TalbeniaCollection){
+			characters.Add(entry.Value);
 		}
 
 		// The list is static, so it is built once per run; reopening only refreshes colour bars.
@@ -342,7 +342,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 	
 		// add tabs for all items that have icons
 		string currentTabClass = string.Empty;
-		int abil = 0;
+		int tabNumber = 0;
 		for(int i = 0; i < coreItems.Count; i++){
 			CoreItem item = coreItems[i];
 			// Only items whose tabIndex points at a non-null icon get a tab, so tab count can
@@ -352,7 +352,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 				newTab.transform.parent = tabPanel.transform;
 
 				tabObjects.Add(newTab);
-				newTab.transform.name = "Tab "+abil;
+				newTab.transform.name = "Tab "+tabNumber;
 
 				newTab.GetComponent<UIButton>().simpleClick = () => {
 					// Captures the item of this iteration; scrolling to minus its x brings it to
@@ -376,19 +376,19 @@ public class CoreView : MonoBehaviour, ILocalizable {
 					scaler.pressed = new Vector3(1.3f,1.3f,1.3f);
 				}
 
-				UIButton butt = newTab.GetComponent<UIButton>();
-				if(butt != null){
-					butt.pressed = Color.white;
+				UIButton tabButton = newTab.GetComponent<UIButton>();
+				if(tabButton != null){
+					tabButton.pressed = Color.white;
 				}
 
 
-				BoxCollider notch = newTab.GetComponent<BoxCollider>();
-				if(notch != null){
+				BoxCollider tabCollider = newTab.GetComponent<BoxCollider>();
+				if(tabCollider != null){
 					// Makes the collider square using its height.
-					notch.size = new Vector2(notch.size.y, notch.size.y);
+					tabCollider.size = new Vector2(tabCollider.size.y, tabCollider.size.y);
 				}
 				
-				abil++;
+				tabNumber++;
 			}
 		}
 

@@ -99,7 +99,7 @@ public class MysteryBoxesScreen : MonoBehaviour, ILocalizable
         GA.API.Design.NewEvent("mysterybox:open");
 	
 		//pick the prize for the opened mystery box
-		MysteryBoxContainer prizeBox = GetRewardIndexFromPool();
+		MysteryBoxContainer prizeBox = GetRewardFromPool();
 		
 		int i = 0;
 		// If the chest matches none of the boxes, i ends at 3 and containTexs[i] below is out of
@@ -360,19 +360,19 @@ public class MysteryBoxesScreen : MonoBehaviour, ILocalizable
             CloseMysteryBoxScreen();
 	}
 	
-	MysteryBoxContainer GetRewardIndexFromPool()
+	MysteryBoxContainer GetRewardFromPool()
     {
 		// Range(0, 100) gives 0 to 99; with weights 60 and 40, a roll of 0 to 59 gives the first
 		// and 60 to 99 the second.
 		int randomValue = UnityEngine.Random.Range(0, 100);
-		int currentIndex = 0;
+		int cumulativeWeight = 0;
 		
 		foreach(MysteryBoxContainer container in mysteryBoxesPool){		
 			// Weights are summed only within the active pool, so each pool's weights should total
 			// 100.
 			if(mysteryPool != container.randompool){ continue; }
-			currentIndex += container.rarity_weight;			
-            if (randomValue < currentIndex){ return container; }			
+			cumulativeWeight += container.rarity_weight;			
+            if (randomValue < cumulativeWeight){ return container; }			
 		}
 		
         //return disaster Zerd box in the case of something going wrong

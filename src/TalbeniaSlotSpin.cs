@@ -55,7 +55,7 @@ public class TalbeniaSlotSpin : MonoBehaviour {
 
         // Turns the object on for a moment so FindChild reaches the children, then puts back the
         // state it had before.
-        bool tempLock = gameObject.activeInHierarchy;
+        bool wasActive = gameObject.activeInHierarchy;
         gameObject.SetActive(true);
         if (transform.FindChild("SpinButton"))
         {
@@ -65,7 +65,7 @@ public class TalbeniaSlotSpin : MonoBehaviour {
             respinLabel.text = TeamSelectSetup.respinPrice.ToString();
 
         }
-        gameObject.SetActive(tempLock);
+        gameObject.SetActive(wasActive);
             
     }
 

@@ -94,8 +94,8 @@ public class UnlockCharacterScreen : MonoBehaviour, ILocalizable
 		{
 			return;
 		}
-		string text = TalbeniaManager.lastUnlockedCharacter;
-		if (text == null)
+		string characterKey = TalbeniaManager.lastUnlockedCharacter;
+		if (characterKey == null)
 		{
 			UnityEngine.Debug.Log("No char key " + TalbeniaManager.lastUnlockedCharacter);
 			return;
@@ -104,13 +104,13 @@ public class UnlockCharacterScreen : MonoBehaviour, ILocalizable
 		{
 			return;
 		}
-		if (!TalbeniaManager.TalbeniaCollection.ContainsKey(text))
+		if (!TalbeniaManager.TalbeniaCollection.ContainsKey(characterKey))
 		{
-			UnityEngine.Debug.Log(text + " NOT FOUND");
+			UnityEngine.Debug.Log(characterKey + " NOT FOUND");
 			return;
 		}
 		// The field is set only for the duration of SetStrings, then cleared.
-		Talbenia charToFocus = this.charToFocus = TalbeniaManager.TalbeniaCollection[text];
+		Talbenia charToFocus = this.charToFocus = TalbeniaManager.TalbeniaCollection[characterKey];
 		((ILocalizable)this).SetStrings();
 		this.charToFocus = null;
 		charToFocus.speakSound("hello");
