@@ -218,9 +218,9 @@ public class PickWeapons : MonoBehaviour, ILocalizable {
 	private IEnumerator ResetScrollView(float delay) {
 		yield return new WaitForSeconds(delay);
 		
-		var uisv2 = uiGrid.transform.parent.GetComponent<UIScrollView>();
+		var scrollView = uiGrid.transform.parent.GetComponent<UIScrollView>();
 		
-		if (uisv2 != null) uisv2.ResetPosition();
+		if (scrollView != null) scrollView.ResetPosition();
 	}
 }
 
