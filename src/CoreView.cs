@@ -69,8 +69,8 @@ public class CoreView : MonoBehaviour, ILocalizable {
 		
 		characters = new List<Talbenia>();
 		
-		foreach(KeyValuePair<string, Talbenia> qooP in TalbeniaManager.TalbeniaCollection){
-			characters.Add(qooP.Value);
+		foreach(KeyValuePair<string, Talbenia> entry in TalbeniaManager.TalbeniaCollection){
+			characters.Add(entry.Value);
 		}
 
 		// The list is static, so it is built once per run; reopening only refreshes colour bars.
@@ -89,8 +89,8 @@ public class CoreView : MonoBehaviour, ILocalizable {
 			}
 		}
 		
-		// Tells the info screen to return to state 14 and this object by name.
-		CharacterInfoScreen.returnPage = 14;
+		// Tells the info screen to return to the TalbeniaCore state and this object by name.
+		CharacterInfoScreen.returnPage = (int)MenuManager.States.TalbeniaCore;
 		CharacterInfoScreen.returnPageString = this.name;
 
 		MenuTransition.Open(gameObject);
@@ -115,8 +115,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 		string headline = "Upgrades";
 		
 		UITexture characterPortrait = newButton.transform.FindChild("CharacterPortrait").GetComponent<UITexture>();
-		Texture pic = (Texture)Resources.Load("coreicons/Core_Upgrades");
-		characterPortrait.mainTexture = pic as Texture;
+		characterPortrait.mainTexture = (Texture)Resources.Load("coreicons/Core_Upgrades");
 		characterPortrait.width = 300;
 		characterPortrait.height = 300;
 		characterPortrait.transform.localPosition = new Vector3(0,55,0);
@@ -192,7 +191,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 					thisButton.GetComponent<UIButton>().simpleClick = () => {
 						CharacterInfoScreen.informationPage = qScoped.talbeniaClass;
 						CharacterInfoScreen.talbenia = qScoped;
-						MenuManager.mainMenuManager.ChangeState(16, "Screen - Character Info");
+						MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CharacterInspection, "Screen - Character Info");
 					};
 				}
 			}
@@ -253,7 +252,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 						// Captures itemHeadline, which is declared inside the loop, so each button
 						// keeps its own ability key.
 						CharacterInfoScreen.informationPage = itemHeadline;
-						MenuManager.mainMenuManager.ChangeState(16, "Screen - Character Info");
+						MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CharacterInspection, "Screen - Character Info");
 					};
 				}
 			}
@@ -313,7 +312,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 					thisButton.GetComponent<UIButton>().simpleClick = () => {
 						CharacterInfoScreen.informationPage = qScoped.talbeniaClass+"_pro_weapon";
 						CharacterInfoScreen.talbeniaClass = qScoped.talbeniaClass;
-						MenuManager.mainMenuManager.ChangeState(16, "Screen - Character Info");
+						MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CharacterInspection, "Screen - Character Info");
 					};
 				}
 			}
@@ -335,7 +334,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 		
 		newButton.GetComponent<UIButton>().simpleClick = () => {
 			CharacterInfoScreen.informationPage = "super_charge";
-			MenuManager.mainMenuManager.ChangeState(16, "Screen - Character Info");
+			MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.CharacterInspection, "Screen - Character Info");
 		};
 
 		coreItems.Add(script);
@@ -343,7 +342,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 	
 		// add tabs for all items that have icons
 		string currentTabClass = string.Empty;
-		int abil = 0;
+		int tabNumber = 0;
 		for(int i = 0; i < coreItems.Count; i++){
 			CoreItem item = coreItems[i];
 			// Only items whose tabIndex points at a non-null icon get a tab, so tab count can
@@ -353,7 +352,7 @@ public class CoreView : MonoBehaviour, ILocalizable {
 				newTab.transform.parent = tabPanel.transform;
 
 				tabObjects.Add(newTab);
-				newTab.transform.name = "Tab "+abil;
+				newTab.transform.name = "Tab "+tabNumber;
 
 				newTab.GetComponent<UIButton>().simpleClick = () => {
 					// Captures the item of this iteration; scrolling to minus its x brings it to
@@ -377,19 +376,19 @@ public class CoreView : MonoBehaviour, ILocalizable {
 					scaler.pressed = new Vector3(1.3f,1.3f,1.3f);
 				}
 
-				UIButton butt = newTab.GetComponent<UIButton>();
-				if(butt != null){
-					butt.pressed = Color.white;
+				UIButton tabButton = newTab.GetComponent<UIButton>();
+				if(tabButton != null){
+					tabButton.pressed = Color.white;
 				}
 
 
-				BoxCollider notch = newTab.GetComponent<BoxCollider>();
-				if(notch != null){
+				BoxCollider tabCollider = newTab.GetComponent<BoxCollider>();
+				if(tabCollider != null){
 					// Makes the collider square using its height.
-					notch.size = new Vector2(notch.size.y, notch.size.y);
+					tabCollider.size = new Vector2(tabCollider.size.y, tabCollider.size.y);
 				}
 				
-				abil++;
+				tabNumber++;
 			}
 		}
 
