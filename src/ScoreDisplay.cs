@@ -39,8 +39,8 @@ public class ScoreDisplay : MonoBehaviour, ILocalizable {
 	public static bool playPinAnimation;
 	
 	void ILocalizable.SetStrings() {
-		var ttip = LocalizationManager.GetFromKey("LEVELFAIL_HEADER");
-		headlineLabel.text = string.Format(ttip, LevelManager.activeLevel.levelNumberBadge);
+		var headlineString = LocalizationManager.GetFromKey("LEVELFAIL_HEADER");
+		headlineLabel.text = string.Format(headlineString, LevelManager.activeLevel.levelNumberBadge);
 		descriptLabel.text = LocalizationManager.GetFromKey("LEVELFAIL_DESC");
 		retryButtonlabel.text = LocalizationManager.GetFromKey("BUTTON_RETRY");
 		leaderboardHeader.text = LocalizationManager.GetFromKey("LEADERBOARD_HEADER");
@@ -113,29 +113,29 @@ public class ScoreDisplay : MonoBehaviour, ILocalizable {
 		}
 		
 		secondGoalContainer.transform.FindChild("secondgoal_img").GetComponent<UITexture>().mainTexture = HudCommander.currentLevelGoalImage;
-		var lpresetTxt = HudCommander.currentLevelGoalText;
+		var secondGoalText = HudCommander.currentLevelGoalText;
 		
 		if (LevelManager.activeLevel.levelMode == LevelModes.Coingain) {
-			lpresetTxt = ""+Logic.mainLogic.lastLevelChipCoinsCollected+"/"+LevelManager.activeLevel.secondGoalCoinsAmount;
+			secondGoalText = ""+Logic.mainLogic.lastLevelChipCoinsCollected+"/"+LevelManager.activeLevel.secondGoalCoinsAmount;
 		}
 		
 		if (LevelManager.activeLevel.levelMode == LevelModes.UseChar) {
-			lpresetTxt = ""+Logic.targetPopped+"/"+LevelManager.activeLevel.secondGoalActivationCount;
+			secondGoalText = ""+Logic.targetPopped+"/"+LevelManager.activeLevel.secondGoalActivationCount;
 		}
 		
 		if (LevelManager.activeLevel.levelMode == LevelModes.Crypto) {
-			lpresetTxt = ""+Logic.targetPopped+"/"+LevelManager.activeLevel.secondGoalCryptoglyphs;
+			secondGoalText = ""+Logic.targetPopped+"/"+LevelManager.activeLevel.secondGoalCryptoglyphs;
 		}
 		
 		if (LevelManager.activeLevel.levelMode == LevelModes.Bug) {
-			lpresetTxt = ""+Logic.targetPopped+"/"+LevelManager.activeLevel.secondGoalBugsToHunt;
+			secondGoalText = ""+Logic.targetPopped+"/"+LevelManager.activeLevel.secondGoalBugsToHunt;
 		}
 		
 		if (LevelManager.activeLevel.secondGoalPopAmount != 0) {
-			lpresetTxt = ""+Logic.targetPopped+"/"+LevelManager.activeLevel.secondGoalPopAmount;
+			secondGoalText = ""+Logic.targetPopped+"/"+LevelManager.activeLevel.secondGoalPopAmount;
 		}
 		
-		secondGoalContainer.transform.FindChild("Scoreline").GetComponent<UILabel>().text = lpresetTxt;
+		secondGoalContainer.transform.FindChild("Scoreline").GetComponent<UILabel>().text = secondGoalText;
 		
 		foreach (Transform t in uiGrid.transform) {
 			Destroy(t.gameObject);

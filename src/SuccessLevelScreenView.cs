@@ -38,8 +38,8 @@ public class SuccessLevelScreenView : MonoBehaviour, ILocalizable
 
 	void ILocalizable.SetStrings()
 	{
-		string fromKey = LocalizationManager.GetFromKey("LEVELWIN_HEADER");
-		this.headlineLabel.text = string.Format(fromKey, LevelManager.activeLevel.levelNumberBadge);
+		string headlineString = LocalizationManager.GetFromKey("LEVELWIN_HEADER");
+		this.headlineLabel.text = string.Format(headlineString, LevelManager.activeLevel.levelNumberBadge);
 		this.descriptLabel.text = LocalizationManager.GetFromKey("LEVELWIN_DESC");
 		this.shareButtonlabel.text = LocalizationManager.GetFromKey("BUTTON_SHARE");
 		this.nextButtonLabel.text = LocalizationManager.GetFromKey("BUTTON_NEXT");
@@ -160,45 +160,45 @@ public class SuccessLevelScreenView : MonoBehaviour, ILocalizable
 		this.secondGoalContainer.transform.FindChild("Scoreline").GetComponent<UILabel>().text = text;
 		// Old rows are destroyed at end of frame, so the grid still holds them while new rows are
 		// added below.
-		foreach (Transform transform in this.uiGrid.transform)
+		foreach (Transform child in this.uiGrid.transform)
 		{
-			UnityEngine.Object.Destroy(transform.gameObject);
+			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		// Copy, so adding the player row does not alter the level's stored friend list.
-		List<FriendScoreEntry> list = new List<FriendScoreEntry>(LevelManager.activeLevel.friendScores);
-		FriendScoreEntry item = new FriendScoreEntry
+		List<FriendScoreEntry> scores = new List<FriendScoreEntry>(LevelManager.activeLevel.friendScores);
+		FriendScoreEntry playerEntry = new FriendScoreEntry
 		{
 			score = LevelManager.activeLevel.playerScores(),
 			friendname = "You",
 			fbid = SocialManager.FacebookIdentifier()
 		};
-		list.Add(item);
+		scores.Add(playerEntry);
 		// Sorted by score descending; the displayed position is the index plus one, e.g. third
 		// entry shows 3.
-		list = (from x in list
+		scores = (from x in scores
 		orderby x.score descending
 		select x).ToList<FriendScoreEntry>();
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < scores.Count; i++)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(this.friendScorePrefab);
-			gameObject.transform.parent = this.uiGrid.transform;
-			gameObject.transform.localScale = this.friendScorePrefab.transform.localScale;
-			gameObject.transform.FindChild("FriendName").GetComponent<UILabel>().text = list[i].friendname;
-			gameObject.transform.FindChild("FriendName").GetComponent<UILabel>().text = list[i].friendname;
-			gameObject.transform.FindChild("Scoreline").GetComponent<UILabel>().text = string.Empty + list[i].score;
-			gameObject.transform.FindChild("star_img/position").GetComponent<UILabel>().text = string.Empty + (i + 1);
-			FBPlayerFace componentInChildren = gameObject.transform.GetComponentInChildren<FBPlayerFace>();
-			if (componentInChildren != null)
+			GameObject row = (GameObject)UnityEngine.Object.Instantiate(this.friendScorePrefab);
+			row.transform.parent = this.uiGrid.transform;
+			row.transform.localScale = this.friendScorePrefab.transform.localScale;
+			row.transform.FindChild("FriendName").GetComponent<UILabel>().text = scores[i].friendname;
+			row.transform.FindChild("FriendName").GetComponent<UILabel>().text = scores[i].friendname;
+			row.transform.FindChild("Scoreline").GetComponent<UILabel>().text = string.Empty + scores[i].score;
+			row.transform.FindChild("star_img/position").GetComponent<UILabel>().text = string.Empty + (i + 1);
+			FBPlayerFace face = row.transform.GetComponentInChildren<FBPlayerFace>();
+			if (face != null)
 			{
-				componentInChildren.forceID(list[i].fbid);
+				face.forceID(scores[i].fbid);
 			}
-			UIDragScrollView component = gameObject.GetComponent<UIDragScrollView>();
-			UIScrollView component2 = this.uiGrid.transform.parent.GetComponent<UIScrollView>();
+			UIDragScrollView dragScrollView = row.GetComponent<UIDragScrollView>();
+			UIScrollView scrollView = this.uiGrid.transform.parent.GetComponent<UIScrollView>();
 			this.uiGrid.GetComponent<UIGrid>().Reposition();
-			if (component != null && component2 != null)
+			if (dragScrollView != null && scrollView != null)
 			{
-				component.scrollView = component2;
-				component2.ResetPosition();
+				dragScrollView.scrollView = scrollView;
+				scrollView.ResetPosition();
 			}
 		}
 		// A second reset after a short delay, once the grid and destroyed rows have settled.
@@ -329,26 +329,26 @@ public class SuccessLevelScreenView : MonoBehaviour, ILocalizable
 	{
 		// Levels past badge 2 return to the map; the first levels chain directly into the next
 		// node. The badge must parse as an integer or this throws.
-		int num = int.Parse(MapManager.focusNode.levelNumberBadge);
-		if (num > 2)
+		int levelNumber = int.Parse(MapManager.focusNode.levelNumberBadge);
+		if (levelNumber > 2)
 		{
 			NGUIManager.instance.LoadWorldMap();
 			TutorialManager.mainManager.CheckForTutorials("map");
 			this.CheckLikeAndRateUs();
 			return;
 		}
-		int num2 = 1;
+		int nextNodeIndex = 1;
 		if (NGUImap.lastEnteredNode != null)
 		{
-			num2 += NGUImap.lastEnteredNode.nodeIndex;
+			nextNodeIndex += NGUImap.lastEnteredNode.nodeIndex;
 		}
-		if (NGUImap.premadeNodes.Count > num2)
+		if (NGUImap.premadeNodes.Count > nextNodeIndex)
 		{
-			GameObject gameObject = NGUImap.premadeNodes[num2].gameObject;
+			GameObject nodeObject = NGUImap.premadeNodes[nextNodeIndex].gameObject;
 			// Node objects are named by their index into MapManager.MapNodes.
-			MapNode mapNode = MapManager.MapNodes[int.Parse(gameObject.transform.name)];
+			MapNode mapNode = MapManager.MapNodes[int.Parse(nodeObject.transform.name)];
 			mapNode.progressLocked = false;
-			NGUImap.instance.enterWorld(gameObject);
+			NGUImap.instance.enterWorld(nodeObject);
 			return;
 		}
 		NGUIManager.instance.LoadWorldMap();
