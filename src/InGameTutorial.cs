@@ -562,8 +562,8 @@ public class InGameTutorial : MonoBehaviour {
 		Camera hudCamera = FindObjectOfType<UICamera>().camera;
 		Vector3 tutorialPos = hudCamera.WorldToScreenPoint(transform.position);
 		// This extra hint is created once, outside the loop, so only the OK handler destroys it.
-		GameObject crytpoHint = TutorialManager.mainManager.CreateTutorialHintAt("Tutorial_10_crypto", new Vector2(tutorialPos.x + 200, tutorialPos.y + 150), string.Empty);
-		UITextureAnimator cryptoHintAnim = crytpoHint.GetComponentInChildren<UITextureAnimator>();
+		GameObject cryptoHint = TutorialManager.mainManager.CreateTutorialHintAt("Tutorial_10_crypto", new Vector2(tutorialPos.x + 200, tutorialPos.y + 150), string.Empty);
+		UITextureAnimator cryptoHintAnim = cryptoHint.GetComponentInChildren<UITextureAnimator>();
 		GameObject pointer1 = null;
 		GameObject pointer2 = null;
 		GameObject pointer3 = null;
@@ -579,7 +579,7 @@ public class InGameTutorial : MonoBehaviour {
 				Destroy(pointer3);
 			if(arrow != null)
 				Destroy(arrow);
-			Destroy(crytpoHint);
+			Destroy(cryptoHint);
 			StopAllCoroutines();
 			OKButton.simpleClick = null;
 		};

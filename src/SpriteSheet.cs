@@ -49,10 +49,10 @@ public class SpriteSheet : MonoBehaviour
 
     #region Public Methods
 
-    public void SetFrame(int width, int height)
+    public void SetFrame(int column, int row)
     {
         // UV y runs bottom-up, so row 0 maps to the top: with height 4, row 0 gives offset 3/4.
-        _mat.mainTextureOffset = new Vector2(frameWidth * width, frameHeight * (this.height - (height + 1)));
+        _mat.mainTextureOffset = new Vector2(frameWidth * column, frameHeight * (height - (row + 1)));
     }
 
     public void SetFrame(int frameNumber)

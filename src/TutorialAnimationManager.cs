@@ -139,10 +139,10 @@ public class TutorialAnimationManager : MonoBehaviour {
 		bigHint.Rewind();
 		bigHint.Play("DespawnBigHint");
 		
-		GameObject obj = NGUIManager.SceneBank["Screen - Pause"];
+		GameObject pauseScreen = NGUIManager.SceneBank["Screen - Pause"];
 		// The blocker is released after 0.5 s only when the pause screen is not showing, so an
 		// open pause menu keeps input blocked. The game is not unpaused here.
-		if ( obj != null && !obj.activeInHierarchy ) {
+		if ( pauseScreen != null && !pauseScreen.activeInHierarchy ) {
 			Logic.mainLogic.StartCoroutine( ActionBlocker.DisableBlockerDelay(0.5f, true) );
 		}
 	}

@@ -139,11 +139,11 @@ public class TutorialSpotlight : MonoBehaviour {
 				Debug.LogError("Given cubeobject was null");
 				continue;
 			}
-			Rect btn = GetHighlightRect(cube.cubeObject.renderer);
-			minX = Mathf.Min(minX, btn.x);
-			maxX = Mathf.Max(maxX, btn.x + btn.width);
-			minY = Mathf.Min(minY, btn.y);
-			maxY = Mathf.Max(maxY, btn.y + btn.height);
+			Rect cubeRect = GetHighlightRect(cube.cubeObject.renderer);
+			minX = Mathf.Min(minX, cubeRect.x);
+			maxX = Mathf.Max(maxX, cubeRect.x + cubeRect.width);
+			minY = Mathf.Min(minY, cubeRect.y);
+			maxY = Mathf.Max(maxY, cubeRect.y + cubeRect.height);
 		}
 		return new Rect(minX, minY, maxX - minX, maxY - minY);
 	}
