@@ -369,7 +369,7 @@ public class HudCommander : MonoBehaviour, ILocalizable {
             return;
         }
 
-        secondGoalMeter.text = Mathf.FloorToInt(((float)Logic.mainLogic.runningScoreFloat / (float)(LevelManager.activeLevel.completionScoreGoal*1.0f))*100.0f) + " %";
+        secondGoalMeter.text = Mathf.FloorToInt((Logic.mainLogic.runningScoreFloat / (LevelManager.activeLevel.completionScoreGoal*1.0f))*100.0f) + " %";
 
         MapNode node = LevelManager.activeLevel;
 

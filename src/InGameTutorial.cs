@@ -295,7 +295,7 @@ public class InGameTutorial : MonoBehaviour {
 			// character.
 			for(int i = -1; i < 2; i++)
 			{
-				Cube.CreateChargeEffect(tutorialPos.x + ((float)i * horizontal) + comboOffset.x, tutorialPos.y + ((float)i * vertical) + comboOffset.y, 
+				Cube.CreateChargeEffect(tutorialPos.x + (i * horizontal) + comboOffset.x, tutorialPos.y + (i * vertical) + comboOffset.y, 
 				                        talbeniaScreenPos.x, talbeniaScreenPos.y, 1, 0.5f);
 			}
 			// Each cycle grants 5 charge of the character's own colour. The Discharge at the end
