@@ -104,8 +104,7 @@ public class SuccessLevelScreenView : MonoBehaviour, ILocalizable
 				};
 				this.everyplayIconButton.simpleClick = delegate
 				{
-					string fromKey = LocalizationManager.GetFromKey("ENABLE_EVERYPLAY_BUTTON");
-					NGUIManager.instance.popup(LocalizationManager.GetFromKey("ENABLE_EVERYPLAY_BODY"), LocalizationManager.GetFromKey("ENABLE_EVERYPLAY_HEADER"), null, turnOnEveryplay, false, fromKey, null, false, true, 0, 0, -1, -1, false, false, -1f, false, true);
+					NGUIManager.instance.popup(LocalizationManager.GetFromKey("ENABLE_EVERYPLAY_BODY"), LocalizationManager.GetFromKey("ENABLE_EVERYPLAY_HEADER"), null, turnOnEveryplay, false, LocalizationManager.GetFromKey("ENABLE_EVERYPLAY_BUTTON"), null, false, true, 0, 0, -1, -1, false, false, -1f, false, true);
 				};
 			}
 		}
