@@ -33,9 +33,9 @@ public class LevelProgressBar : MonoBehaviour {
 	}
 
 	public void calcStars () {
-		// The running score is used only in menu state 1; other states use the final score.
+		// The running score is used only in the Game menu state; other states use the final score.
 		float score = Logic.mainLogic.runningScoreFloat;
-		if(MenuManager.mainMenuManager.menuState != 1)
+		if(MenuManager.mainMenuManager.menuState != (int)MenuManager.States.Game)
 			score = Logic.mainLogic.score;
 
 		// Each star's goal is measured on the score left over after the earlier goals. For

@@ -378,7 +378,7 @@ public class SuccessLevelScreenView : MonoBehaviour, ILocalizable
 			MapManager.focusNode.likeAndRate = false;
 			if (!LikeAndRateUsScreen.liked || !LikeAndRateUsScreen.rated)
 			{
-				MenuManager.mainMenuManager.ChangeState(24, "Screen - LikeRateUs");
+				MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.LikeRateUs, "Screen - LikeRateUs");
 			}
 		}
 	}
