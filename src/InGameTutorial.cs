@@ -295,7 +295,7 @@ public class InGameTutorial : MonoBehaviour {
 			// character.
 			for(int i = -1; i < 2; i++)
 			{
-				Cube.CreateChargeEffect(tutorialPos.x + ((float)i * horizontal) + comboOffset.x, tutorialPos.y + ((float)i * vertical) + comboOffset.y, 
+				Cube.CreateChargeEffect(tutorialPos.x + (i * horizontal) + comboOffset.x, tutorialPos.y + (i * vertical) + comboOffset.y, 
 				                        talbeniaScreenPos.x, talbeniaScreenPos.y, 1, 0.5f);
 			}
 			// Each cycle grants 5 charge of the character's own colour. The Discharge at the end
@@ -562,8 +562,8 @@ public class InGameTutorial : MonoBehaviour {
 		Camera hudCamera = FindObjectOfType<UICamera>().camera;
 		Vector3 tutorialPos = hudCamera.WorldToScreenPoint(transform.position);
 		// This extra hint is created once, outside the loop, so only the OK handler destroys it.
-		GameObject crytpoHint = TutorialManager.mainManager.CreateTutorialHintAt("Tutorial_10_crypto", new Vector2(tutorialPos.x + 200, tutorialPos.y + 150), string.Empty);
-		UITextureAnimator cryptoHintAnim = crytpoHint.GetComponentInChildren<UITextureAnimator>();
+		GameObject cryptoHint = TutorialManager.mainManager.CreateTutorialHintAt("Tutorial_10_crypto", new Vector2(tutorialPos.x + 200, tutorialPos.y + 150), string.Empty);
+		UITextureAnimator cryptoHintAnim = cryptoHint.GetComponentInChildren<UITextureAnimator>();
 		GameObject pointer1 = null;
 		GameObject pointer2 = null;
 		GameObject pointer3 = null;
@@ -579,7 +579,7 @@ public class InGameTutorial : MonoBehaviour {
 				Destroy(pointer3);
 			if(arrow != null)
 				Destroy(arrow);
-			Destroy(crytpoHint);
+			Destroy(cryptoHint);
 			StopAllCoroutines();
 			OKButton.simpleClick = null;
 		};
