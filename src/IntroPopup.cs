@@ -122,7 +122,7 @@ public class IntroPopup : MonoBehaviour {
 					// Resets the map countdown to the interval read from the server before opening
 					// the boxes, then refetches with force_reset set.
 					NGUImap.dailyRewardCountdown = (int) secondsLeft;
-					NGUIManager.instance.OpenMysteryBoxesScreen (3, 7, "Screen - Map", true);
+					NGUIManager.instance.OpenMysteryBoxesScreen (3, (int)MenuManager.States.WorldMap, "Screen - Map", true);
 					NGUImap.dailyRewardAction = null;
 					IntroPopup.refreshPregame(true);
 				};

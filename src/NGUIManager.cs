@@ -123,7 +123,7 @@ public class NGUIManager : MonoBehaviour
         // land there.
         if (Application.loadedLevelName == "WorldMap")
         {
-            returnToPage(7, "Screen - Map");
+            returnToPage((int)MenuManager.States.WorldMap, "Screen - Map");
             SceneBank["SpeechBubble"].SetActive(false);
             SceneBank["MiniMessage"].SetActive(false);
             SocialManager.instance.adCheck(false);
@@ -202,7 +202,7 @@ public class NGUIManager : MonoBehaviour
                 return;
             case "Screen - Pause":
                 GameStateManager.Unpause();
-                MenuManager.mainMenuManager.ChangeState(1, string.Empty);
+                MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Game, string.Empty);
                 shownScreen.GetComponent<TweenAlpha>().PlayReverse();
                 shownScreen.GetComponent<TweenScale>().PlayReverse();
                 // Started by name so loadScreen can stop it with StopCoroutine when pause is
@@ -211,7 +211,7 @@ public class NGUIManager : MonoBehaviour
                 break;
             case "Screen - AboutToLoose":
                 GameStateManager.Unpause();
-                MenuManager.mainMenuManager.ChangeState(1, string.Empty);
+                MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Game, string.Empty);
                 break;
             case "Screen - Shop":
                 // When a store return is set it takes priority over the page stored by
@@ -239,13 +239,13 @@ public class NGUIManager : MonoBehaviour
                 }                
                 break;
             case "Screen - Inbox":                
-                MenuManager.mainMenuManager.ChangeState(7, "Screen - Map");
+                MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.WorldMap, "Screen - Map");
                 break;            
             case "Screen - Friendgate":
-                MenuManager.mainMenuManager.ChangeState(7, "Screen - Map");
+                MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.WorldMap, "Screen - Map");
                 break;         
             case "Screen - Pick Powerweapons":
-                MenuManager.mainMenuManager.ChangeState(7, "Screen - Map");
+                MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.WorldMap, "Screen - Map");
                 break;
             default:
                 MenuManager.mainMenuManager.ChangeState(returnPage, returnPageString);
@@ -288,17 +288,17 @@ public class NGUIManager : MonoBehaviour
     public void screenMenu ()
     {
         clearScreen ();
-        MenuManager.mainMenuManager.ChangeState(2, "Screen - Menu");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Main, "Screen - Menu");
     }
     
     public void loadCoreMenu()
     {
-        MenuManager.mainMenuManager.ChangeState(14, "Screen - Core");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.TalbeniaCore, "Screen - Core");
     }
     
     public void CloseGunInfoMenu()
     {
-        MenuManager.mainMenuManager.ChangeState(14, "Screen - Core");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.TalbeniaCore, "Screen - Core");
         NGUIManager.SceneBank["Screen - Character Info"].SetActive(false);
     }
     
@@ -310,7 +310,7 @@ public class NGUIManager : MonoBehaviour
         }
         clearScreen();
         StoreView.currentTab = (int)StoreView.TabSelected.Gear;
-        MenuManager.mainMenuManager.ChangeState(10, "Screen - Shop");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Store, "Screen - Shop");
     }
     
     public void socialShareScore()
@@ -332,7 +332,7 @@ public class NGUIManager : MonoBehaviour
         }
         else
         {
-            MenuManager.mainMenuManager.ChangeState(12, "Screen - Inbox");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Inbox, "Screen - Inbox");
         }
     }
     
@@ -348,8 +348,8 @@ public class NGUIManager : MonoBehaviour
             // Closes the current screen before the return target is overwritten, so closeScreen
             // still uses the old target.
             closeScreen();
-            returnToPage(17, "Screen - Out of lives");
-            MenuManager.mainMenuManager.ChangeState(21, "Screen - Mass Invite");
+            returnToPage((int)MenuManager.States.OutOfLives, "Screen - Out of lives");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.MassInvite, "Screen - Mass Invite");
         }
     }
     
@@ -363,8 +363,8 @@ public class NGUIManager : MonoBehaviour
         {
             MassInviteScreen.purpose = MassInviteScreen.invitePurpose.sendLives;
             closeScreen();
-            returnToPage(12, "Screen - Inbox");
-            MenuManager.mainMenuManager.ChangeState(21, "Screen - Mass Invite");
+            returnToPage((int)MenuManager.States.Inbox, "Screen - Inbox");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.MassInvite, "Screen - Mass Invite");
         }
     }
     
@@ -388,7 +388,7 @@ public class NGUIManager : MonoBehaviour
         {
             MassInviteScreen.purpose = MassInviteScreen.invitePurpose.requestGateHelp;
             GA.API.Design.NewEvent("friendgate:"+NGUImap.currentGate.gateID+":requesthelp");
-            MenuManager.mainMenuManager.ChangeState(21, "Screen - Mass Invite");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.MassInvite, "Screen - Mass Invite");
         }
     }
         
@@ -407,7 +407,7 @@ public class NGUIManager : MonoBehaviour
             return;
         }
         clearScreen(true);
-        MenuManager.mainMenuManager.ChangeState(18, "Screen - Settings");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Preferences, "Screen - Settings");
     }
     
     public void retryLevel()
@@ -513,7 +513,7 @@ public class NGUIManager : MonoBehaviour
         {
             // The return target is recorded only when not already in state 22, so opening a popup
             // from another popup keeps the screen underneath as the place to return to.
-            if( (MenuManager.mainMenuManager.menuState != 22) && (shownScreen != null ) )
+            if( (MenuManager.mainMenuManager.menuState != (int)MenuManager.States.Popup) && (shownScreen != null ) )
             {
                 returnPage = MenuManager.mainMenuManager.menuState;
                 returnPageString = shownScreen.name;
@@ -522,7 +522,7 @@ public class NGUIManager : MonoBehaviour
         
         // Entering state 22 happens after the return page is saved; swapping these would make
         // every popup return to itself.
-        MenuManager.mainMenuManager.ChangeState(22, string.Empty);
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Popup, string.Empty);
         toggleLoadingScreen(false, string.Empty);
         // A pending DisablePopup invoke from an earlier close is cancelled so it cannot hide the
         // popup being opened now.
@@ -685,7 +685,7 @@ public class NGUIManager : MonoBehaviour
                 if (popupButtons[buttonIndex] != null) 
                 {
                     okButtonTexture.mainTexture = popupButtons[buttonIndex];
-                    if (buttonIndex == 3)
+                    if (buttonIndex == (int)ButtonType.ConnectToFacebook)
                     {
                         okButtonLabel.color = new Color32(255,255,255,255); // facebook
                     }
@@ -1026,11 +1026,11 @@ public class NGUIManager : MonoBehaviour
                 StopCoroutine("DisablePauseMenu");
                 SceneBank[sceneKey].GetComponent<TweenAlpha>().PlayForward();
                 SceneBank[sceneKey].GetComponent<TweenScale>().PlayForward();
-                MenuManager.mainMenuManager.ChangeState(4, string.Empty);
+                MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Pause, string.Empty);
                 GameStateManager.Pause();
                 break;
             case "Screen - AboutToLoose":
-                MenuManager.mainMenuManager.ChangeState(4, string.Empty);
+                MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.Pause, string.Empty);
                 GameStateManager.Pause();
                 break;
             case "Screen - Mass Invite":
@@ -1088,10 +1088,10 @@ public class NGUIManager : MonoBehaviour
         SceneBank["Screen - Pause"].SetActive(false);
     }
     
-    public void OpenMysteryBoxesScreen(int number, int returnIntParameter = 7, string returnStringParameter = "Screen - Map", bool isHolidayMenu = false)
+    public void OpenMysteryBoxesScreen(int number, int returnIntParameter = (int)MenuManager.States.WorldMap, string returnStringParameter = "Screen - Map", bool isHolidayMenu = false)
     {
         MysteryBoxesScreen.isHoliday = isHolidayMenu;
-        MenuManager.mainMenuManager.ChangeState(20, "Screen - MysteryBoxes");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.MysteryBox, "Screen - MysteryBoxes");
         MysteryBoxesScreen.mysteryBoxManager.refreshBoxes(number);
         // Set after ChangeState, so the new return target applies when this screen later closes.
         returnPageString = returnStringParameter;
@@ -1120,12 +1120,12 @@ public class NGUIManager : MonoBehaviour
         TutorialAnimationManager.instance.DespawnArchitect();
 
         SceneBank["CurrencyPane"].SetActive(true);
-        MenuManager.mainMenuManager.ChangeState(7, "Screen - Map");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.WorldMap, "Screen - Map");
     }
 
     public void CloseCoreUpgrades()
     {
-        MenuManager.mainMenuManager.ChangeState(14, "Screen - Core");
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.TalbeniaCore, "Screen - Core");
         NGUIManager.SceneBank["Screen - Core Upgrades"].SetActive(false);
     }
 }

@@ -49,7 +49,7 @@ public class PreloadManager : MonoBehaviour
 	{		
 		// Each call adds one third; three calls reach 1.02 and so pass the 1.0 completion
 		// threshold.
-		PreloadScene.AddProgress(0.34f);
+		PreloadScene.AddProgress(PreloadScene.LOAD_PROGRESS_STEP);
 	}
 	
 	public static void loadMapFromServer()
@@ -111,7 +111,7 @@ public class PreloadManager : MonoBehaviour
 		}
 		
 		mapLoaded = true;
-		PreloadScene.AddProgress(0.34f);
+		PreloadScene.AddProgress(PreloadScene.LOAD_PROGRESS_STEP);
 		
 		// mapLoaded is already true here, so this only sets donePreload and never re-triggers
 		// loading.
@@ -211,7 +211,7 @@ public class PreloadManager : MonoBehaviour
 		else 
 		{	
 			Application.LoadLevel("WorldMap");
-			MenuManager.mainMenuManager.ChangeState(7, "Screen - Map");
+			MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.WorldMap, "Screen - Map");
 			if(IntroPopup.instance != null)
 				IntroPopup.instance.showPopup();
 		}
