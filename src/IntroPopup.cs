@@ -121,7 +121,7 @@ public class IntroPopup : MonoBehaviour {
 				NGUImap.dailyRewardAction = delegate() {
 					// Resets the map countdown to the interval read from the server before opening
 					// the boxes, then refetches with force_reset set.
-					NGUImap.dailyRewardCountdown = (int) secondsLeft;
+					NGUImap.dailyRewardCountdown = secondsLeft;
 					NGUIManager.instance.OpenMysteryBoxesScreen (3, (int)MenuManager.States.WorldMap, "Screen - Map", true);
 					NGUImap.dailyRewardAction = null;
 					IntroPopup.refreshPregame(true);

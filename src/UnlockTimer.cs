@@ -146,7 +146,7 @@ public class UnlockTimer : MonoBehaviour {
 		NGUImap.instance.popuplateMap();
 		NGUIManager man = NGUIManager.instance;
 		// Closes only if the shown screen is the friend gate screen.
-		if (((Transform)man.shownScreen.transform).name == "Screen - Friendgate") {
+		if (man.shownScreen.transform.name == "Screen - Friendgate") {
 			man.closeScreen();
 		}
 		NotificationManager.RemoveNotification("friend_gate_waited");

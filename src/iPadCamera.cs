@@ -12,7 +12,7 @@ public class iPadCamera : MonoBehaviour
 	{
 		base.GetComponent<Camera>().orthographicSize = 2f;
 		iPadCamera.blockDistance = Mathf.FloorToInt(Screen.dpi / 2.17f);
-		iPadCamera.blockDistance = Mathf.FloorToInt((float)Screen.height / 3.9f);
+		iPadCamera.blockDistance = Mathf.FloorToInt(Screen.height / 3.9f);
 		if (Screen.height == 320)
 		{
 			iPadCamera.blockDistance = 90;
