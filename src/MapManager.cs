@@ -487,7 +487,6 @@ public class MapManager : MonoBehaviour
                     float distanceTraveled = 0;
                     float samplingRate = 10.0f;
 
-                    float distanceToTarget = cachedDistances[0];
                     newWPath.Add(wPoints[0]);
 
                     cutoffList.Add(0); //important to get right percentage
@@ -508,10 +507,9 @@ public class MapManager : MonoBehaviour
                                 cutoffList.Add(newWPath.Count + 1); //<- to make it more accurate to prefab vertices
                             }
                         }
-                        float currentPosition = distanceTraveled;
                         float to = cachedDistances[indexProg - 1];
                         float from = cachedDistances[indexProg];
-                        float inverseLerpVal = (currentPosition - to) / (from - to);
+                        float inverseLerpVal = (distanceTraveled - to) / (from - to);
 
                         newWPath.Add(Vector3.Lerp(wPoints[indexProg - 1], wPoints[indexProg], inverseLerpVal));
                     }
@@ -641,7 +639,6 @@ public class MapManager : MonoBehaviour
                 firstLockedIsland = h - 1;
                 firstLockedIslandFound = true;
             }
-            Material[] m = new Material[2];
             lr.material = (Material)Instantiate(Resources.Load("Materials/MapPathOff", typeof(Material)));
         }
         return currentPathReached;

@@ -428,8 +428,7 @@ public class NGUIManager : MonoBehaviour
             SocialManager.instance.connectToFacebook(false, false);
         };
         
-        string LabelButton = LocalizationManager.GetFromKey("TOOLBAR_BUTTON_FB");
-        string facebook = LabelButton;
+        string facebook = LocalizationManager.GetFromKey("TOOLBAR_BUTTON_FB");
         popup( 
             LocalizationManager.GetFromKey("CONNECT_TO_FB_DESC"), 
             LocalizationManager.GetFromKey("CONNECT_TO_FB_HEADER"), 
@@ -464,8 +463,7 @@ public class NGUIManager : MonoBehaviour
             instance.closePopupBySize(false);
         };
         
-        string LabelButton = LocalizationManager.GetFromKey("TOOLBAR_BUTTON_FB");
-        string facebook = LabelButton;
+        string facebook = LocalizationManager.GetFromKey("TOOLBAR_BUTTON_FB");
         popup( 
             LocalizationManager.GetFromKey("CONNECT_TO_FB_DESC"), 
             LocalizationManager.GetFromKey("CONNECT_TO_FB_HEADER"), 
@@ -992,7 +990,6 @@ public class NGUIManager : MonoBehaviour
             case "Screen - Level fail":
                 SceneBank["Screen - Map"].SetActive(true);
                 SceneBank["Crypto Glass Layer"].SetActive(false);
-                ScoreDisplay scoreDisplay = SceneBank["Screen - Level fail"].GetComponent<ScoreDisplay>();
                 MapUIPanel.SetActive(false);
                 break;
             case "Screen - Level success":
