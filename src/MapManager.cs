@@ -464,7 +464,7 @@ public class MapManager : MonoBehaviour
                 // cached per point.
                 IEnumerator v = Interpolate.NewCatmullRom(path.ToArray(), 7, false).GetEnumerator();
 
-                float z = 0;
+                float pathLength = 0;
                 List<Vector3> newWPath = new List<Vector3>();
                 if (v.MoveNext())
                 {
@@ -476,8 +476,8 @@ public class MapManager : MonoBehaviour
                     {
                         a = (Vector3)v.Current;
                         Vector2 p = new Vector2(a.x, a.y);
-                        z += Vector2.Distance(q, p);
-                        cachedDistances.Add(z);
+                        pathLength += Vector2.Distance(q, p);
+                        cachedDistances.Add(pathLength);
                         q = p;
                         wPoints.Add(a);
                     }
@@ -493,9 +493,9 @@ public class MapManager : MonoBehaviour
                     int indexProg = 0;
                     // Resamples at fixed 10-unit spacing so vertex index is proportional to
                     // distance along the path.
-                    while (distanceTraveled < z && indexProg < cachedDistances.Count - 1)
+                    while (distanceTraveled < pathLength && indexProg < cachedDistances.Count - 1)
                     {
-                        distanceTraveled = Mathf.Min(distanceTraveled + samplingRate, z);
+                        distanceTraveled = Mathf.Min(distanceTraveled + samplingRate, pathLength);
                         while (distanceTraveled > currentMax)
                         {
                             indexProg++;
@@ -507,20 +507,20 @@ public class MapManager : MonoBehaviour
                                 cutoffList.Add(newWPath.Count + 1); //<- to make it more accurate to prefab vertices
                             }
                         }
-                        float to = cachedDistances[indexProg - 1];
-                        float from = cachedDistances[indexProg];
-                        float inverseLerpVal = (distanceTraveled - to) / (from - to);
+                        float segmentStart = cachedDistances[indexProg - 1];
+                        float segmentEnd = cachedDistances[indexProg];
+                        float inverseLerpVal = (distanceTraveled - segmentStart) / (segmentEnd - segmentStart);
 
                         newWPath.Add(Vector3.Lerp(wPoints[indexProg - 1], wPoints[indexProg], inverseLerpVal));
                     }
                 }
                 /* Fix cutoff list to reflect vertex counts from resample. */
-                float cutoffListCount = newWPath.Count;
+                float vertexCount = newWPath.Count;
                 for (int j = 0; j < cutoffList.Count; j++)
                 {
                     // Turns vertex counts into 0 to 1 fractions: a mark at vertex 50 on a
                     // 200-vertex path becomes 0.25.
-                    cutoffList[j] /= cutoffListCount;
+                    cutoffList[j] /= vertexCount;
                 }
                 cutoffLists.Add(cutoffList);
 

@@ -363,23 +363,23 @@ public class MenuManager : MonoBehaviour
 		string word = string.Empty;
 		string result = string.Empty;
 		
-		Dictionary<char, float> dic = new Dictionary<char, float>();
+		Dictionary<char, float> charWidths = new Dictionary<char, float>();
 
 		for (int i = 0; i < s_array.Length; i++ )
 		{
 			
 			character = s_array[i];
 			
-			if (dic.ContainsKey(character))
+			if (charWidths.ContainsKey(character))
 			{
-				charlength = dic[character];
+				charlength = charWidths[character];
 			}
 			else
 			{
 				// Each character is treated as 15 units wide, since the width of a one-character
 				// string is always 1. The lookup table only caches that value.
 				charlength = (character.ToString().Length) * 15; // Aprox
-				dic.Add(character, charlength);
+				charWidths.Add(character, charlength);
             }
 
             if (character == ' ' || (i == s_array.Length - 1))

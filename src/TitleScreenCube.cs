@@ -211,8 +211,8 @@ public class TitleScreenCube : Touchable
 		while(Time.timeSinceLevelLoad - maxTimeUsed < startTime) {
 
 			// Negative half of the sine is clamped to 0, so the cube rests between hops.
-			float time = Mathf.Max(Mathf.Sin((Time.timeSinceLevelLoad-startTime)*3.85f),0);
-			float yVal = Mathf.Pow(time, 0.64f)*0.045f;
+			float hop = Mathf.Max(Mathf.Sin((Time.timeSinceLevelLoad-startTime)*3.85f),0);
+			float yVal = Mathf.Pow(hop, 0.64f)*0.045f;
 			transform.localPosition = new Vector3(0,yVal,0)*3;
 			shadow.transform.localScale = shadowScale * Mathf.Clamp((-yVal+5),0,100)*0.2f;
 
