@@ -63,72 +63,72 @@ public class Network : MonoBehaviour {
                     SendData(nick.GetBytes());
                     break;
                 case (int)Packet.Command.GETNICK:
-                    NickPacket nick1 = new NickPacket(packet);
-                    if (userCache.ContainsKey(nick1.GetUID())) {
-                        userCache[nick1.GetUID()].name = nick1.GetNick();
+                    NickPacket userNick = new NickPacket(packet);
+                    if (userCache.ContainsKey(userNick.GetUID())) {
+                        userCache[userNick.GetUID()].name = userNick.GetNick();
                     }
                     else {
                         // A new User is created first so that the indexer in the next line finds
                         // the key.
-                        userCache.Add(nick1.GetUID(), new User());
-                        userCache[nick1.GetUID()].name = nick1.GetNick();
+                        userCache.Add(userNick.GetUID(), new User());
+                        userCache[userNick.GetUID()].name = userNick.GetNick();
                     }
                     break;
                 case (int)Packet.Command.SETNICK:
-                    NickPacket nick2 = new NickPacket(packet);
-                    UnityEngine.Debug.Log("Own name received: " + nick2.GetNick());
+                    NickPacket ownNick = new NickPacket(packet);
+                    UnityEngine.Debug.Log("Own name received: " + ownNick.GetNick());
                     //request threads
                     ThreadRangePacket threadRange = new ThreadRangePacket(0);
                     SendData(threadRange.GetBytes());
                     break;
                 case (int)Packet.Command.THREADCREATE:
-                    ThreadPacket thread1 = new ThreadPacket(packet);
-                    UnityEngine.Debug.Log("Thread packet received: " + thread1.GetID() + " (reqid: " + thread1.GetRequestID() + ")");
+                    ThreadPacket createdThread = new ThreadPacket(packet);
+                    UnityEngine.Debug.Log("Thread packet received: " + createdThread.GetID() + " (reqid: " + createdThread.GetRequestID() + ")");
                     //send message to thread
-                    MessagePacket message1 = new MessagePacket(thread1.GetID(), 54321, "Varpisti homppeli!!!1");
-                    SendData(message1.GetBytes());
+                    MessagePacket newMessage = new MessagePacket(createdThread.GetID(), 54321, "Varpisti homppeli!!!1");
+                    SendData(newMessage.GetBytes());
                     break;
                 case (int)Packet.Command.MESSAGECREATE:
-                    MessagePacket message2 = new MessagePacket(packet);
-                    UnityEngine.Debug.Log("New message (id: " + message2.GetID() + ") in thread: " + message2.GetThreadID() + " (reqid: " + message2.GetRequestID() + ")");
+                    MessagePacket createdMessage = new MessagePacket(packet);
+                    UnityEngine.Debug.Log("New message (id: " + createdMessage.GetID() + ") in thread: " + createdMessage.GetThreadID() + " (reqid: " + createdMessage.GetRequestID() + ")");
                     break;
                 case (int)Packet.Command.THREADINFO:
-                    ThreadPacket thread2 = new ThreadPacket(packet);
-                    if (threadCache.ContainsKey(thread2.GetID())) {
-                        threadCache[thread2.GetID()].Update(thread2.GetUID(), thread2.GetText(), thread2.GetTimestamp());
+                    ThreadPacket receivedThread = new ThreadPacket(packet);
+                    if (threadCache.ContainsKey(receivedThread.GetID())) {
+                        threadCache[receivedThread.GetID()].Update(receivedThread.GetUID(), receivedThread.GetText(), receivedThread.GetTimestamp());
                     }
                     else {
                         // An entry may already exist, empty, from a range request; either way
                         // Update fills it.
-                        threadCache.Add(thread2.GetID(), new MessageThread());
-                        threadCache[thread2.GetID()].Update(thread2.GetUID(), thread2.GetText(), thread2.GetTimestamp());
+                        threadCache.Add(receivedThread.GetID(), new MessageThread());
+                        threadCache[receivedThread.GetID()].Update(receivedThread.GetUID(), receivedThread.GetText(), receivedThread.GetTimestamp());
                     }
                     // The user entry is added before the nick request, so later packets from the
                     // same author do not send duplicate GETNICK requests.
-                    if (!userCache.ContainsKey(thread2.GetUID())) {
-                        userCache.Add(thread2.GetUID(), new User());
-                        NickPacket nick4 = new NickPacket(thread2.GetUID());
-                        SendData(nick4.GetBytes());
+                    if (!userCache.ContainsKey(receivedThread.GetUID())) {
+                        userCache.Add(receivedThread.GetUID(), new User());
+                        NickPacket threadAuthorNick = new NickPacket(receivedThread.GetUID());
+                        SendData(threadAuthorNick.GetBytes());
                     }
                     break;
                 case (int)Packet.Command.MESSAGEINFO:
-                    MessagePacket message3 = new MessagePacket(packet);
-                    if (messageCache.ContainsKey(message3.GetID())) {
-                        messageCache[message3.GetID()].Update(message3.GetUID(), message3.GetText(), message3.GetTimestamp());
+                    MessagePacket receivedMessage = new MessagePacket(packet);
+                    if (messageCache.ContainsKey(receivedMessage.GetID())) {
+                        messageCache[receivedMessage.GetID()].Update(receivedMessage.GetUID(), receivedMessage.GetText(), receivedMessage.GetTimestamp());
                     }
                     else {
-                        messageCache.Add(message3.GetID(), new Message());
-                        messageCache[message3.GetID()].Update(message3.GetUID(), message3.GetText(), message3.GetTimestamp());
+                        messageCache.Add(receivedMessage.GetID(), new Message());
+                        messageCache[receivedMessage.GetID()].Update(receivedMessage.GetUID(), receivedMessage.GetText(), receivedMessage.GetTimestamp());
                     }
-                    if (!userCache.ContainsKey(message3.GetUID())) {
-                        userCache.Add(message3.GetUID(), new User());
-                        NickPacket nick3 = new NickPacket(message3.GetUID());
-                        SendData(nick3.GetBytes());
+                    if (!userCache.ContainsKey(receivedMessage.GetUID())) {
+                        userCache.Add(receivedMessage.GetUID(), new User());
+                        NickPacket messageAuthorNick = new NickPacket(receivedMessage.GetUID());
+                        SendData(messageAuthorNick.GetBytes());
                     }
                     break;
                 case (int)Packet.Command.THREADRANGE:
-                    ThreadRangePacket threadRange2 = new ThreadRangePacket(packet);
-                    uint[] threads = threadRange2.GetThreads();
+                    ThreadRangePacket receivedThreadRange = new ThreadRangePacket(packet);
+                    uint[] threads = receivedThreadRange.GetThreads();
                     // Ids already cached, even as empty placeholders, are not queried again.
                     uint[] queryThreads = new uint[threads.Length];
                     int queryPointer = 0;
