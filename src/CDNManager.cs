@@ -23,23 +23,23 @@ public class CDNManager : MonoBehaviour {
 	/// Uses the file cached in persistentDataPath when there is one; otherwise downloads it. Does
 	/// nothing if the frame is already filled.
 	/// </summary>
-	public static void installTextureOnCharacter(TalbeniaRendererState mat, string fileName, int materialIndex = 0, string directory = "characters"){
+	public static void installTextureOnCharacter(TalbeniaRendererState state, string fileName, int frameIndex = 0, string directory = "characters"){
 
 		string path = Application.persistentDataPath + Path.DirectorySeparatorChar + fileName;
-		if(mat.spritesFrames[materialIndex]!=null)
+		if(state.spritesFrames[frameIndex]!=null)
 			return;
 		if(File.Exists(path)){
 
-            instance.StartCoroutine(instance.installTexture(mat,fileName,materialIndex,directory,path));
+            instance.StartCoroutine(instance.installTexture(state,fileName,frameIndex,directory,path));
             return;
 
 		}
 			
-		instance.StartCoroutine(instance.loadCharacterOnMaterial(mat,fileName,materialIndex,directory));
+		instance.StartCoroutine(instance.loadCharacterOnMaterial(state,fileName,frameIndex,directory));
 
 	}
 
-    IEnumerator installTexture(TalbeniaRendererState mat, string fileName, int materialIndex, string directory, string path)
+    IEnumerator installTexture(TalbeniaRendererState state, string fileName, int frameIndex, string directory, string path)
     {
         byte[] fileData;
 
@@ -54,18 +54,18 @@ public class CDNManager : MonoBehaviour {
             // A file that does not decode is downloaded again.
             if (loaded)
             {
-                mat.spritesFrames[materialIndex] = tex2d;
+                state.spritesFrames[frameIndex] = tex2d;
             }
             else
             {
-                StartCoroutine(loadCharacterOnMaterial(mat, fileName, materialIndex, directory));
+                StartCoroutine(loadCharacterOnMaterial(state, fileName, frameIndex, directory));
             }
         }
        
         yield break;
     }
 
-	IEnumerator loadCharacterOnMaterial(TalbeniaRendererState mat,string fileName,int materialIndex,string directory){
+	IEnumerator loadCharacterOnMaterial(TalbeniaRendererState state,string fileName,int frameIndex,string directory){
 
         // Waits a random 0.1 to 6 seconds first, so many requests do not start in the same frame.
         yield return new WaitForSeconds(UnityEngine.Random.Range(10, 600) * 0.01f);
@@ -86,7 +86,7 @@ public class CDNManager : MonoBehaviour {
         }
         if (www.isDone){
 			// Checked again because another load may have filled the frame during the wait.
-			if(mat.spritesFrames[materialIndex]!=null)
+			if(state.spritesFrames[frameIndex]!=null)
 			{
 				www.Dispose ();
 				yield break;
@@ -94,7 +94,7 @@ public class CDNManager : MonoBehaviour {
 			Texture2D tex = www.texture as Texture2D;
 			if(tex!=null){
 
-					mat.spritesFrames[materialIndex] = tex;
+					state.spritesFrames[frameIndex] = tex;
 					// Writes the raw bytes so the next call can load from the cache instead of
 					// downloading.
 					File.WriteAllBytes (Application.persistentDataPath + Path.DirectorySeparatorChar + fileName, www.bytes);

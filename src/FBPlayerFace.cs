@@ -22,7 +22,7 @@ public class FBPlayerFace : MonoBehaviour {
 			GetComponent<UITexture>().mainTexture = faceBank[myId];
 		} else
 		{
-			StartCoroutine(UpdateCam(myId));
+			StartCoroutine(UpdateFromID(myId));
 		}
 	}
 	
@@ -51,7 +51,7 @@ public class FBPlayerFace : MonoBehaviour {
 			forceFBID = fbid;
 			if (!gameObject.activeInHierarchy)
 				return;
-			StartCoroutine_Auto(UpdateCam(fbid));
+			StartCoroutine_Auto(UpdateFromID(fbid));
 		}
 	}
 	
@@ -87,7 +87,7 @@ public class FBPlayerFace : MonoBehaviour {
 		}
 	}
 
-	public IEnumerator UpdateCam (string fbid) {
+	public IEnumerator UpdateFromID (string fbid) {
 		if (forceFBID != null)
 		{
 			fbid = forceFBID;

@@ -23,12 +23,12 @@ public class InboxBadge : MonoBehaviour {
         
         if(MailManager.MailList == null)
             return;
-        int a = SocialManager.socialOffers.Count;
-        GetComponent<UITexture>().enabled = a>0; 
+        int offerCount = SocialManager.socialOffers.Count;
+        GetComponent<UITexture>().enabled = offerCount>0; 
         // if the text of the badge is not displayed return without an error
         if (GetComponentInChildren<UILabel>()==null )
             return;
-        GetComponentInChildren<UILabel>().enabled = a>0; 
-        GetComponentInChildren<UILabel>().text = a.ToString();
+        GetComponentInChildren<UILabel>().enabled = offerCount>0; 
+        GetComponentInChildren<UILabel>().text = offerCount.ToString();
     }
 }

@@ -320,14 +320,14 @@ public class MailManager : MonoBehaviour, ILocalizable {
 	}
 
 	public void processCheckedMarks() {
-		foreach(SocialOffer mend in SocialManager.socialOffers) {
-			SocialOffer localMend = mend;
-            if (localMend.highlighted)
+		foreach(SocialOffer offer in SocialManager.socialOffers) {
+			SocialOffer localOffer = offer;
+            if (localOffer.highlighted)
             {
-                openMail(mend);
-				SocialManager.socialOffers.Remove(mend);
-				mend.inboxEntry.gameObject.SetActive(false);
-				NGUITools.SetActive(mend.inboxEntry.gameObject, false);
+                openMail(offer);
+				SocialManager.socialOffers.Remove(offer);
+				offer.inboxEntry.gameObject.SetActive(false);
+				NGUITools.SetActive(offer.inboxEntry.gameObject, false);
 				processCheckedMarks();
 				return;
             }
@@ -336,10 +336,10 @@ public class MailManager : MonoBehaviour, ILocalizable {
 	}
 
 	public void checkAll() {
-		foreach(SocialOffer mend in SocialManager.socialOffers) {
-			SocialOffer localMend = mend;
-			localMend.highlighted = true;
-			localMend.inboxEntry.transform.Find("checkmark").gameObject.SetActive(localMend.highlighted);
+		foreach(SocialOffer offer in SocialManager.socialOffers) {
+			SocialOffer localOffer = offer;
+			localOffer.highlighted = true;
+			localOffer.inboxEntry.transform.Find("checkmark").gameObject.SetActive(localOffer.highlighted);
 		}
         InboxBadge.instance.refreshBadge();
 	}

@@ -35,7 +35,7 @@ public class MassInviteScreen : MonoBehaviour, ILocalizable {
         requestGateHelp
     }
     List<FriendInviteEntry> list;
-    float scrollDiff = 600f;
+    float loadThreshold = 600f;
     int bufferCount = 50;
 
 	Dictionary<invitePurpose, List<string>> spentFriends = new Dictionary<invitePurpose, List<string>>();
@@ -83,10 +83,10 @@ public class MassInviteScreen : MonoBehaviour, ILocalizable {
     
     void Update()
     {
-        float scrollDif = tab1Grid.transform.parent.localPosition.y;
+        float scrollOffset = tab1Grid.transform.parent.localPosition.y;
         // Compares the scroll panel's vertical offset with the next load threshold, set at 600
         // when the screen starts.
-        if (scrollDif > scrollDiff)
+        if (scrollOffset > loadThreshold)
         {
             loadNextBulk();
         }
@@ -156,7 +156,7 @@ public class MassInviteScreen : MonoBehaviour, ILocalizable {
     private void loadNextBulk () {
         // Each bulk moves the trigger 700 further down while adding 20 rows; for example, after
         // the first call the threshold is 1300 and bufferCount is 70.
-        scrollDiff += 700f;
+        loadThreshold += 700f;
         bufferCount += 20;
         int _i = 0;
         // Once bufferCount passes 300 nothing more is drawn, so the invite tab holds at most 300

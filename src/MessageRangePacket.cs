@@ -9,9 +9,9 @@ public class MessageRangePacket : Packet {
         command = pack.command;
         data = pack.data;
     }
-    public MessageRangePacket(uint poi) {
+    public MessageRangePacket(uint threadId) {
         command = (int)Command.MESSAGERANGE;
-        data = ExtensionMethods.GetByteArray(poi);
+        data = ExtensionMethods.GetByteArray(threadId);
     }
 
     public uint GetThreadID() {
@@ -24,11 +24,11 @@ public class MessageRangePacket : Packet {
         // The first word is the thread id; a partial trailing word is ignored. Example: 12 bytes
         // give 2 messages.
         int count = data == null ? 0 : Mathf.Max((data.Length / 4) - 1, 0);
-        uint[] threads = new uint[count];
+        uint[] messages = new uint[count];
         Debug.Log("datalength: " + (data == null ? 0 : data.Length));
         for (int i = 0; i < count; i++) {
-            threads[i] = ExtensionMethods.GetUInt32(data, 4 + (i * 4));
+            messages[i] = ExtensionMethods.GetUInt32(data, 4 + (i * 4));
         }
-        return threads;
+        return messages;
     }
 }

@@ -13,7 +13,7 @@ public class Network : MonoBehaviour {
     public static string serverHost = "203.0.113.10";
     public static int serverPort = 7281;
     private TcpClient clientSocket;
-    private Thread newThread;
+    private Thread readerThread;
 
     /// <summary>
     /// Ring capacity. The writer does not check for a full ring, so more than this many pending
@@ -44,8 +44,8 @@ public class Network : MonoBehaviour {
         // begins.
         SendData(initPack.GetBytes());
 
-        newThread = new Thread(new ThreadStart(ReceiveData));
-        newThread.Start();
+        readerThread = new Thread(new ThreadStart(ReceiveData));
+        readerThread.Start();
     }
 
     /// <summary>
@@ -254,23 +254,23 @@ public class Network : MonoBehaviour {
                     // not add padding.
                     receiveStream = ExtensionMethods.Concat(receiveStream, ExtensionMethods.SubArray(buffer, 0, bytesRead));
 
-                    bool receiveProcessing = false;
+                    bool processingDone = false;
 
                     // Extracts every complete frame in the accumulated bytes; the first incomplete
                     // one stops the loop and waits for more data.
-                    while (!receiveProcessing) {
+                    while (!processingDone) {
                         Packet packet = new Packet();
                         packet.SetPacketFromBytes(receiveStream);
                         // Null data means SetPacketFromBytes saw a partial or too-short frame.
                         if(packet.data == null || packet.data.Length > receiveStream.Length + 4) {
-                            receiveProcessing = true;
+                            processingDone = true;
                         }
                         else {
                             AddPacketToStack(packet);
                             // Drops exactly one frame: the 4 header bytes plus the data.
                             receiveStream = ExtensionMethods.SubArray(receiveStream, 4 + packet.data.Length);
                             if (receiveStream.Length == 0) {
-                                receiveProcessing = true;
+                                processingDone = true;
                             }
                         }
                     }

@@ -124,7 +124,7 @@ namespace Game.Tests
 			listener.Stop();
 			Assert.StartsWith("PI ", Next(peer));
 			peer.Client.Shutdown(SocketShutdown.Send);
-			Thread reader = (Thread)typeof(Network).GetField("newThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(network);
+			Thread reader = (Thread)typeof(Network).GetField("readerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(network);
 			Assert.True(reader.Join(5000));
 			peer.Close();
 			UnityEngine.Object.Destroy(network.gameObject);
