@@ -91,7 +91,7 @@ public class CDNManager : MonoBehaviour {
 				www.Dispose ();
 				yield break;
 			}
-			Texture2D tex = www.texture as Texture2D;
+			Texture2D tex = www.texture;
 			if(tex!=null){
 
 					state.spritesFrames[frameIndex] = tex;
@@ -134,7 +134,7 @@ public class CDNManager : MonoBehaviour {
 		}
 		if (www.isDone){
 			
-			Texture2D tex = www.texture as Texture2D;
+			Texture2D tex = www.texture;
 			if(tex!=null){
 				mat.SetTexture(materialName,www.texture);
 				File.WriteAllBytes (Application.persistentDataPath + Path.DirectorySeparatorChar + fileName, www.bytes);
@@ -184,7 +184,7 @@ public class CDNManager : MonoBehaviour {
         if (www.isDone)
         {
 
-            Texture2D tex = www.texture as Texture2D;
+            Texture2D tex = www.texture;
             if (tex != null)
             {
                 File.WriteAllBytes(Application.persistentDataPath + Path.DirectorySeparatorChar + fileName, www.bytes);

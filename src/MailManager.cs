@@ -266,7 +266,7 @@ public class MailManager : MonoBehaviour, ILocalizable {
 
 		foreach(SocialOffer entry in SocialManager.socialOffers) {
 			if (entry.inboxEntry == null) {
-				entry.inboxEntry = (GameObject)Instantiate(speechBubble);
+				entry.inboxEntry = Instantiate(speechBubble);
 			}
 			
 			string message = entry.message;
