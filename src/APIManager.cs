@@ -15,10 +15,7 @@ public class APIManager : MonoBehaviour
             return null;
         }
 
-        string jsonString = serverCache[apiKey];
-        JSONNode json = JSON.Parse (jsonString);
-
-        return json;
+        return JSON.Parse (serverCache[apiKey]);
     }
 
     /// <summary>
@@ -60,8 +57,7 @@ public class APIManager : MonoBehaviour
             return null;
         }
         jsonString = txt.text;
-        JSONNode json = JSON.Parse (jsonString);
-        return json;
+        return JSON.Parse (jsonString);
 
     }
 

@@ -71,8 +71,7 @@ public class LikeAndRateUsScreen : MonoBehaviour {
 	
 	public void RateButtonHandler() {
 		rated = true;
-		string templateUrl = "market://details?id=com.evbevan.clickclickboom";
-		Application.OpenURL(templateUrl);
+		Application.OpenURL("market://details?id=com.evbevan.clickclickboom");
 		
 		// Only the rating is saved here; a like persists only through SocialManager.likesMe or
 		// whatever saves likedUs.

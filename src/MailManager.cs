@@ -190,8 +190,7 @@ public class MailManager : MonoBehaviour, ILocalizable {
 			break;
 		}
 		
-		int r = UnityEngine.Random.Range(1,5);
-		switch (r) {
+		switch (UnityEngine.Random.Range(1,5)) {
 		case 1:
 		default:
 			m.headline = fName + " sent you 200 coins";
@@ -256,8 +255,7 @@ public class MailManager : MonoBehaviour, ILocalizable {
 		if (MailList == null) return;
 		if (speechBubble == null) return;
 
-		int numMends = MailList.Count;		
-		buttonList = new GameObject[numMends * 2];
+		buttonList = new GameObject[MailList.Count * 2];
 		if (SocialManager.socialOffers.Count > 0) {
 			noMessagesLabel.SetActive(false);
 		} else {
@@ -321,8 +319,7 @@ public class MailManager : MonoBehaviour, ILocalizable {
 
 	public void processCheckedMarks() {
 		foreach(SocialOffer offer in SocialManager.socialOffers) {
-			SocialOffer localOffer = offer;
-            if (localOffer.highlighted)
+            if (offer.highlighted)
             {
                 openMail(offer);
 				SocialManager.socialOffers.Remove(offer);
@@ -337,9 +334,8 @@ public class MailManager : MonoBehaviour, ILocalizable {
 
 	public void checkAll() {
 		foreach(SocialOffer offer in SocialManager.socialOffers) {
-			SocialOffer localOffer = offer;
-			localOffer.highlighted = true;
-			localOffer.inboxEntry.transform.Find("checkmark").gameObject.SetActive(localOffer.highlighted);
+			offer.highlighted = true;
+			offer.inboxEntry.transform.Find("checkmark").gameObject.SetActive(offer.highlighted);
 		}
         InboxBadge.instance.refreshBadge();
 	}

@@ -444,8 +444,7 @@ public class MassInviteScreen : MonoBehaviour, ILocalizable {
             nFriend.checkMarkPlayfriends.SetActive(false);
         }
         friend.GetComponent<UIButton>().simpleClick = () => {
-            FriendInviteEntry _fAccount = nFriend;
-            _fAccount.toggleSelected();
+            nFriend.toggleSelected();
         };
         
         if (faceScript != null) 

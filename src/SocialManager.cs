@@ -219,8 +219,7 @@ public class SocialManager : MonoBehaviour
         }
         PreloadManager.reachedLoadState("Connecting to facebook...");
         WWWForm form = new WWWForm();
-        string accessToken = FB.AccessToken;
-        form.AddField("token", accessToken);
+        form.AddField("token", FB.AccessToken);
         WWW urlFetch = new WWW("https://server.example/auth", form);
         yield return urlFetch;
 
@@ -501,8 +500,7 @@ public class SocialManager : MonoBehaviour
     {
         PreloadManager.reachedLoadState("Finding friends...");
         WWWForm form = new WWWForm();
-        string accessToken = FB.AccessToken;
-        form.AddField("token", accessToken);
+        form.AddField("token", FB.AccessToken);
         form.AddField("language", LocalizationManager.currentLanguage);
         form.AddField("userid", FacebookIdentifier());
         WWW urlFetch = new WWW("https://server.example/socialbox", form);
