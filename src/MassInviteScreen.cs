@@ -481,8 +481,8 @@ public class MassInviteScreen : MonoBehaviour, ILocalizable {
         {
 			// Gate-help requests return to the friend gate screen; the other purposes go back to
 			// the world map.
-			NGUIManager.returnToPage(23, "Screen - Friendgate");
-            MenuManager.mainMenuManager.ChangeState(23, "Screen - Friendgate");
+			NGUIManager.returnToPage((int)MenuManager.States.FriendGate, "Screen - Friendgate");
+            MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.FriendGate, "Screen - Friendgate");
         } 
         else 
         {

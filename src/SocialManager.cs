@@ -544,9 +544,9 @@ public class SocialManager : MonoBehaviour
         updateSocialOffers();
 
 
-        // Switches to the inbox state 13 only when the menu is in state 7 and there are pending
-        // actions.
-        if (MenuManager.mainMenuManager.menuState != 7)
+        // Switches to the social box state only when the menu is on the world map and there are
+        // pending actions.
+        if (MenuManager.mainMenuManager.menuState != (int)MenuManager.States.WorldMap)
             yield break;
 
         if (socialBoxData["socialactions"] == null)
@@ -560,7 +560,7 @@ public class SocialManager : MonoBehaviour
             yield break;
         }
 
-        MenuManager.mainMenuManager.ChangeState(13);
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.SocialBox);
         MailManager.mainMailManager.loadSocialInteractions();
     }
 
