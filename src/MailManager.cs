@@ -190,8 +190,7 @@ public class MailManager : MonoBehaviour, ILocalizable {
 			break;
 		}
 		
-		int r = UnityEngine.Random.Range(1,5);
-		switch (r) {
+		switch (UnityEngine.Random.Range(1,5)) {
 		case 1:
 		default:
 			m.headline = fName + " sent you 200 coins";
@@ -256,8 +255,7 @@ public class MailManager : MonoBehaviour, ILocalizable {
 		if (MailList == null) return;
 		if (speechBubble == null) return;
 
-		int numMends = MailList.Count;		
-		buttonList = new GameObject[numMends * 2];
+		buttonList = new GameObject[MailList.Count * 2];
 		if (SocialManager.socialOffers.Count > 0) {
 			noMessagesLabel.SetActive(false);
 		} else {
@@ -266,7 +264,7 @@ public class MailManager : MonoBehaviour, ILocalizable {
 
 		foreach(SocialOffer entry in SocialManager.socialOffers) {
 			if (entry.inboxEntry == null) {
-				entry.inboxEntry = (GameObject)Instantiate(speechBubble);
+				entry.inboxEntry = Instantiate(speechBubble);
 			}
 			
 			string message = entry.message;
@@ -320,14 +318,13 @@ public class MailManager : MonoBehaviour, ILocalizable {
 	}
 
 	public void processCheckedMarks() {
-		foreach(SocialOffer mend in SocialManager.socialOffers) {
-			SocialOffer localMend = mend;
-            if (localMend.highlighted)
+		foreach(SocialOffer offer in SocialManager.socialOffers) {
+            if (offer.highlighted)
             {
-                openMail(mend);
-				SocialManager.socialOffers.Remove(mend);
-				mend.inboxEntry.gameObject.SetActive(false);
-				NGUITools.SetActive(mend.inboxEntry.gameObject, false);
+                openMail(offer);
+				SocialManager.socialOffers.Remove(offer);
+				offer.inboxEntry.gameObject.SetActive(false);
+				NGUITools.SetActive(offer.inboxEntry.gameObject, false);
 				processCheckedMarks();
 				return;
             }
@@ -336,10 +333,9 @@ public class MailManager : MonoBehaviour, ILocalizable {
 	}
 
 	public void checkAll() {
-		foreach(SocialOffer mend in SocialManager.socialOffers) {
-			SocialOffer localMend = mend;
-			localMend.highlighted = true;
-			localMend.inboxEntry.transform.Find("checkmark").gameObject.SetActive(localMend.highlighted);
+		foreach(SocialOffer offer in SocialManager.socialOffers) {
+			offer.highlighted = true;
+			offer.inboxEntry.transform.Find("checkmark").gameObject.SetActive(offer.highlighted);
 		}
         InboxBadge.instance.refreshBadge();
 	}

@@ -219,8 +219,7 @@ public class SocialManager : MonoBehaviour
         }
         PreloadManager.reachedLoadState("Connecting to facebook...");
         WWWForm form = new WWWForm();
-        string accessToken = FB.AccessToken;
-        form.AddField("token", accessToken);
+        form.AddField("token", FB.AccessToken);
         WWW urlFetch = new WWW("https://server.example/auth", form);
         yield return urlFetch;
 
@@ -501,8 +500,7 @@ public class SocialManager : MonoBehaviour
     {
         PreloadManager.reachedLoadState("Finding friends...");
         WWWForm form = new WWWForm();
-        string accessToken = FB.AccessToken;
-        form.AddField("token", accessToken);
+        form.AddField("token", FB.AccessToken);
         form.AddField("language", LocalizationManager.currentLanguage);
         form.AddField("userid", FacebookIdentifier());
         WWW urlFetch = new WWW("https://server.example/socialbox", form);
@@ -546,9 +544,9 @@ public class SocialManager : MonoBehaviour
         updateSocialOffers();
 
 
-        // Switches to the inbox state 13 only when the menu is in state 7 and there are pending
-        // actions.
-        if (MenuManager.mainMenuManager.menuState != 7)
+        // Switches to the social box state only when the menu is on the world map and there are
+        // pending actions.
+        if (MenuManager.mainMenuManager.menuState != (int)MenuManager.States.WorldMap)
             yield break;
 
         if (socialBoxData["socialactions"] == null)
@@ -562,7 +560,7 @@ public class SocialManager : MonoBehaviour
             yield break;
         }
 
-        MenuManager.mainMenuManager.ChangeState(13);
+        MenuManager.mainMenuManager.ChangeState((int)MenuManager.States.SocialBox);
         MailManager.mainMailManager.loadSocialInteractions();
     }
 
