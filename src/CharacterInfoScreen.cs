@@ -153,8 +153,7 @@ public class CharacterInfoScreen : MonoBehaviour
 		// Localization keys are built as CORE_INFO_<NAME>_CORE_0 to _4; for "wildcard" the first
 		// is CORE_INFO_WILDCARD_CORE_0.
 		string keyPrefix = "CORE_INFO_";
-		// At most one of these is set; none set
-		// means the super-charge layout.
+		// At most one of these is set; none set means the super-charge layout.
 		bool isCharacterPage = false;
 		bool isWeaponPage = false;
 		bool isPowerWeaponPage = false;

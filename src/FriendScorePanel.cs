@@ -19,7 +19,7 @@ public class FriendScorePanel : MonoBehaviour {
 
         foreach (FriendScoreEntry entry in LevelManager.activeLevel.friendScores)
         {
-            GameObject entryLabel = GameObject.Instantiate(friendEntryPrefab);
+            GameObject entryLabel = (GameObject)GameObject.Instantiate(friendEntryPrefab);
             entryLabel.transform.parent = transform;
             entryLabel.transform.localScale = new Vector3(1, 1, 1);
             entryLabel.GetComponentInChildren<UILabel>().text = entry.friendname + " " + entry.score;

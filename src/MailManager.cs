@@ -264,7 +264,7 @@ public class MailManager : MonoBehaviour, ILocalizable {
 
 		foreach(SocialOffer entry in SocialManager.socialOffers) {
 			if (entry.inboxEntry == null) {
-				entry.inboxEntry = Instantiate(speechBubble);
+				entry.inboxEntry = (GameObject)Instantiate(speechBubble);
 			}
 			
 			string message = entry.message;
