@@ -15,8 +15,6 @@ public class BinaryAnimator : MonoBehaviour {
 		instance = this;
 	}
 
-	private static Dictionary<string, int> sg;
-
 	public void PlayBinaryAnimation(string type) {
 
 		if(BinaryAnimator.instance!=null) {

@@ -13,8 +13,6 @@ public class InGameTutorial : MonoBehaviour {
 
 	private UITexture tutorialPage;
 
-	static Dictionary<string, int> arc;
-
 	enum TalbeniaType
 	{
 		QT_Alpha = 0,

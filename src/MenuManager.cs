@@ -72,8 +72,6 @@ public class MenuManager : MonoBehaviour
 
 	public System.Action popupSuccessCall;
 	
-	private static Dictionary<string, int> aea;
-				
 	void Awake()
 	{
         // Only the first MenuManager is kept; duplicates created when a scene reloads destroy

@@ -23,7 +23,6 @@ public class Packet {
     //the length of the packet is 2 bytes, so the message must be 65536 - 4 bytes max
     public byte[] data;
 
-    private static Dictionary<string, int> aet;
     public Packet() {
 
     }

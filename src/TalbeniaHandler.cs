@@ -834,6 +834,4 @@ public class TalbeniaHandler : MonoBehaviour
     }
 
     public static TalbeniaHandler mainHandler;
-
-    private static Dictionary<string, int> ahp;
 }

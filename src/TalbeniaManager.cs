@@ -375,7 +375,4 @@ public class TalbeniaManager : MonoBehaviour
     }
 
     public int highestCharacterLevel;
-
-    private static System.Collections.Generic.Dictionary<string, int> aic;
-    private static System.Collections.Generic.Dictionary<string, int> aid;
 }

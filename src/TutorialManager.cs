@@ -190,8 +190,6 @@ public class TutorialManager : MonoBehaviour {
 
 	}
 
-	static Dictionary<string, int> avq;
-
 	/// <summary>
 	/// Reads "init" nodes for this level before it starts. The three flags are cleared first, so
 	/// they never carry over from an earlier level.
