@@ -157,10 +157,9 @@ public class CharacterInfoScreen : MonoBehaviour
 		bool isCharacterPage = false;
 		bool isWeaponPage = false;
 		bool isPowerWeaponPage = false;
-		// empty holds the short character name and str1 the purchase message key, both used only
-		// by power weapon pages.
-		string empty = string.Empty;
-		string str1 = string.Empty;
+		// The short character name and the purchase message key, used only by power weapon pages.
+		string characterShortName = string.Empty;
+		string purchaseMessageKey = string.Empty;
 		string key = CharacterInfoScreen.informationPage;
 		if (key != null)
 		{
@@ -232,8 +231,8 @@ public class CharacterInfoScreen : MonoBehaviour
 					this.portrait.mainTexture = this.superWeaponTextures[0];
 					keyPrefix = string.Concat(keyPrefix, "PROHAMMER");
 					isPowerWeaponPage = true;
-					empty = "alp";
-					str1 = "PURCHASE_SUCCESS";
+					characterShortName = "alp";
+					purchaseMessageKey = "PURCHASE_SUCCESS";
 					break;
 				}
 				case "prim_pro_weapon":
@@ -241,8 +240,8 @@ public class CharacterInfoScreen : MonoBehaviour
 					this.portrait.mainTexture = this.superWeaponTextures[1];
 					keyPrefix = string.Concat(keyPrefix, "PROATOMS");
 					isPowerWeaponPage = true;
-					empty = "prim";
-					str1 = "PURCHASE_SUCCESS";
+					characterShortName = "prim";
+					purchaseMessageKey = "PURCHASE_SUCCESS";
 					break;
 				}
 				case "clock_pro_weapon":
@@ -250,8 +249,8 @@ public class CharacterInfoScreen : MonoBehaviour
 					this.portrait.mainTexture = this.superWeaponTextures[2];
 					keyPrefix = string.Concat(keyPrefix, "PROTIMEBOMB");
 					isPowerWeaponPage = true;
-					empty = "clock";
-					str1 = "PURCHASE_SUCCESS";
+					characterShortName = "clock";
+					purchaseMessageKey = "PURCHASE_SUCCESS";
 					break;
 				}
 				case "super_charge":
@@ -345,9 +344,9 @@ public class CharacterInfoScreen : MonoBehaviour
 					// weaponForCharacter(talbeniaClass), not by the page's own character string, so
 					// talbeniaClass must match the page shown.
 					int item = UpgradesManager.netrinoPackPrices[PowerWeapCharacter.weaponForCharacter(CharacterInfoScreen.talbeniaClass)];
-					string fromKey3 = LocalizationManager.GetFromKey("BOUGHT_PROWEAPONS_HEADER");
-					string str4 = string.Format(LocalizationManager.GetFromKey(str1), UpgradesManager.weaponQuantity[PowerWeapCharacter.weaponForCharacter(CharacterInfoScreen.talbeniaClass)]);
-					int buttonIndexForWeaponType = PowerWeapCharacter.GetButtonIndexForWeaponType(empty);
+					string boughtHeader = LocalizationManager.GetFromKey("BOUGHT_PROWEAPONS_HEADER");
+					string boughtMessage = string.Format(LocalizationManager.GetFromKey(purchaseMessageKey), UpgradesManager.weaponQuantity[PowerWeapCharacter.weaponForCharacter(CharacterInfoScreen.talbeniaClass)]);
+					int buttonIndexForWeaponType = PowerWeapCharacter.GetButtonIndexForWeaponType(characterShortName);
 					if (Statistics.globalStats.GetNetrinos() < item)
 					{
 						// Taken when the balance is below the price: no confirmation popup, and
@@ -370,7 +369,7 @@ public class CharacterInfoScreen : MonoBehaviour
 								{
 									PlayerPrefs.DeleteKey(string.Concat("proweapon_", CharacterInfoScreen.talbeniaClass, "_disabled"));
 								}
-								NGUIManager.instance.popup(str4, fromKey3, this.portrait.mainTexture, null, false, "Ok!", null, true, true, 4, 1, buttonIndexForWeaponType, -1, false, false, -1f, false, true);
+								NGUIManager.instance.popup(boughtMessage, boughtHeader, this.portrait.mainTexture, null, false, "Ok!", null, true, true, 4, 1, buttonIndexForWeaponType, -1, false, false, -1f, false, true);
 							}
 						};
 					}
@@ -388,7 +387,7 @@ public class CharacterInfoScreen : MonoBehaviour
 								{
 									PlayerPrefs.DeleteKey(string.Concat("proweapon_", CharacterInfoScreen.talbeniaClass, "_disabled"));
 								}
-								NGUIManager.instance.popup(str4, fromKey3, this.portrait.mainTexture, null, false, "Ok!", null, true, true, 4, 0, buttonIndexForWeaponType, -1, false, false, -1f, false, true);
+								NGUIManager.instance.popup(boughtMessage, boughtHeader, this.portrait.mainTexture, null, false, "Ok!", null, true, true, 4, 0, buttonIndexForWeaponType, -1, false, false, -1f, false, true);
 								// Refresh the power weapon pickers only when that scene is open,
 								// so their displayed counts pick up the new tokens.
 								if (NGUIManager.SceneBank["Screen - Pick Powerweapons"].activeInHierarchy)
@@ -401,8 +400,8 @@ public class CharacterInfoScreen : MonoBehaviour
 							}
 						};
 						// Loaded once when the page is built; the path uses the short character
-						// name held in empty, such as "alp".
-						Texture itemIcon = Resources.Load(string.Concat("coreicons/Core_Illustration_Power_", empty)) as Texture;
+						// name, such as "alp".
+						Texture itemIcon = Resources.Load(string.Concat("coreicons/Core_Illustration_Power_", characterShortName)) as Texture;
 						this.chargeAction = () => {
 							// Quantity and price are read again at click time, so the text
 							// reflects the tables as they are when the button is pressed.
@@ -418,9 +417,9 @@ public class CharacterInfoScreen : MonoBehaviour
 					this.background.mainTexture = this.bgTextures[2];
 					this.portrait.width = 326;
 					this.portrait.height = 326;
-					Vector3 localPosition2 = this.portrait.transform.localPosition;
-					localPosition2.y = 30f;
-					this.portrait.transform.localPosition = localPosition2;
+					Vector3 portraitPosition = this.portrait.transform.localPosition;
+					portraitPosition.y = 30f;
+					this.portrait.transform.localPosition = portraitPosition;
 					this.buttonUITexture.mainTexture = this.buttonTextures[1];
 					this.background.height = 551;
 					this.background.width = 750;
