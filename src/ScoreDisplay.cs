@@ -184,9 +184,9 @@ public class ScoreDisplay : MonoBehaviour, ILocalizable {
 	private IEnumerator ResetScrollView(float delay) {
 		yield return new WaitForSeconds(delay);
 		
-		var uisv2 = uiGrid.transform.parent.GetComponent<UIScrollView>();
+		var scrollView = uiGrid.transform.parent.GetComponent<UIScrollView>();
 		
-		if (uisv2 != null) uisv2.ResetPosition();
+		if (scrollView != null) scrollView.ResetPosition();
 	}
 	
 	private void RefreshStars(float score, float s1, float s2, float s3) {

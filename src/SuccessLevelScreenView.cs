@@ -221,10 +221,10 @@ public class SuccessLevelScreenView : MonoBehaviour, ILocalizable
 	private IEnumerator ResetScrollView(float delay)
 	{
 		yield return new WaitForSeconds(delay);
-		UIScrollView uisv2 = this.uiGrid.transform.parent.GetComponent<UIScrollView>();
-		if (uisv2 != null)
+		UIScrollView scrollView = this.uiGrid.transform.parent.GetComponent<UIScrollView>();
+		if (scrollView != null)
 		{
-			uisv2.ResetPosition();
+			scrollView.ResetPosition();
 		}
 		yield break;
 	}
