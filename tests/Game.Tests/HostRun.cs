@@ -109,11 +109,8 @@ namespace Game.Tests
 			var server = Process.Start(info);
 			Env["GAME_SERVER_URL"] = "http://127.0.0.1:" + web;
 			Env["MESSAGE_SERVER"] = "127.0.0.1:" + chat;
-			for (int i = 0; i < 100; i++)
-			{
-				try { using (new TcpClient("127.0.0.1", web)) break; }
-				catch (SocketException) { Thread.Sleep(100); }
-			}
+			// its first line says it listens; a connection made while its web listener starts stops it
+			server.StandardOutput.ReadLine();
 			return server;
 		}
 
